@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using LORVETRO.AdminBL;
+using FT.GenericBL;
+using FT.UserBL;
+
+namespace LORVETRO.AdminBL
+{
+    /// <summary>
+    /// Imports every ExtendedRetailUserUpload*.csv in the scheduler root folder, writes an error
+    /// report, moves each source file to Success or Failed and mails the counts.
+    /// </summary>
+    public class ScheduleImportExtendedRetailUser
+    {
+        public static GenericResponse ImportTransaction(string strWAConnString,
+                                                        string strFormatFile,
+                                                        string strJobName,
+                                                        string strJobDate,
+                                                        string strJobTime,
+                                                        ref bool bRunSucces,
+                                                        string strPrimaryEmailID,
+                                                        string strAlternateEmailID,
+                                                        string strImageContentId,
+                                                        char chSendPwdForNewUsers = 'Y')
+        {
+            // Locking on the type stops two scheduler runs in one process from reading and moving
+            // the same files at once.
+            lock (typeof(ScheduleImportExtendedRetailUser))
+            {
+                GenericResponse responseObj = new GenericResponse();
+                try
+                {
+                    string strFileName = string.Empty;
+                    string strRootFolder = string.Empty;
+                    string strFilePath = string.Empty;
+                    int nTotalRecCount = 0;
+                    int nFailedRecCount = 0;
+                    int nSuccessRecCount = 0;
+                    bool bfileflag = false;
+                    string strErrorFileName = string.Empty;
+                    string strErrorFilePath = string.Empty;
+                    string strImageContentID = string.Empty;
+                    string strClientLogoPath = AdminConfigManager.WA_SENDMAIL_CLIENTLOGO_PATH;
+
+                    try
+                    {
+                        // A trailing backslash is ensured so that file names can be appended
+                        // directly; if the setting is missing, the root stays empty and GetFiles
+                        // throws into the outer catch.
+                        if (!AdminConfigManager.WA_SCHEDULER_ROOT_FOLDER.EndsWith("\\"))
+                        {
+                            strRootFolder = AdminConfigManager.WA_SCHEDULER_ROOT_FOLDER + "\\";
+                        }
+                        else
+                        {
+                            strRootFolder = AdminConfigManager.WA_SCHEDULER_ROOT_FOLDER;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorLog.WriteLog("ScheduleImportExtendedRetailUser.cs", "AdminConfigManager.WA_SCHEDULER_ROOT_FOLDER not found",
+                                          GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    }
+
+                    // This one table is shared by all files, so columns from the first file's
+                    // header stay, a later header adds columns with the same names and throws, and
+                    // rows from earlier files are sent again.
+                    DataTable strHeading = new DataTable("Details");
+                    DataTable strerror = new DataTable();
+                    // The archive name uses hour, minute and second without padding, so 1:02:03
+                    // and 10:2:3 both give 123.csv and a repeat clashes on move.
+                    strFileName = DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + ".csv";
+
+                    string line = string.Empty;
+                    string[] strArray = null;
+
+                    string[] arrFiles = Directory.GetFiles(strRootFolder, "ExtendedRetailUserUpload*.csv");
+
+                    foreach (string strFname in arrFiles)
+                    {
+                        FileStream objFilestrm = new FileStream(strFname, FileMode.Open, FileAccess.Read, FileShare.Read);
+                        StreamReader objReader = new StreamReader(objFilestrm);
+                        nTotalRecCount = 0;
+
+                        bool bColHeadRow = true;
+
+                        while ((line = objReader.ReadLine()) != null)
+                        {
+                            if (bColHeadRow)
+                            {
+                                if (line.Length > 0)
+                                {
+                                    // The header is split on plain commas, so a quoted header
+                                    // containing a comma would shift the columns.
+                                    strArray = line.Split(Convert.ToString(',').Trim().ToCharArray());
+
+                                    for (int i = 0; i < strArray.Length; i++)
+                                    {
+                                        strHeading.Columns.Add(new DataColumn(strArray[i], typeof(string)));
+                                    }
+                                }
+                                bColHeadRow = false;
+                            }
+                            else
+                            {
+                                if (line.Length > 0)
+                                {
+                                    // The comparison is always true, so data rows always go
+                                    // through SplitCsv, which can handle quoted fields.
+                                    if (Convert.ToString(',').Trim() == Convert.ToString(',')) strArray = GenericMethods.SplitCsv(line);
+                                    else strArray = line.Split(Convert.ToString(',').Trim().ToCharArray());
+
+                                    DataRow row = strHeading.NewRow();
+
+                                    // A row with more fields than header columns throws on row[i],
+                                    // which aborts the whole run.
+                                    for (int i = 0; i < strArray.Length; i++)
+                                    {
+                                        row[i] = strArray[i].Trim();
+                                    }
+
+                                    strHeading.Rows.Add(row);
+                                }
+                                // The count includes blank lines even though they add no row, so
+                                // blank lines count toward the success total.
+                                nTotalRecCount++;
+                            }
+                        }
+                        objReader.Close();
+                        objReader.Dispose();
+                        objFilestrm.Close();
+                        objFilestrm.Dispose();
+
+                        //------Importing the data to the database of the client
+
+                        DataSet dsMaster = AdminMaster.CreateMasterCache(14);
+
+                        DataTable dtMismatch = new DataTable();
+
+                        // The import runs with the CHIEF user's group, products, special PANs and
+                        // mapped branches.
+                        User userObj = new User("CHIEF", string.Empty);
+
+                        AdminUser aUserObj = new AdminUser();
+                        aUserObj.UserUniqueId = userObj.UserUniqueId;
+                        aUserObj.GroupId = userObj.GroupId;
+                        aUserObj.ProductsAllowed = userObj.ProductsAllowed;
+                        aUserObj.UserId = userObj.UserId;
+
+                        aUserObj.SetSpecialPANs();
+
+                        aUserObj.MappedBranches = AdminUser.GetMappedBranchesDetails(userObj.UserId, userObj.GroupId);
+
+                        try
+                        {
+                            User u = new User();
+                            responseObj = u.SaveUploadedData("1", strHeading, aUserObj, dtMismatch, "100", true, true, chSendPwdForNewUsers);
+                        }
+                        catch (Exception ex)
+                        {
+                            ErrorLog.WriteLog("ScheduleImportExtendedRetailUser.cs", "Import Transacton",
+                                              GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                        }
+
+                        // If SaveUploadedData threw, responseObj may have no dataset and this line
+                        // throws into the outer catch, leaving the file unmoved and no mail sent.
+                        if (responseObj.ResponseDataset.Tables[0] != null && responseObj.ResponseDataset.Tables[0].Rows.Count > 0)
+                        {
+                            bfileflag = true;
+                            strerror = responseObj.ResponseDataset.Tables[0];
+                            // Every row in the returned error table counts as a failed record.
+                            nFailedRecCount = Convert.ToInt32(strerror.Rows.Count.ToString());
+
+                            string strFilesavepath = "";
+
+                            if (!AdminConfigManager.WA_SCHEDULER_ROOT_FOLDER.EndsWith("\\"))
+                            {
+                                strFilesavepath = AdminConfigManager.WA_SCHEDULER_ROOT_FOLDER + "\\";
+                            }
+                            else
+                            {
+                                strFilesavepath = AdminConfigManager.WA_SCHEDULER_ROOT_FOLDER;
+                            }
+
+                            strFilesavepath = strFilesavepath + "Attachment\\";
+
+                            // The report name holds only the date, so a later file the same day
+                            // overwrites the earlier report.
+                            strErrorFileName = "UploadErrors" + DateTime.Now.ToString("ddMMMyyyy") + ".csv";
+                            strErrorFilePath = strFilesavepath + strErrorFileName;
+
+                            if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
+
+                            DataView dataView = strerror.DefaultView;
+                            // Sorting needs a ClientId column in the error table or it throws.
+                            dataView.Sort = "ClientId";
+                            strerror = dataView.ToTable();
+
+                            StreamWriter SWriter = System.IO.File.CreateText(strErrorFilePath);
+
+                            string[] strwArray = new string[strerror.Columns.Count];
+
+                            for (int i = 0; i < strerror.Columns.Count; i++)
+                            {
+                                strwArray[i] = strerror.Columns[i].ColumnName;
+                                strwArray[i] = GenericMethods.GetWriteableValue(strwArray[i]);
+                            }
+                            SWriter.WriteLine(String.Join(",", strwArray));
+
+                            for (int i = 0; i < strerror.Rows.Count; i++)
+                            {
+                                string[] swArray = new string[strerror.Columns.Count];
+                                for (int j = 0; j < strerror.Columns.Count; j++)
+                                {
+                                    object myVal = strerror.Rows[i][j];
+
+                                    swArray[j] = GenericMethods.GetWriteableValue(myVal);
+                                }
+                                SWriter.WriteLine(String.Join(",", swArray));
+                            }
+                            SWriter.Close();
+
+                        }
+
+
+                        // Example: 100 lines read with 7 error rows gives 93 successes.
+                        nSuccessRecCount = nTotalRecCount - nFailedRecCount;
+
+                        // nFailedRecCount and strErrorFilePath are not reset per file, so after a
+                        // file with errors later files also count as failed and attach the old
+                        // report.
+                        if (nFailedRecCount == 0)
+                        {
+                            string strFilesavepath = strRootFolder + "\\Success\\" + DateTime.Now.ToString("ddMMMyyyy");
+
+                            if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
+
+                            File.Move(strFname, strFilesavepath + "\\" + strFileName);
+                        }
+                        else
+                        {
+                            string strFilesavepath = strRootFolder + "\\Failed\\" + DateTime.Now.ToString("ddMMMyyyy");
+
+                            if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
+
+                            File.Move(strFname, strFilesavepath + "\\" + strFileName);
+                        }
+
+                        string strFromMailAddr = GenericConfigManager.SMTP_RESETPASSMAIL_FROM;
+                        string strToMailAddr = AdminConfigManager.WA_SCHEDULER_TO_MAILADDR;
+                        string strEmailSubject = AdminConfigManager.WA_SCHEDULER_MAIL_SUBJECT;
+                        System.Text.StringBuilder strEmailBody = GenericMethods.MailBody(AdminConfigManager.WA_SENDMAIL_TEMPLATEFILE_PATH, strJobName, strJobDate, strJobTime, nTotalRecCount, nSuccessRecCount, nFailedRecCount, "ExtendedRetailUserUpload");
+
+                        //send to Primary email id
+                        if (strPrimaryEmailID.Trim() != "")
+                        {
+                            strToMailAddr = strPrimaryEmailID.Trim();
+
+                            List<string> lstTo = new List<string>();
+                            lstTo.Add(strToMailAddr);
+                            List<string> lstcc = new List<string>();
+
+                            List<string> lstAttachment = new List<string>();
+                            if (strErrorFilePath.Trim() != "")
+                            {
+                                lstAttachment.Add(strErrorFilePath);
+                            }
+
+                            GenericMethods.SendMailToUser(strFromMailAddr, lstTo, lstcc, strEmailSubject, strEmailBody.ToString(), lstAttachment, true, "", strClientLogoPath, strImageContentId);
+                        }
+                        //send another mail to Alternate email id
+                        if (strAlternateEmailID.Trim() != "")
+                        {
+                            strToMailAddr = strAlternateEmailID.Trim();
+
+                            List<string> lstTo = new List<string>();
+                            lstTo.Add(strToMailAddr);
+                            List<string> lstcc = new List<string>();
+
+                            List<string> lstAttachment = new List<string>();
+                            if (strErrorFilePath.Trim() != "")
+                            {
+                                lstAttachment.Add(strErrorFilePath);
+                            }
+
+                            GenericMethods.SendMailToUser(strFromMailAddr, lstTo, lstcc, strEmailSubject, strEmailBody.ToString(), lstAttachment, true, "", strClientLogoPath, strImageContentId);
+                        }
+                        // bRunSucces is set only after a file is processed, so a run with no
+                        // matching files leaves it false.
+                        bRunSucces = true;
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    ErrorLog.WriteLog("ScheduleImportExtendedRetailUser.cs", "Import Transacton",
+                                      GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                }
+
+                return responseObj;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace LORVETRO.AdminBL
+{
+    public partial class UserDataFetcher
+    {
+    }
+}
