@@ -3,10 +3,10 @@ using System;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using System.Net.Mail;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using System.Collections.Generic;
 
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 namespace LORVETRO.AdminBL
 {
 	/// <summary>
@@ -96,13 +96,13 @@ namespace LORVETRO.AdminBL
         /// Uses the same procedure as the save, but passes empty strings for the description,
         /// title, dates and author, so only the mode, id and status take effect.
         /// </summary>
-        public FT.GenericBL.GenericResponse GetNoticeMaster()
+        public LORVETRO.GenericBL.GenericResponse GetNoticeMaster()
 		{
 			GenericResponse objresponse= new GenericResponse();
 
 
 
-			Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
 			objresponse.ResponseDataset=objDB.ExecuteDataSet("stp_NoticeMaster",_strMode,"","","","","",_intNoticeID,_strStatus);
 			objresponse.Messages = new List<string>();
@@ -111,7 +111,7 @@ namespace LORVETRO.AdminBL
 			if (objresponse.ResponseDataset == null)
 			{
 				objresponse.ResponseStatus = false;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
 			}
 			else
 			{
@@ -124,10 +124,10 @@ namespace LORVETRO.AdminBL
 		/// Passes all thirteen values by position, so their order must match the procedure's
 		/// parameters.
 		/// </summary>
-		public FT.GenericBL.GenericResponse SaveNoticeMaster()
+		public LORVETRO.GenericBL.GenericResponse SaveNoticeMaster()
 		{
-			FT.GenericBL.GenericResponse objresponse= new GenericResponse();
-			Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+			LORVETRO.GenericBL.GenericResponse objresponse= new GenericResponse();
+			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 			objresponse.Messages = new List<string>();
 			string strOutput=string.Empty;
             // A null scalar means success. Any returned string is an error code. Codes other than
@@ -136,7 +136,7 @@ namespace LORVETRO.AdminBL
 			if(strOutput==null)
 			{
 				objresponse.ResponseStatus = true;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
 
 			}
 			else
@@ -145,19 +145,19 @@ namespace LORVETRO.AdminBL
                 if (strOutput == "WA4")
                 {
                     // WA4 from the procedure is reported to the user with the WA5 message.
-                    objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                    objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
                 }
                 else if(strOutput == "WA310")
                 {
-                    objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA310"));
+                    objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA310"));
                 }
 			}
 			return objresponse;
 		}
-		public FT.GenericBL.GenericResponse GetNoticeStatus()
+		public LORVETRO.GenericBL.GenericResponse GetNoticeStatus()
 		{
 			GenericResponse objresponse= new GenericResponse();
-			Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 			// The notice id is fixed at zero for reads. Only the save below passes the real id.
 			objresponse.ResponseDataset=objDB.ExecuteDataSet("stp_NoticeStatus",_strMode,_strUserId,_sGroupID,0);
 			objresponse.Messages = new List<string>();
@@ -165,7 +165,7 @@ namespace LORVETRO.AdminBL
 			if (objresponse.ResponseDataset == null)
 			{
 				objresponse.ResponseStatus = false;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
 			}
 			else
 			{
@@ -173,10 +173,10 @@ namespace LORVETRO.AdminBL
 			}
 			return objresponse;
 		}
-		public FT.GenericBL.GenericResponse SaveNoticeStatusDetails()
+		public LORVETRO.GenericBL.GenericResponse SaveNoticeStatusDetails()
 		{
-			FT.GenericBL.GenericResponse objresponse= new GenericResponse();
-			Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+			LORVETRO.GenericBL.GenericResponse objresponse= new GenericResponse();
+			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 			string strOutput=string.Empty;
 			// A null scalar means success. Any non-null return counts as failure, whatever its
 			// value.
@@ -185,26 +185,26 @@ namespace LORVETRO.AdminBL
 			if(strOutput==null)
 			{
 				objresponse.ResponseStatus = true;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
 			}
 			else
 			{
 				objresponse.ResponseStatus = false;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
 			}
 			return objresponse;
 		}
-		public FT.GenericBL.GenericResponse GetAccepetdNoticeStatus()
+		public LORVETRO.GenericBL.GenericResponse GetAccepetdNoticeStatus()
 		{
 			GenericResponse objresponse= new GenericResponse();
-			Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 			objresponse.ResponseDataset=objDB.ExecuteDataSet("stp_GetAccepetdNoticeStatus",_strUserId,_sGroupID);
 			objresponse.Messages = new List<string>();
 
 			if (objresponse.ResponseDataset == null)
 			{
 				objresponse.ResponseStatus = false;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
 			}
 			else
 			{
@@ -212,17 +212,17 @@ namespace LORVETRO.AdminBL
 			}
 			return objresponse;
 		}
-		public FT.GenericBL.GenericResponse GetNoticeAcceptanceDetails()
+		public LORVETRO.GenericBL.GenericResponse GetNoticeAcceptanceDetails()
 		{
 			GenericResponse objresponse= new GenericResponse();
-			Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 			objresponse.ResponseDataset=objDB.ExecuteDataSet("stp_GetNoticeAcceptanceDetails",_strUserId,_sGroupID);
 			objresponse.Messages = new List<string>();
 
 			if (objresponse.ResponseDataset == null)
 			{
 				objresponse.ResponseStatus = false;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
 			}
 			else
 			{
@@ -231,10 +231,10 @@ namespace LORVETRO.AdminBL
 			return objresponse;
 		}
 		//For report
-		public FT.GenericBL.GenericResponse GetIndividualNoticeDetails(int intFrmProduct,string strFromDate,string strToDate,string strClientId,string strGroupId,string strSelGroupId,bool bAdminUser,int intType)
+		public LORVETRO.GenericBL.GenericResponse GetIndividualNoticeDetails(int intFrmProduct,string strFromDate,string strToDate,string strClientId,string strGroupId,string strSelGroupId,bool bAdminUser,int intType)
 		{
 			GenericResponse objresponse= new GenericResponse();
-			Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 			// Status is parsed as an integer here. An empty or non-numeric status throws a
 			// FormatException before the database is called.
 			objresponse.ResponseDataset=objDB.ExecuteDataSet("stp_GetIndividualNoticeDetails",_intNoticeID,Convert.ToInt32(_strStatus),intFrmProduct,strFromDate,strToDate,strClientId,strGroupId,strSelGroupId,bAdminUser,intType);
@@ -243,7 +243,7 @@ namespace LORVETRO.AdminBL
 			if (objresponse.ResponseDataset == null)
 			{
 				objresponse.ResponseStatus = false;
-				objresponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+				objresponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
 			}
 			else
 			{
@@ -256,10 +256,10 @@ namespace LORVETRO.AdminBL
 		/// Static method, so the parameter, despite its name, is not the instance field and is used
 		/// on its own.
 		/// </summary>
-		public static FT.GenericBL.GenericResponse GetNoticeClientMapping(int _intNoticeID)
+		public static LORVETRO.GenericBL.GenericResponse GetNoticeClientMapping(int _intNoticeID)
 		{
-			FT.GenericBL.GenericResponse objResponse=new FT.GenericBL.GenericResponse();
-			Database objDB=DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING,true);
+			LORVETRO.GenericBL.GenericResponse objResponse=new LORVETRO.GenericBL.GenericResponse();
+			Database objDB=DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING,true);
 			objResponse.ResponseDataset=objDB.ExecuteDataSet("stp_WAGetNoticeClientMapping",_intNoticeID);
 
 			if (objResponse.ResponseDataset == null)

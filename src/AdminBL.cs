@@ -2,13 +2,6 @@ namespace LORVETRO.AdminBL
 {
     using System;
 
-    using LORVETRO.Serialization.XML;
-    using LORVETRO.Common;
-    using LORVETRO.Tech.Security.Cryptography;
-    using LORVETRO.Serialization;
-    using LORVETRO.Common.XML;
-    using LORVETRO.WFE.WMSrv;
-    using LORVETRO.Serialization.Binary;
 
     #region Message Layout Enums
     /// <summary>

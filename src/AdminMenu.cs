@@ -1,6 +1,6 @@
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
@@ -46,22 +46,22 @@ namespace LORVETRO.AdminBL
         }
 
         // To get the top level menu details.
-        public static FT.GenericBL.GenericResponse GetAdminMenuFromDB(string strDBConnection)
+        public static LORVETRO.GenericBL.GenericResponse GetAdminMenuFromDB(string strDBConnection)
         {
             Database objDB = DatabaseFactory.CreateDatabase(strDBConnection, true);
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            LORVETRO.GenericBL.GenericResponse objResponse = new LORVETRO.GenericBL.GenericResponse();
 
             //To display RMS TIP(Exchange Tip)
-            FT.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING += ",20,21";
+            LORVETRO.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING += ",20,21";
 
             // The comma is passed as the separator the procedure uses to split the product list.
-            objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_WAGetAdminMenus", FT.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING, ",");
+            objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_WAGetAdminMenus", LORVETRO.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING, ",");
             objResponse.Messages = new List<string>();
 
             if (objResponse.ResponseDataset == null)
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
             }
             else
             {
@@ -71,11 +71,11 @@ namespace LORVETRO.AdminBL
             return objResponse;
         }
 
-        public static FT.GenericBL.GenericResponse GetRole(string strDBConnection)
+        public static LORVETRO.GenericBL.GenericResponse GetRole(string strDBConnection)
         {
             Database objDB = DatabaseFactory.CreateDatabase(strDBConnection, true);
 
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            LORVETRO.GenericBL.GenericResponse objResponse = new LORVETRO.GenericBL.GenericResponse();
 
             // An empty group id is turned into null before the call. The stored static value stays
             // null afterwards.
@@ -88,7 +88,7 @@ namespace LORVETRO.AdminBL
             if (objResponse.ResponseDataset == null)
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
             }
             else
             {
@@ -101,10 +101,10 @@ namespace LORVETRO.AdminBL
         public static DataSet GetAllowedProducts(string strDBConnection, int role)
         {
             Database objDB = DatabaseFactory.CreateDatabase(strDBConnection, true);
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            LORVETRO.GenericBL.GenericResponse objResponse = new LORVETRO.GenericBL.GenericResponse();
             // Filters by role against the shared product list, including any ids appended by the
             // menu lookup.
-            objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_WAGetProductsDisplayStatus", role, FT.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING);
+            objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_WAGetProductsDisplayStatus", role, LORVETRO.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING);
             return objResponse.ResponseDataset;
         }
 

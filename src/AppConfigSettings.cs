@@ -9,7 +9,7 @@ using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {
@@ -71,7 +71,7 @@ namespace LORVETRO.AdminBL
 			if(objResponse.ResponseDataset == null)
 			{
 				objResponse.ResponseStatus = false;
-				objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+				objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
 			}
 			else
 			{
@@ -102,7 +102,7 @@ namespace LORVETRO.AdminBL
             if (objResponse.ResponseDataset == null)
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
             }
             else
             {
@@ -136,7 +136,7 @@ namespace LORVETRO.AdminBL
             if (objResponse.ResponseDataset == null)
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
             }
             else
             {
@@ -174,7 +174,7 @@ namespace LORVETRO.AdminBL
         public GenericResponse SaveApplicationConfig(int iProductId)
         {
             GenericResponse objResponse = new GenericResponse();
-            Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
             objResponse.Messages = new System.Collections.Generic.List<string>();
             string strOutput = string.Empty;
             // Ampersands are escaped so the text parses as XML. Text that already contains escaped
@@ -186,14 +186,14 @@ namespace LORVETRO.AdminBL
             if (strOutput == null)
             {
                 objResponse.ResponseStatus = true;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
 
             }
 
             else
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
             }
             return objResponse;
         }
@@ -204,7 +204,7 @@ namespace LORVETRO.AdminBL
         public GenericResponse InsertReserveBlockLogAudit(string strAbsoluteReserveAmount, string strPercentReserveAmount, string strModifiedBy)
         {
             GenericResponse objResponse = new GenericResponse();
-            Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
             objResponse.Messages = new System.Collections.Generic.List<string>();
             string strOutput = string.Empty;
             try
@@ -221,7 +221,7 @@ namespace LORVETRO.AdminBL
             {
                 objResponse.ResponseStatus = true;
                 objResponse.ResponseCode = 0;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
 
             }
 
@@ -229,15 +229,15 @@ namespace LORVETRO.AdminBL
             {
                 objResponse.ResponseStatus = false;
                 objResponse.ResponseCode = 1;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
             }
             return objResponse;
         }
 
-        public GenericResponse SaveSmsServiceConfig(FT.UserBL.AdminUser objUser)
+        public GenericResponse SaveSmsServiceConfig(LORVETRO.UserBL.AdminUser objUser)
         {
             GenericResponse objResponse = new GenericResponse();
-            Database objDB = DatabaseFactory.CreateDatabase(FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
             objResponse.Messages = new System.Collections.Generic.List<string>();
             string strOutput = string.Empty;
 
@@ -250,14 +250,14 @@ namespace LORVETRO.AdminBL
             if (strOutput == null)
             {
                 objResponse.ResponseStatus = true;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA3"));
 
             }
 
             else
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("WA5"));
             }
             return objResponse;
         }

@@ -3,7 +3,7 @@ using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using MSMQHandler;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {

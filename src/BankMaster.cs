@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 

@@ -2,8 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
-using iNetNetAUTH;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {

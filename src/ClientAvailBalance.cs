@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace LORVETRO.AdminBL

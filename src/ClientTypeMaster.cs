@@ -6,7 +6,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO.Compression;
 using System.Net;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL	
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {

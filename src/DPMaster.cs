@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.SqlClient;
 using System.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Xml;
 using System.Linq;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 namespace LORVETRO.AdminBL
 {
     /// <summary>

@@ -1,7 +1,7 @@
 #region Namespace inclusion
 using System;
 using System.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;

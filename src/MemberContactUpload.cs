@@ -3,8 +3,8 @@ using System.Data;
 using System.Text;
 using System.Xml;
 
-using FT.UserBL;
-using FT.GenericBL;
+using LORVETRO.UserBL;
+using LORVETRO.GenericBL;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Text.RegularExpressions;

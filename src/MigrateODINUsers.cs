@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.SqlClient;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
@@ -554,14 +554,14 @@ namespace LORVETRO.AdminBL
 
                          // Compressed once and reused for every row whose source value is DBNull,
                          // so those rows get compressed empty text instead of a null.
-                         byte[] compressString = FT.GenericBL.GenericMethods.Compress(string.Empty);
+                         byte[] compressString = LORVETRO.GenericBL.GenericMethods.Compress(string.Empty);
                         foreach (DataRow dr in dtMigrate.Rows)
                         {
-                           dr["Col171"] = dr["sTelephoneNo"] != DBNull.Value ? FT.GenericBL.GenericMethods.Compress(dr["sTelephoneNo"].ToString().Trim()) : compressString; // Telephone No
-                           dr["Col173"] = dr["sMobile"] != DBNull.Value ? FT.GenericBL.GenericMethods.Compress(dr["sMobile"].ToString().Trim()) : compressString; // Mobile
+                           dr["Col171"] = dr["sTelephoneNo"] != DBNull.Value ? LORVETRO.GenericBL.GenericMethods.Compress(dr["sTelephoneNo"].ToString().Trim()) : compressString; // Telephone No
+                           dr["Col173"] = dr["sMobile"] != DBNull.Value ? LORVETRO.GenericBL.GenericMethods.Compress(dr["sMobile"].ToString().Trim()) : compressString; // Mobile
                            // Email is trimmed and lower-cased before compressing. The phone
                            // numbers are only trimmed.
-                           dr["Col172"] = dr["sEmail"] != DBNull.Value ? FT.GenericBL.GenericMethods.Compress(dr["sEmail"].ToString().Trim().ToLower()) : compressString; // Email
+                           dr["Col172"] = dr["sEmail"] != DBNull.Value ? LORVETRO.GenericBL.GenericMethods.Compress(dr["sEmail"].ToString().Trim().ToLower()) : compressString; // Email
                         }
                     }
 
@@ -574,13 +574,13 @@ namespace LORVETRO.AdminBL
                             // DBNull values are left as they are. Only present byte values are
                             // converted.
                             if (dr["sCol171"] != DBNull.Value)
-                                dr["sCol171"] = FT.GenericBL.GenericMethods.ConvertDataFormat((byte[])dr["sCol171"]);// Telephone No
+                                dr["sCol171"] = LORVETRO.GenericBL.GenericMethods.ConvertDataFormat((byte[])dr["sCol171"]);// Telephone No
 
                             if (dr["sCol173"] != DBNull.Value)
-                                dr["sCol173"] = FT.GenericBL.GenericMethods.ConvertDataFormat((byte[])dr["sCol173"]); // Mobile
+                                dr["sCol173"] = LORVETRO.GenericBL.GenericMethods.ConvertDataFormat((byte[])dr["sCol173"]); // Mobile
 
                             if (dr["sCol172"] != DBNull.Value)
-                                dr["sCol172"] = FT.GenericBL.GenericMethods.ConvertDataFormat((byte[])dr["sCol172"]); // Email
+                                dr["sCol172"] = LORVETRO.GenericBL.GenericMethods.ConvertDataFormat((byte[])dr["sCol172"]); // Email
                         }
                     }
 
@@ -611,7 +611,7 @@ namespace LORVETRO.AdminBL
                                     // TDES-encrypted to Base64, and then stored back as raw bytes.
                                     string plainPassword = FT.Crypto.FTCrypto.UnCompressDataXceedZip((byte[])dr["sODINPassword"]);
                                     if (string.IsNullOrEmpty(plainPassword) == false)
-                                        dr["sODINPassword"] = Convert.FromBase64String(FT.GenericBL.GenericMethods.EncryptPasswordToTDES(plainPassword));
+                                        dr["sODINPassword"] = Convert.FromBase64String(LORVETRO.GenericBL.GenericMethods.EncryptPasswordToTDES(plainPassword));
                                 }
                                 catch (Exception ex) // if converting Password fails
                                 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Data.Common;
 
 namespace LORVETRO.AdminBL

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Data.Common;
 
 namespace LORVETRO.AdminBL

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Data.SqlClient;
 using System.Data;
 using MSMQHandler;
-using UserBL;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {

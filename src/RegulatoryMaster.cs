@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Web;
 
 namespace LORVETRO.AdminBL
@@ -13,7 +13,7 @@ namespace LORVETRO.AdminBL
         /// <summary>
         /// The connection string is read once, when the type is first used.
         /// </summary>
-        private static string strWAconn = FT.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
+        private static string strWAconn = LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
 
         public static GenericResponse GetRegulatoryDetails()
         {

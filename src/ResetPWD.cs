@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {

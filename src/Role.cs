@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Text;
 
 namespace LORVETRO.AdminBL

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace LORVETRO.AdminBL

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace LORVETRO.AdminBL
@@ -10,8 +10,8 @@ namespace LORVETRO.AdminBL
     public class ScripMasterDetails
     {
         #region Objects
-        public FT.UserBL.AdminUser objUser;
-        string strOCConn = FT.GenericBL.GenericConfigManager.OCPROFILEDB_CONN_STRING;
+        public LORVETRO.UserBL.AdminUser objUser;
+        string strOCConn = LORVETRO.GenericBL.GenericConfigManager.OCPROFILEDB_CONN_STRING;
 
         /// <summary>
         /// These statics are shared by every caller and every thread, and each save overwrites

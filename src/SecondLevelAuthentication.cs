@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
-using FT.UserBL.Redis;
+using LORVETRO.UserBL.Redis;
 
 namespace LORVETRO.AdminBL
 {

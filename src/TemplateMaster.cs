@@ -12,8 +12,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
-using FT.GenericBL;
-using MSMQProcess;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {

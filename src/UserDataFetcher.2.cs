@@ -5,7 +5,6 @@ using System;
 using System.Data.Common;
 using System.ServiceProcess;
 using System.Data.SqlClient;
-using AuthenticationBL;
 using NetNetSL;
 
 namespace LORVETRO.AdminBL

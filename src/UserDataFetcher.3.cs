@@ -1,4 +1,4 @@
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using NetNetSL;
 using System;
 using System.Collections.Generic;
@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.Remoting.Messaging;
 using System.Threading.Tasks;
-using UserBL;
 
 namespace LORVETRO.AdminBL
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.AdminBL
 {
-    public class UserDataFetcher
+    public partial class UserDataFetcher
     {
         /// <summary>
         /// Builds a one-row user table from the request and passes it to the migration step,

@@ -8,7 +8,7 @@ using LORVETRO.UserBL;
 
 namespace LORVETRO.AdminBL
 {
-    public class UserDataFetcher
+    public partial class UserDataFetcher
     {
         public static async Task<RestGenericResponse> SyncUserPassword(dynamic request)
         {

@@ -1,4 +1,4 @@
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using NetNetSL;
 using System;
@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace LORVETRO.AdminBL
 {
-    public class UserDataFetcher
+    public partial class UserDataFetcher
     {
         /// <summary>
         /// Never throws to the caller: every path, including exceptions, returns a response with

@@ -1,16 +1,15 @@
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json;
 using NetNetSL;
 using Newtonsoft.Json.Linq;
-using RestDataContracts;
 using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using _GenericConfigManager = FT.GenericBL.GenericConfigManager;
+using _GenericConfigManager = LORVETRO.GenericBL.GenericConfigManager;
 namespace LORVETRO.AdminBL
 {
     public partial class UserDataFetcher

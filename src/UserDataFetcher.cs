@@ -7,11 +7,6 @@ using System.Data.SqlClient;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using LORVETRO.GenericBL;
-using BLUser;
-using RENBEMEXEncryption;
-using LORVETRO.UILayer.Utility;
-using NetNetOTPSMS;
-using NetNetMQInterface;
 
 namespace LORVETRO.AdminBL
 {

@@ -1,7 +1,7 @@
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 
 namespace LORVETRO.AdminBL

@@ -6,7 +6,7 @@ namespace LORVETRO.AdminBL
     using System.Web.UI.WebControls;
     using Microsoft.Practices.EnterpriseLibrary.Data;
 
-    using FT.GenericBL;
+    using LORVETRO.GenericBL;
 
     /// <summary>
     /// Holds the password and session policy values for one save. Set the properties first, then

@@ -6,7 +6,7 @@ namespace LORVETRO.AdminBL
     using System.Web.UI.WebControls;
     using Microsoft.Practices.EnterpriseLibrary.Data;
    
-    using FT.GenericBL;
+    using LORVETRO.GenericBL;
 
     /// <summary>
     /// Reads and writes menu layouts. The read is keyed by device identifier; the write is keyed by

@@ -1,9 +1,9 @@
 using System;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using System.Net.Mail;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace AdminBL
 {

@@ -3,9 +3,9 @@ using System.Data;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections.Generic;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using System.Net.Mail;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace AdminBL
 {
