@@ -14,7 +14,6 @@ namespace LORVETRO.AdminBL
 	{
 
 		private string strPGConn;
-		private string strConn;
         private string strODINConn;
 
 
@@ -202,7 +201,7 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertCheckPaymentDetails1()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA = DatabaseFactory.CreateDatabase(strConn, true);
+			Database dbWA = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
@@ -410,7 +409,7 @@ namespace LORVETRO.AdminBL
 		public GenericResponse GetClientUserDetails()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strConn, true);
+			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
@@ -435,7 +434,7 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertFundWithdrawlRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strConn, true);
+			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
@@ -471,7 +470,7 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertFundAllocationRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strConn, true);
+			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
@@ -558,7 +557,7 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertODINFundWithdrawlRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strConn, true);
+			Database dbWA  = DatabaseFactory.CreateDatabase(strODINConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
@@ -592,7 +591,7 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertODINFundAllocationRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strConn, true);
+			Database dbWA  = DatabaseFactory.CreateDatabase(strODINConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			string sMessage = String.Empty;
@@ -628,7 +627,7 @@ namespace LORVETRO.AdminBL
 		public GenericResponse GenerateChequePaymentReport()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strConn, true);
+			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
