@@ -15,7 +15,8 @@ DELIMITER //
 
 -- Saves the rows of <MemberContactDetail><ContactDetail USERID GROUPID RMNUMBER BRANCHNUMBER
 -- CCNUMBER TECHSUPPORTNUMBER ERRORFLAG ERRORMESSAGE/>...</MemberContactDetail> that carry
--- ERRORFLAG N (added or replaced) and returns every row with its status and message.
+-- ERRORFLAG N (added or replaced) and returns every row with its status and message (entities
+-- in the message decoded).
 CREATE PROCEDURE stp_WAInsertMemberContactDetails(IN p_sXml LONGTEXT)
 BEGIN
   DECLARE v_nCount INT DEFAULT IFNULL(ExtractValue(p_sXml, 'count(/MemberContactDetail/ContactDetail)'), 0);
@@ -30,7 +31,9 @@ BEGIN
       ExtractValue(p_sXml, CONCAT(v_sPath, 'USERID')), ExtractValue(p_sXml, CONCAT(v_sPath, 'GROUPID')),
       ExtractValue(p_sXml, CONCAT(v_sPath, 'RMNUMBER')), ExtractValue(p_sXml, CONCAT(v_sPath, 'BRANCHNUMBER')),
       ExtractValue(p_sXml, CONCAT(v_sPath, 'CCNUMBER')), ExtractValue(p_sXml, CONCAT(v_sPath, 'TECHSUPPORTNUMBER')),
-      ExtractValue(p_sXml, CONCAT(v_sPath, 'ERRORFLAG')), ExtractValue(p_sXml, CONCAT(v_sPath, 'ERRORMESSAGE')));
+      ExtractValue(p_sXml, CONCAT(v_sPath, 'ERRORFLAG')),
+      REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(ExtractValue(p_sXml, CONCAT(v_sPath, 'ERRORMESSAGE')),
+        '&lt;', '<'), '&gt;', '>'), '&quot;', '"'), '&apos;', ''''), '&amp;', '&'));
     SET i = i + 1;
   END WHILE;
   INSERT INTO tbl_WAMemberContactDetails (sGroupId, sUserId, sRMNumber, sBranchNumber, sCCNumber, sTechSupportNumber)
