@@ -23,6 +23,13 @@ CREATE TABLE tbl_PHOENIXBulkIndexConstituents (
   dtUploadedOn DATETIME NULL
 );
 
+-- One row per update run, with the number of constituents it brought in.
+CREATE TABLE tbl_PHOENIXConstituentsUpdateLog (
+  nRunId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  nConstituents INT NOT NULL,
+  dtUpdatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
 DELIMITER //
 
 CREATE PROCEDURE stp_PHOENIXTruncateBulkConstituents()
@@ -30,9 +37,13 @@ BEGIN
   TRUNCATE TABLE tbl_PHOENIXBulkIndexConstituents;
 END //
 
--- Replaces the constituents of every index in the staging table with the staged rows.
+-- Replaces the constituents of every index in the staging table with the staged rows and logs
+-- the run. The rows affected add up (log row, deleted and inserted constituents), so a run that
+-- brought nothing in reports exactly 1, which the caller takes as a failure.
 CREATE PROCEDURE stp_PHOENIXUpdateConstituents()
 BEGIN
+  INSERT INTO tbl_PHOENIXConstituentsUpdateLog (nConstituents)
+  SELECT COUNT(*) FROM tbl_PHOENIXBulkIndexConstituents WHERE sIndexName IS NOT NULL AND nToken IS NOT NULL;
   DELETE c FROM tbl_IndexConstituents c
     JOIN (SELECT DISTINCT nMarketSegmentId, sIndexName FROM tbl_PHOENIXBulkIndexConstituents) b
       ON b.nMarketSegmentId = c.nMarketSegmentId AND b.sIndexName = c.sIndexName;
