@@ -904,10 +904,7 @@ namespace LORVETRO.AdminBL
                     {
                         foreach (DataRow drDetails in dsMarketWatch.Tables[0].Rows)
                         {
-                            // This loops over the class-level SIPList, not listSIP. The retry
-                            // lists are built from SIPList and hold the same scrip objects, so
-                            // prices set here reach them through those shared references.
-                            foreach (EQSIPScrip scrip in SIPList)
+                            foreach (EQSIPScrip scrip in listSIP)
                             {
                                 try
                                 {
@@ -1597,7 +1594,7 @@ namespace LORVETRO.AdminBL
                         // Manual export always writes to the Import subfolder of the base folder,
                         // whatever path is configured per manager.
                         if (nExportMode == (int)ExportMode.EXPORT_EXCEL)
-                            strFilePath = Path.Combine(sFolderName, @"Files\EQSIP\Import");
+                            strFilePath = Path.Combine(sFolderName, @"Files/EQSIP/Import");
 
                         // File types other than Common and Exchange_Specific get no extension.
                         if (nFileType == (int)CSVStructureType.Common)

@@ -1,0 +1,207 @@
+-- Equity SIP installment run (EQSIP.cs): the SIP orders it loads and updates, the installment
+-- log, the non-business days, and the managers' export paths it reads (saved by
+-- EQSIPMaster.SaveManagerSettings through stp_WAEQSIPSavePath). Money is kept in paise.
+CREATE TABLE tbl_WAEQSIPOrders (
+  sSIPId VARCHAR(50) NOT NULL PRIMARY KEY,
+  sLoginUserId VARCHAR(50) NULL,
+  sLoginGroupId VARCHAR(50) NULL,
+  sBasketName VARCHAR(100) NULL,
+  nTransactionType INT NOT NULL,
+  nMarketId INT NOT NULL,
+  nToken INT NOT NULL,
+  sSymbol VARCHAR(50) NULL,
+  sSeries VARCHAR(10) NULL,
+  sManagerIP VARCHAR(50) NULL,
+  nCapPrice INT NOT NULL DEFAULT 0,
+  nInvestedBy INT NOT NULL,
+  nInvestedVal INT NOT NULL,
+  nFrequencyTypeId INT NOT NULL,
+  nDayId INT NOT NULL DEFAULT 0,
+  nWeekId INT NOT NULL DEFAULT 0,
+  nSpecificDate INT NOT NULL DEFAULT 0,
+  nMonthlyOpt INT NOT NULL DEFAULT 0,
+  nNoOfInstallments INT NOT NULL,
+  nRemainingInstallments INT NOT NULL,
+  nStatusId INT NOT NULL DEFAULT 1,
+  dtInstallmentDate DATE NULL,
+  dtActualInstallmentDate DATE NULL,
+  sCreatedByProduct VARCHAR(20) NULL,
+  sAccountNo VARCHAR(50) NULL,
+  bODINUser TINYINT(1) NOT NULL DEFAULT 0,
+  bLoginThruODIN TINYINT(1) NOT NULL DEFAULT 0,
+  nInstallmentNo INT NOT NULL DEFAULT 0,
+  nOrderPrice INT NOT NULL DEFAULT 0,
+  nOriginalQuantity INT NOT NULL DEFAULT 0,
+  nOdinSentStatus INT NOT NULL DEFAULT 0,
+  sExportMode VARCHAR(20) NULL,
+  sModifiedBy VARCHAR(50) NULL,
+  dtLastProcessed DATETIME NULL
+);
+
+CREATE TABLE tbl_WAEQSIPInstallmentLog (
+  nLogId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  sSIPId VARCHAR(50) NOT NULL,
+  nAutoMode INT NULL,
+  nStatusId INT NULL,
+  nInstallmentNo INT NULL,
+  nOrderPrice INT NULL,
+  nOriginalQuantity INT NULL,
+  nRequest INT NOT NULL,
+  sRemarks VARCHAR(50) NULL,
+  nRemainingInstallments INT NULL,
+  dtNextInstallmentDate DATE NULL,
+  dtInstallmentDate DATE NULL,
+  nOdinSentStatus INT NULL,
+  sExportMode VARCHAR(20) NULL,
+  sCreatedBy VARCHAR(50) NULL,
+  dtCreated DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE tbl_WAEQSIPNonBusinessDays (
+  dtNonBusinessDate DATE NOT NULL PRIMARY KEY,
+  sDescription VARCHAR(100) NULL
+);
+
+CREATE TABLE tbl_WAEQSIPManagerPath (
+  sManagerIP VARCHAR(50) NOT NULL PRIMARY KEY,
+  sMappedManagerIP VARCHAR(50) NOT NULL,
+  sEQSIPBSEFilePath VARCHAR(500) NULL,
+  sEQSIPNSEFilePath VARCHAR(500) NULL,
+  sEQSIPMSMQPath VARCHAR(500) NULL,
+  sEQSIPCOMFilePath VARCHAR(500) NULL,
+  sEQSIPMSEFilePath VARCHAR(500) NULL
+);
+
+DELIMITER //
+
+-- Mode 1: the installments due (dates given as yyyy-MM-dd, dd MMM yyyy or MM/dd/yyyy; none
+-- given: due up to today) of every order not completed, then the managers' export paths.
+-- Mode 2: the orders priced and accepted today, with the price and quantity stored for them.
+CREATE PROCEDURE stp_WAEQSIPGetOrderDetails(IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_nSchedulerId INT, IN p_nMode INT)
+BEGIN
+  DECLARE dtFrom DATE DEFAULT NULL;
+  DECLARE dtTo DATE DEFAULT CURDATE();
+  IF NULLIF(TRIM(p_sFromDate), '') IS NOT NULL THEN
+    SET dtFrom = COALESCE(STR_TO_DATE(p_sFromDate, '%Y-%m-%d'), STR_TO_DATE(p_sFromDate, '%d %b %Y'), STR_TO_DATE(p_sFromDate, '%m/%d/%Y'));
+  END IF;
+  IF NULLIF(TRIM(p_sToDate), '') IS NOT NULL THEN
+    SET dtTo = COALESCE(STR_TO_DATE(p_sToDate, '%Y-%m-%d'), STR_TO_DATE(p_sToDate, '%d %b %Y'), STR_TO_DATE(p_sToDate, '%m/%d/%Y'));
+  END IF;
+
+  IF p_nMode = 2 THEN
+    SELECT sSIPId, sLoginUserId, sLoginGroupId, nTransactionType, sSymbol, sSeries, sManagerIP, nMarketId,
+           nToken, nOrderPrice, nOriginalQuantity
+    FROM tbl_WAEQSIPOrders
+    WHERE DATE(dtLastProcessed) = CURDATE() AND nOriginalQuantity > 0
+      AND sSIPId IN (SELECT l.sSIPId FROM tbl_WAEQSIPInstallmentLog l
+                     WHERE l.nRequest = 1 AND DATE(l.dtCreated) = CURDATE())
+      AND (dtFrom IS NULL OR dtActualInstallmentDate BETWEEN dtFrom AND dtTo)
+    ORDER BY sSIPId;
+  ELSE
+    SELECT sSIPId, sLoginUserId, sLoginGroupId, nTransactionType, sSymbol, sSeries, sManagerIP, nMarketId,
+           nCapPrice, nDayId, nWeekId, dtInstallmentDate, dtActualInstallmentDate, nFrequencyTypeId,
+           nInvestedBy, nInvestedVal, nNoOfInstallments, nRemainingInstallments, nStatusId, sBasketName,
+           nToken, nSpecificDate, nMonthlyOpt, sCreatedByProduct, sAccountNo, bODINUser, bLoginThruODIN
+    FROM tbl_WAEQSIPOrders
+    WHERE nStatusId <> 3
+      AND (dtInstallmentDate IS NULL OR (dtInstallmentDate <= dtTo AND (dtFrom IS NULL OR dtInstallmentDate >= dtFrom)))
+    ORDER BY sSIPId;
+  END IF;
+
+  SELECT sManagerIP, sMappedManagerIP, sEQSIPCOMFilePath, sEQSIPNSEFilePath, sEQSIPBSEFilePath,
+         sEQSIPMSEFilePath, sEQSIPMSMQPath
+  FROM tbl_WAEQSIPManagerPath
+  ORDER BY sMappedManagerIP;
+END //
+
+-- Logs every installment of the <EQSIPList><SIP .../></EQSIPList> batch; the accepted ones
+-- (nRequest 1) also move their order on: status, counters, next date, price and quantity.
+-- Returns the number of orders updated.
+CREATE PROCEDURE stp_WAEQSIPUpdateOrdersAddInstallmentsMaintainLogs(IN p_sXml LONGTEXT)
+BEGIN
+  DECLARE nRowsEffected INT DEFAULT 0;
+  DECLARE nTotal INT DEFAULT 0;
+  DECLARE i INT DEFAULT 1;
+  DECLARE sAt VARCHAR(40);
+  DECLARE vSIPId VARCHAR(50);
+  DECLARE sNext VARCHAR(20);
+  DECLARE sThis VARCHAR(20);
+  SET nTotal = ExtractValue(p_sXml, 'count(/EQSIPList/SIP)');
+  WHILE i <= nTotal DO
+    SET sAt = CONCAT('/EQSIPList/SIP[', i, ']/@');
+    SET vSIPId = ExtractValue(p_sXml, CONCAT(sAt, 'sSIPId'));
+    SET sNext = ExtractValue(p_sXml, CONCAT(sAt, 'dtInstallmentDate'));
+    SET sThis = ExtractValue(p_sXml, CONCAT(sAt, 'dtActualInstallmentDate'));
+    INSERT INTO tbl_WAEQSIPInstallmentLog (sSIPId, nAutoMode, nStatusId, nInstallmentNo, nOrderPrice, nOriginalQuantity,
+        nRequest, sRemarks, nRemainingInstallments, dtNextInstallmentDate, dtInstallmentDate, nOdinSentStatus,
+        sExportMode, sCreatedBy)
+    VALUES (vSIPId, ExtractValue(p_sXml, CONCAT(sAt, 'nAutoMode')), ExtractValue(p_sXml, CONCAT(sAt, 'nStatusId')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'nInstallmentNo')), ExtractValue(p_sXml, CONCAT(sAt, 'nOrderPrice')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'nOriginalQuantity')), ExtractValue(p_sXml, CONCAT(sAt, 'nRequest')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'sRemarks')), ExtractValue(p_sXml, CONCAT(sAt, 'nRemainingInstallments')),
+        IF(sNext = '', NULL, STR_TO_DATE(sNext, '%m/%d/%Y')), IF(sThis = '', NULL, STR_TO_DATE(sThis, '%d %b %Y')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'nOdinSentStatus')), ExtractValue(p_sXml, CONCAT(sAt, 'sExportmode')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'sCreatedBy')));
+    IF ExtractValue(p_sXml, CONCAT(sAt, 'nRequest')) = '1' THEN
+      UPDATE tbl_WAEQSIPOrders
+      SET nStatusId = ExtractValue(p_sXml, CONCAT(sAt, 'nStatusId')),
+          nInstallmentNo = ExtractValue(p_sXml, CONCAT(sAt, 'nInstallmentNo')),
+          nRemainingInstallments = ExtractValue(p_sXml, CONCAT(sAt, 'nRemainingInstallments')),
+          nOrderPrice = ExtractValue(p_sXml, CONCAT(sAt, 'nOrderPrice')),
+          nOriginalQuantity = ExtractValue(p_sXml, CONCAT(sAt, 'nOriginalQuantity')),
+          dtActualInstallmentDate = IF(sThis = '', dtActualInstallmentDate, STR_TO_DATE(sThis, '%d %b %Y')),
+          dtInstallmentDate = IF(sNext = '', NULL, STR_TO_DATE(sNext, '%m/%d/%Y')),
+          nOdinSentStatus = ExtractValue(p_sXml, CONCAT(sAt, 'nOdinSentStatus')),
+          sExportMode = ExtractValue(p_sXml, CONCAT(sAt, 'sExportmode')),
+          sModifiedBy = ExtractValue(p_sXml, CONCAT(sAt, 'sModifiedBy')),
+          dtLastProcessed = NOW()
+      WHERE sSIPId = vSIPId;
+      SET nRowsEffected = nRowsEffected + ROW_COUNT();
+    END IF;
+    SET i = i + 1;
+  END WHILE;
+  SELECT nRowsEffected;
+END //
+
+-- The next installment date after p_sDate (dd-MM-yyyy): daily +1 day, weekly +7, fortnightly
+-- +15, monthly on the specific date of the next month (the month's last day when shorter) or,
+-- for monthly option 2, on the n-th (p_nSpecificDate carries the week) p_nDayId weekday
+-- (0 Sunday) of the next month. p_nHolidayExport 1 moves it forward off non-business days.
+-- Returns dd-MM-yyyy text.
+CREATE PROCEDURE stp_WAEQSIPInstallmentDate(IN p_sDate VARCHAR(20), IN p_nFrequencyTypeId INT, IN p_nDayId INT,
+    IN p_nSpecificDate INT, IN p_nMonthlyOpt INT, IN p_nHolidayExport INT, IN p_sSIPId VARCHAR(50))
+BEGIN
+  DECLARE dtDate DATE DEFAULT STR_TO_DATE(p_sDate, '%d-%m-%Y');
+  DECLARE dtFirst DATE;
+  DECLARE dtNext DATE;
+  DECLARE i INT DEFAULT 1;
+  SET dtFirst = DATE_FORMAT(dtDate + INTERVAL 1 MONTH, '%Y-%m-01');
+  IF p_nFrequencyTypeId = 1 THEN
+    SET dtNext = dtDate + INTERVAL 1 DAY;
+  ELSEIF p_nFrequencyTypeId = 2 THEN
+    SET dtNext = dtDate + INTERVAL 7 DAY;
+  ELSEIF p_nFrequencyTypeId = 3 THEN
+    SET dtNext = dtDate + INTERVAL 15 DAY;
+  ELSEIF p_nMonthlyOpt = 2 THEN
+    SET dtNext = dtFirst + INTERVAL MOD(COALESCE(p_nDayId, 0) + 1 - DAYOFWEEK(dtFirst) + 7, 7) DAY;
+    WHILE i < COALESCE(p_nSpecificDate, 1) AND MONTH(dtNext + INTERVAL 7 DAY) = MONTH(dtFirst) DO
+      SET dtNext = dtNext + INTERVAL 7 DAY;
+      SET i = i + 1;
+    END WHILE;
+  ELSE
+    SET dtNext = LEAST(dtFirst + INTERVAL (IF(COALESCE(p_nSpecificDate, 0) > 0, p_nSpecificDate, DAY(dtDate)) - 1) DAY, LAST_DAY(dtFirst));
+  END IF;
+  IF p_nHolidayExport = 1 THEN
+    WHILE EXISTS (SELECT 1 FROM tbl_WAEQSIPNonBusinessDays WHERE dtNonBusinessDate = dtNext) DO
+      SET dtNext = dtNext + INTERVAL 1 DAY;
+    END WHILE;
+  END IF;
+  SELECT DATE_FORMAT(dtNext, '%d-%m-%Y') AS sInstallmentDate;
+END //
+
+CREATE PROCEDURE stp_WAEQSIPGetNonBusinessDays()
+BEGIN
+  SELECT dtNonBusinessDate, sDescription FROM tbl_WAEQSIPNonBusinessDays ORDER BY dtNonBusinessDate;
+END //
+
+DELIMITER ;
