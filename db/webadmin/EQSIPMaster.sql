@@ -114,18 +114,18 @@ CREATE TABLE tbl_WAEQSIPBulkScripsOM (
   nMarketSegmentId INT NOT NULL,
   nToken INT NOT NULL,
   sSymbol VARCHAR(50) NOT NULL,
-  sSeries VARCHAR(20) NULL,
+  sSeries VARCHAR(10) NULL,
   sInstrumentName VARCHAR(20) NULL,
   sExpiryDate VARCHAR(20) NULL,
-  nStrikePrice BIGINT NULL,
+  nStrikePrice DOUBLE NULL,
   sOptionType VARCHAR(5) NULL,
-  sSecurityDesc VARCHAR(200) NULL,
+  sSecurityDesc VARCHAR(100) NULL,
   nPriceTick INT NULL,
   sISINCode VARCHAR(20) NULL,
-  nDecimalLocator INT NULL,
-  nPermittedToTrade INT NULL,
-  nFaceValue INT NULL,
-  sScripName VARCHAR(200) NULL
+  nPriceBdAttribute INT NULL,
+  nTradeable TINYINT NULL,
+  sGlobalNormalFlag VARCHAR(5) NULL,
+  nAssetToken INT NULL
 );
 
 -- SIP orders: one row per scrip of a SIP basket. The installment run (EQSIP.cs) reads and updates

@@ -110,6 +110,63 @@ namespace AdminBL.Tests
             Assert.Contains(EQSIPMaster.GetAsset().ResponseDataset.Tables[0].Rows.Cast<DataRow>(), r => (string)r["sAssetName"] == "Equity");
         }
 
+        private static void AddOdinScrip(int nSegment, int nToken, string strSymbol, string strSeries, string strDesc)
+        {
+            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.ODIN_CONN_STRING))
+            using (MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, sSecurityDesc) VALUES (@seg, @token, @symbol, @series, @desc)", conn))
+            {
+                cmd.Parameters.AddWithValue("@seg", nSegment);
+                cmd.Parameters.AddWithValue("@token", nToken);
+                cmd.Parameters.AddWithValue("@symbol", strSymbol);
+                cmd.Parameters.AddWithValue("@series", strSeries);
+                cmd.Parameters.AddWithValue("@desc", strDesc);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        private static int Assign(int nExchange, string strSymbolFilter, string strFiltered, params object[][] arrScrips)
+        {
+            DataTable dtScrips = new DataTable();
+            dtScrips.Columns.Add("nToken", typeof(int));
+            dtScrips.Columns.Add("sSymbol");
+            dtScrips.Columns.Add("sSeries");
+            foreach (object[] arrScrip in arrScrips)
+                dtScrips.Rows.Add(arrScrip);
+            EQSIPMaster objFilter = new EQSIPMaster { Exchange = nExchange, Symbol = strSymbolFilter };
+            return new EQSIPMaster().SaveDefaultColumnPreference(GenericConfigManager.WEBADMIN_CONN_STRING, dtScrips, objFilter, "eqmadmin", 1, strFiltered);
+        }
+
+        [Fact]
+        public void AssignScrips_SaveFilteredAndWhole()
+        {
+            Assert.Equal(1, Assign(512, "", "N", new object[] { 930101, "eqmaa", "eq" }, new object[] { 930102, "EQMAB", "EQ" }));
+            DataTable dtAssigned = EQSIPMaster.GetScrips(new EQSIPMaster { Exchange = 512, Symbol = "EQMA", Series = "", Category = 1 });
+            Assert.Equal(new[] { "EQMAA", "EQMAB" }, dtAssigned.Rows.Cast<DataRow>().Select(r => (string)r["sSymbol"]));
+
+            Assert.Equal(1, Assign(512, "EQMAB", "Y", new object[] { 930103, "EQMAB", "BE" }));
+            Assert.Equal(new[] { 930101, 930103 }, EQSIPMaster.GetScrips(new EQSIPMaster { Exchange = 512, Symbol = "EQMA", Category = 1 }).Rows.Cast<DataRow>().Select(r => (int)r["nToken"]));
+            Assert.Equal(1, Assign(512, "", "N"));
+            Assert.Empty(EQSIPMaster.GetScrips(new EQSIPMaster { Exchange = 512, Symbol = "EQMA", Category = 1 }).Rows);
+        }
+
+        [Fact]
+        public void ScripSymbols_AssignedMatchesOnly()
+        {
+            AddOdinScrip(1, 930001, "EQMSA", "EQ", "EQMS Alpha Ltd");
+            AddOdinScrip(8, 930002, "EQMSB", "A", "EQMS Beta Ltd");
+            AddOdinScrip(1, 930003, "EQMSC", "EQ", "EQMS Gamma Ltd");
+            Assign(1, "EQMSA", "Y", new object[] { 930001, "EQMSA", "EQ" });
+            Assign(8, "EQMSB", "Y", new object[] { 930002, "EQMSB", "A" });
+
+            Assert.Equal("EQMSA:EQ:1:930001#EQMSB:A:8:930002", EQSIPMaster.GetScripSymbolsForEQSIP("", "EQUITIES", "eqms"));
+            Assert.Equal("EQMSB:A:8:930002", EQSIPMaster.GetScripSymbolsForEQSIP("", "EQUITIES", "930002"));
+            Assert.Equal("", EQSIPMaster.GetScripSymbolsForEQSIP("", "EQUITIES", "EQMSC"));
+
+            Assert.True(EQSIPMaster.IsValidScrip("1", "930001", "eqmsa", GenericConfigManager.ODIN_CONN_STRING));
+            Assert.False(EQSIPMaster.IsValidScrip("8", "930001", "EQMSA", GenericConfigManager.ODIN_CONN_STRING));
+        }
+
         [Fact]
         public void IsValidScrip_EmptyArgumentAndSegmentIds()
         {
