@@ -108,18 +108,18 @@ namespace LORVETRO.AdminBL
                                                         _sEnteredBy);
 
             response.Messages = new System.Collections.Generic.List<string>();
-            // Zero rows affected counts as failure (WA48). Any positive count is success (WA49). A
+            // Zero rows affected counts as failure (WA49). Any positive count is success (WA48). A
             // count of -1, which SQL Server returns when the procedure uses SET NOCOUNT ON, also
             // lands on failure.
             if (response.ResponseCode > 0)
             {
                 response.ResponseStatus = true;
-                response.Messages.Add(MsgManager.GetMsgCodeValue("WA49"));
+                response.Messages.Add(MsgManager.GetMsgCodeValue("WA48"));
             }
             else
             {
                 response.ResponseStatus = false;
-                response.Messages.Add(MsgManager.GetMsgCodeValue("WA48"));
+                response.Messages.Add(MsgManager.GetMsgCodeValue("WA49"));
             }
             return response;
         }

@@ -70,5 +70,7 @@ namespace LORVETRO.GenericBL
         {
             return "N";
         }
+
+        public static string PASSWORD_ENCRYPTION_KEY { get; set; } = GetSetting("PASSWORD_ENCRYPTION_KEY");
     }
 }

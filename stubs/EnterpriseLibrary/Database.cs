@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.Practices.EnterpriseLibrary.Data.Database over MySqlConnector, for
 // MariaDB standing in for SQL Server. A stored procedure's values are bound by position to the
 // parameters that information_schema.PARAMETERS lists for it; trailing values a caller leaves
-// out go as NULL.
+// out go as NULL. A procedure that runs SET @NOCOUNT = 1 gives ExecuteNonQuery -1, as SET NOCOUNT ON does.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -54,9 +54,18 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return ExecuteNonQuery(CreateCommand(commandType, strCommandText));
         }
 
+        /// <summary>
+        /// The row count, or -1 as SQL Server gives for a procedure run with SET NOCOUNT ON: a
+        /// MariaDB procedure says that with SET @NOCOUNT = 1.
+        /// </summary>
         public int ExecuteNonQuery(DbCommand objCommand)
         {
-            return Run(objCommand, cmd => cmd.ExecuteNonQuery());
+            return Run(objCommand, cmd =>
+            {
+                int nRows = cmd.ExecuteNonQuery();
+                using (MySqlCommand objCheck = new MySqlCommand("SELECT @NOCOUNT; SET @NOCOUNT = NULL", (MySqlConnection)cmd.Connection, (MySqlTransaction)cmd.Transaction))
+                    return Convert.ToString(objCheck.ExecuteScalar()) == "1" ? -1 : nRows;
+            });
         }
 
         public object ExecuteScalar(string strProcName, params object[] arrValues)

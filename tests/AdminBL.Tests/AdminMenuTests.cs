@@ -1,0 +1,55 @@
+using System.Data;
+using System.Linq;
+using LORVETRO.AdminBL;
+using LORVETRO.GenericBL;
+using MySqlConnector;
+using Xunit;
+
+namespace AdminBL.Tests
+{
+    public class AdminMenuTests
+    {
+        private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
+
+        [Fact]
+        public void GetAdminMenuFromDB_AddsTheTipProductsToTheAllowedList()
+        {
+            GenericConfigManager.PRODUCTS_ALLOWED_STRING = "1";
+            GenericResponse response = AdminMenu.GetAdminMenuFromDB(strConn);
+            Assert.True(response.ResponseStatus);
+            Assert.Equal("1,20,21", GenericConfigManager.PRODUCTS_ALLOWED_STRING);
+            int[] products = response.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["nProductId"])).Distinct().ToArray();
+            Assert.Equal(new[] { 1, 20, 21 }, products);
+
+            DataTable allowed = AdminMenu.GetAllowedProducts(strConn, 1).Tables[0];
+            Assert.Equal(3, allowed.Rows.Count);
+            Assert.All(allowed.Rows.Cast<DataRow>(), r => Assert.Equal(1, System.Convert.ToInt32(r["nDisplayStatus"])));
+            Assert.All(AdminMenu.GetAllowedProducts(strConn, 99).Tables[0].Rows.Cast<DataRow>(), r => Assert.Equal(0, System.Convert.ToInt32(r["nDisplayStatus"])));
+        }
+
+        [Fact]
+        public void GetRole_EmptyGroupMatchesAnyGroup()
+        {
+            using (MySqlConnection conn = new MySqlConnection(strConn))
+            {
+                conn.Open();
+                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAAdminUsers (sUserId, sGroupId, nRoleId) VALUES (@u, 'AMG', 4)", conn);
+                cmd.Parameters.AddWithValue("@u", "AM_USER");
+                cmd.ExecuteNonQuery();
+            }
+            AdminMenu.ClientId = "AM_USER";
+            AdminMenu.GroupId = "";
+            Assert.Equal(4, System.Convert.ToInt32(AdminMenu.GetRole(strConn).ResponseDataset.Tables[0].Rows[0]["nRoleId"]));
+            AdminMenu.GroupId = "OTHER";
+            Assert.Empty(AdminMenu.GetRole(strConn).ResponseDataset.Tables[0].Rows);
+        }
+
+        [Fact]
+        public void ProductAndMenuDetailsForTWS_GivesTheProductAndItsMenus()
+        {
+            DataSet ds = AdminMenu.ProductAndMenuDetailsForTWS(strConn, 2);
+            Assert.Equal("Web Trading", ds.Tables[0].Rows[0]["sProductName"]);
+            Assert.Equal(new[] { "Web Settings", "Web Menus" }, ds.Tables[1].Rows.Cast<DataRow>().Select(r => (string)r["sMenuName"]).ToArray());
+        }
+    }
+}
