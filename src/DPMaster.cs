@@ -192,9 +192,8 @@ namespace LORVETRO.AdminBL
 
             Database wa;
             wa = DatabaseFactory.CreateDatabase(strWAConnection, true);
+            response.ResponseCode = Convert.ToInt32(wa.ExecuteScalar("stp_InactiveDPClientBeneficiaryId", strClientBenefId, strEnteredBy, intExchange));
             // 300 means success with WA8 and 200 a failure with WA9; any other code gives WA10.
-            // The parameters are not used and no call is made, so the outcome depends only on the
-            // default ResponseCode.
             if (response.ResponseCode == 300)
             {
                 response.ResponseStatus = true;
@@ -222,6 +221,7 @@ namespace LORVETRO.AdminBL
 
             Database wa;
             wa = DatabaseFactory.CreateDatabase(strWAConnection, true);
+            response.ResponseDataset = wa.ExecuteDataSet("stp_GetClientDPDetails");
 
             response.Messages = new List<string>();
             if (response.ResponseDataset == null)
@@ -294,6 +294,7 @@ namespace LORVETRO.AdminBL
             GenericResponse response = new GenericResponse();
             Database wa;
             wa = DatabaseFactory.CreateDatabase(strWAConnection, true);
+            response.ResponseDataset = wa.ExecuteDataSet("stp_GetClientDefaultDPDetails");
             response.Messages = new List<string>();
             if (response.ResponseDataset == null)
             {
@@ -349,9 +350,8 @@ namespace LORVETRO.AdminBL
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    // This reads row 0 on every pass, so only the first row's "Return" column
-                    // decides: -1 gives false.
-                    if (Convert.ToInt32(dt.Rows[0]["Return"].ToString().Trim()) == -1)
+                    // Any row whose "Return" column is -1 gives false.
+                    if (Convert.ToInt32(dt.Rows[i]["Return"].ToString().Trim()) == -1)
                     {
                         IsDefaultDP = false;
                     }

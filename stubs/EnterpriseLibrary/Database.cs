@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Practices.EnterpriseLibrary.Data.Database over MySqlConnector, for
 // MariaDB standing in for SQL Server. A stored procedure's values are bound by position to the
 // parameters that information_schema.PARAMETERS lists for it; trailing values a caller leaves
-// out go as NULL.
+// out go as NULL. ExecuteNonQuery on a procedure in which no INSERT, UPDATE or DELETE ran gives
+// -1, as SQL Server does.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -56,7 +57,24 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 
         public int ExecuteNonQuery(DbCommand objCommand)
         {
-            return Run(objCommand, cmd => cmd.ExecuteNonQuery());
+            return Run(objCommand, cmd =>
+            {
+                if (!cmd.CommandText.StartsWith("CALL ", StringComparison.Ordinal))
+                    return cmd.ExecuteNonQuery();
+                // SQL Server answers -1 for a procedure in which no INSERT, UPDATE or DELETE ran;
+                // MariaDB reports 0 for such a CALL, so the session's write counters tell.
+                long nWrites = CountWrites(cmd.Connection);
+                int nRows = cmd.ExecuteNonQuery();
+                return CountWrites(cmd.Connection) == nWrites ? -1 : nRows;
+            });
+        }
+
+        private static long CountWrites(DbConnection conn)
+        {
+            using (MySqlCommand cmd = new MySqlCommand("SELECT SUM(VARIABLE_VALUE) FROM information_schema.SESSION_STATUS WHERE VARIABLE_NAME IN "
+                + "('COM_INSERT', 'COM_INSERT_SELECT', 'COM_UPDATE', 'COM_UPDATE_MULTI', 'COM_DELETE', 'COM_DELETE_MULTI', 'COM_REPLACE', 'COM_REPLACE_SELECT')",
+                (MySqlConnection)conn))
+                return Convert.ToInt64(cmd.ExecuteScalar());
         }
 
         public object ExecuteScalar(string strProcName, params object[] arrValues)
