@@ -64,10 +64,6 @@ namespace LORVETRO.AdminBL
                                           GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                     }
 
-                    // This one table is shared by all files, so columns from the first file's
-                    // header stay, a later header adds columns with the same names and throws, and
-                    // rows from earlier files are sent again.
-                    DataTable strHeading = new DataTable("Details");
                     DataTable strerror = new DataTable();
                     // The archive name uses hour, minute and second without padding, so 1:02:03
                     // and 10:2:3 both give 123.csv and a repeat clashes on move.
@@ -82,7 +78,11 @@ namespace LORVETRO.AdminBL
                     {
                         FileStream objFilestrm = new FileStream(strFname, FileMode.Open, FileAccess.Read, FileShare.Read);
                         StreamReader objReader = new StreamReader(objFilestrm);
+                        // Each file gets its own table, counts and report.
+                        DataTable strHeading = new DataTable("Details");
                         nTotalRecCount = 0;
+                        nFailedRecCount = 0;
+                        strErrorFilePath = string.Empty;
 
                         bool bColHeadRow = true;
 
@@ -122,10 +122,8 @@ namespace LORVETRO.AdminBL
                                     }
 
                                     strHeading.Rows.Add(row);
+                                    nTotalRecCount++;
                                 }
-                                // The count includes blank lines even though they add no row, so
-                                // blank lines count toward the success total.
-                                nTotalRecCount++;
                             }
                         }
                         objReader.Close();
@@ -228,9 +226,6 @@ namespace LORVETRO.AdminBL
                         // Example: 100 lines read with 7 error rows gives 93 successes.
                         nSuccessRecCount = nTotalRecCount - nFailedRecCount;
 
-                        // nFailedRecCount and strErrorFilePath are not reset per file, so after a
-                        // file with errors later files also count as failed and attach the old
-                        // report.
                         if (nFailedRecCount == 0)
                         {
                             string strFilesavepath = strRootFolder + "\\Success\\" + DateTime.Now.ToString("ddMMMyyyy");

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Mail;
+using System.Net.Mime;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -66,6 +70,138 @@ namespace LORVETRO.GenericBL
             objAes.Mode = CipherMode.CBC;
             objAes.Padding = PaddingMode.PKCS7;
             return objAes;
+        }
+
+        /// <summary>
+        /// Splits one CSV line on commas outside double quotes. A quoted field loses its quotes and
+        /// a doubled quote inside it stands for one quote.
+        /// </summary>
+        public static string[] SplitCsv(string strLine)
+        {
+            List<string> lstFields = new List<string>();
+            StringBuilder sbField = new StringBuilder();
+            bool bInQuotes = false;
+            for (int i = 0; i < strLine.Length; i++)
+            {
+                char c = strLine[i];
+                if (c == '"')
+                {
+                    if (bInQuotes && i + 1 < strLine.Length && strLine[i + 1] == '"')
+                    {
+                        sbField.Append('"');
+                        i++;
+                    }
+                    else
+                    {
+                        bInQuotes = !bInQuotes;
+                    }
+                }
+                else if (c == ',' && !bInQuotes)
+                {
+                    lstFields.Add(sbField.ToString());
+                    sbField.Clear();
+                }
+                else
+                {
+                    sbField.Append(c);
+                }
+            }
+            lstFields.Add(sbField.ToString());
+            return lstFields.ToArray();
+        }
+
+        /// <summary>
+        /// A value as one CSV field: null and DBNull give "", a value holding a comma, a quote or
+        /// a line break is quoted with its quotes doubled.
+        /// </summary>
+        public static string GetWriteableValue(object objValue)
+        {
+            if (objValue == null || objValue == DBNull.Value)
+                return string.Empty;
+            string strValue = Convert.ToString(objValue);
+            if (strValue.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0)
+                return "\"" + strValue.Replace("\"", "\"\"") + "\"";
+            return strValue;
+        }
+
+        /// <summary>
+        /// The scheduler's result mail: the template file with #JobName#, #JobDate#, #JobTime#,
+        /// #TotalRecords#, #SuccessRecords#, #FailedRecords# and #UploadName# filled in. A relative
+        /// path is taken from the program's folder. An unreadable template is logged and gives an
+        /// empty body.
+        /// </summary>
+        public static StringBuilder MailBody(string strTemplatePath, string strJobName, string strJobDate, string strJobTime,
+                                             int nTotalRecords, int nSuccessRecords, int nFailedRecords, string strUploadName)
+        {
+            StringBuilder sbBody = new StringBuilder();
+            try
+            {
+                sbBody.Append(File.ReadAllText(GetProgramPath(strTemplatePath)));
+                sbBody.Replace("#JobName#", strJobName).Replace("#JobDate#", strJobDate).Replace("#JobTime#", strJobTime)
+                      .Replace("#TotalRecords#", nTotalRecords.ToString()).Replace("#SuccessRecords#", nSuccessRecords.ToString())
+                      .Replace("#FailedRecords#", nFailedRecords.ToString()).Replace("#UploadName#", strUploadName);
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.WriteLog("GenericMethods.cs", "MailBody", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            }
+            return sbBody;
+        }
+
+        /// <summary>
+        /// Sends one mail through the SMTP server the SMTP_* settings name. The files in
+        /// lstAttachments that exist are attached; an HTML body gets the logo file (if it exists)
+        /// inline under strImageContentId, which replaces #ImageContentId# in the body
+        /// (&lt;img src="cid:#ImageContentId#"&gt;). Gives false, after logging, when the mail could
+        /// not be sent.
+        /// </summary>
+        public static bool SendMailToUser(string strFrom, List<string> lstTo, List<string> lstCc, string strSubject, string strBody,
+                                          List<string> lstAttachments, bool bIsHtml, string strFromDisplayName, string strLogoPath, string strImageContentId)
+        {
+            try
+            {
+                using (MailMessage objMail = new MailMessage())
+                using (SmtpClient objSmtp = new SmtpClient(GenericConfigManager.SMTP_SERVER_IPADDR, GenericConfigManager.SMTP_SERVER_PORT))
+                {
+                    objMail.From = string.IsNullOrEmpty(strFromDisplayName) ? new MailAddress(strFrom) : new MailAddress(strFrom, strFromDisplayName);
+                    foreach (string strTo in lstTo ?? new List<string>()) objMail.To.Add(strTo);
+                    foreach (string strCc in lstCc ?? new List<string>()) objMail.CC.Add(strCc);
+                    objMail.Subject = strSubject;
+                    strBody = (strBody ?? string.Empty).Replace("#ImageContentId#", strImageContentId ?? string.Empty);
+                    objMail.Body = strBody;
+                    objMail.IsBodyHtml = bIsHtml;
+
+                    string strLogo = string.IsNullOrEmpty(strLogoPath) ? string.Empty : GetProgramPath(strLogoPath);
+                    if (bIsHtml && strLogo != string.Empty && File.Exists(strLogo) && !string.IsNullOrEmpty(strImageContentId))
+                    {
+                        AlternateView objView = AlternateView.CreateAlternateViewFromString(strBody, null, MediaTypeNames.Text.Html);
+                        LinkedResource objLogo = new LinkedResource(strLogo, "image/" + Path.GetExtension(strLogo).TrimStart('.').ToLowerInvariant());
+                        objLogo.ContentId = strImageContentId;
+                        objView.LinkedResources.Add(objLogo);
+                        objMail.AlternateViews.Add(objView);
+                    }
+                    foreach (string strFile in lstAttachments ?? new List<string>())
+                        if (File.Exists(strFile)) objMail.Attachments.Add(new Attachment(strFile));
+
+                    if (GenericConfigManager.SMTP_DELIVERY_IIS_STATUS == "Y")
+                        objSmtp.DeliveryMethod = SmtpDeliveryMethod.PickupDirectoryFromIis;
+                    objSmtp.EnableSsl = GenericConfigManager.SMTP_SSL_FLAG == "Y";
+                    if (!string.IsNullOrEmpty(GenericConfigManager.SMTP_SERVER_USENAME))
+                        objSmtp.Credentials = new NetworkCredential(GenericConfigManager.SMTP_SERVER_USENAME, GenericConfigManager.SMTP_SERVER_PASSWORD);
+                    objSmtp.Send(objMail);
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.WriteLog("GenericMethods.cs", "SendMailToUser", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                return false;
+            }
+        }
+
+        private static string GetProgramPath(string strPath)
+        {
+            return Path.IsPathRooted(strPath) ? strPath : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strPath);
         }
     }
 }
