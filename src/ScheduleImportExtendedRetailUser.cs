@@ -65,8 +65,8 @@ namespace LORVETRO.AdminBL
                     }
 
                     DataTable strerror = new DataTable();
-                    // The archive name uses hour, minute and second without padding, so 1:02:03
-                    // and 10:2:3 both give 123.csv and a repeat clashes on move.
+                    // Each file is archived under its own name followed by the run's hour, minute
+                    // and second without padding.
                     strFileName = DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + ".csv";
 
                     string line = string.Empty;
@@ -232,7 +232,7 @@ namespace LORVETRO.AdminBL
 
                             if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
 
-                            File.Move(strFname, strFilesavepath + "\\" + strFileName);
+                            File.Move(strFname, strFilesavepath + "\\" + Path.GetFileNameWithoutExtension(strFname) + "_" + strFileName);
                         }
                         else
                         {
@@ -240,7 +240,7 @@ namespace LORVETRO.AdminBL
 
                             if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
 
-                            File.Move(strFname, strFilesavepath + "\\" + strFileName);
+                            File.Move(strFname, strFilesavepath + "\\" + Path.GetFileNameWithoutExtension(strFname) + "_" + strFileName);
                         }
 
                         string strFromMailAddr = GenericConfigManager.SMTP_RESETPASSMAIL_FROM;

@@ -123,6 +123,20 @@ namespace AdminBL.Tests
         }
 
         [Fact]
+        public void ImportTransaction_TwoFiles_EachImportedAndArchived()
+        {
+            Branch("SIB4");
+            string strRoot = NewRoot();
+            Directory.CreateDirectory(strRoot);
+            File.WriteAllLines(Path.Combine(strRoot, "ExtendedRetailUserUploadA.csv"), new[] { Header, "SIU12,Twelve,t12@adminbl.test,,SIPKK1234K,SIB4,100" });
+            bool bRunSucces = false;
+            GenericResponse response = Run(strRoot, ref bRunSucces, "ClientId,PAN,ClientName,Email,BranchId", "SIU13,SIPLL1234L,Thirteen,t13@adminbl.test,SIB4");
+            Assert.True(response.ResponseStatus);
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(strRoot, "Success"), "ExtendedRetailUserUpload*.csv", SearchOption.AllDirectories).Length);
+            Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM tbl_WAUserMaster WHERE sUserId IN ('SIU12', 'SIU13')"));
+        }
+
+        [Fact]
         public void ImportTransaction_NoFile_LeavesRunUnsuccessful()
         {
             bool bRunSucces = false;
