@@ -1,75 +1,10 @@
--- Equity SIP installment run (EQSIP.cs): the SIP orders it loads and updates, the installment
--- log, the non-business days, and the managers' export paths it reads (saved by
--- EQSIPMaster.SaveManagerSettings through stp_WAEQSIPSavePath). Money is kept in paise.
-CREATE TABLE tbl_WAEQSIPOrders (
-  sSIPId VARCHAR(50) NOT NULL PRIMARY KEY,
-  sLoginUserId VARCHAR(50) NULL,
-  sLoginGroupId VARCHAR(50) NULL,
-  sBasketName VARCHAR(100) NULL,
-  nTransactionType INT NOT NULL,
-  nMarketId INT NOT NULL,
-  nToken INT NOT NULL,
-  sSymbol VARCHAR(50) NULL,
-  sSeries VARCHAR(10) NULL,
-  sManagerIP VARCHAR(50) NULL,
-  nCapPrice INT NOT NULL DEFAULT 0,
-  nInvestedBy INT NOT NULL,
-  nInvestedVal INT NOT NULL,
-  nFrequencyTypeId INT NOT NULL,
-  nDayId INT NOT NULL DEFAULT 0,
-  nWeekId INT NOT NULL DEFAULT 0,
-  nSpecificDate INT NOT NULL DEFAULT 0,
-  nMonthlyOpt INT NOT NULL DEFAULT 0,
-  nNoOfInstallments INT NOT NULL,
-  nRemainingInstallments INT NOT NULL,
-  nStatusId INT NOT NULL DEFAULT 1,
-  dtInstallmentDate DATE NULL,
-  dtActualInstallmentDate DATE NULL,
-  sCreatedByProduct VARCHAR(20) NULL,
-  sAccountNo VARCHAR(50) NULL,
-  bODINUser TINYINT(1) NOT NULL DEFAULT 0,
-  bLoginThruODIN TINYINT(1) NOT NULL DEFAULT 0,
-  nInstallmentNo INT NOT NULL DEFAULT 0,
-  nOrderPrice INT NOT NULL DEFAULT 0,
-  nOriginalQuantity INT NOT NULL DEFAULT 0,
-  nOdinSentStatus INT NOT NULL DEFAULT 0,
-  sExportMode VARCHAR(20) NULL,
-  sModifiedBy VARCHAR(50) NULL,
-  dtLastProcessed DATETIME NULL
-);
-
-CREATE TABLE tbl_WAEQSIPInstallmentLog (
-  nLogId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  sSIPId VARCHAR(50) NOT NULL,
-  nAutoMode INT NULL,
-  nStatusId INT NULL,
-  nInstallmentNo INT NULL,
-  nOrderPrice INT NULL,
-  nOriginalQuantity INT NULL,
-  nRequest INT NOT NULL,
-  sRemarks VARCHAR(50) NULL,
-  nRemainingInstallments INT NULL,
-  dtNextInstallmentDate DATE NULL,
-  dtInstallmentDate DATE NULL,
-  nOdinSentStatus INT NULL,
-  sExportMode VARCHAR(20) NULL,
-  sCreatedBy VARCHAR(50) NULL,
-  dtCreated DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
-
+-- Equity SIP installment run (EQSIP.cs): the non-business days, and the procedures that load and
+-- update the SIP orders (tbl_WAEQSIPOrders), record each installment (tbl_WAEQSIPInstallments)
+-- and read the managers' export paths (tbl_WAEQSIPManagerPath), tables of EQSIPMaster.sql.
+-- Prices are kept in paise.
 CREATE TABLE tbl_WAEQSIPNonBusinessDays (
   dtNonBusinessDate DATE NOT NULL PRIMARY KEY,
   sDescription VARCHAR(100) NULL
-);
-
-CREATE TABLE tbl_WAEQSIPManagerPath (
-  sManagerIP VARCHAR(50) NOT NULL PRIMARY KEY,
-  sMappedManagerIP VARCHAR(50) NOT NULL,
-  sEQSIPBSEFilePath VARCHAR(500) NULL,
-  sEQSIPNSEFilePath VARCHAR(500) NULL,
-  sEQSIPMSMQPath VARCHAR(500) NULL,
-  sEQSIPCOMFilePath VARCHAR(500) NULL,
-  sEQSIPMSEFilePath VARCHAR(500) NULL
 );
 
 DELIMITER //
@@ -89,14 +24,15 @@ BEGIN
   END IF;
 
   IF p_nMode = 2 THEN
-    SELECT sSIPId, sLoginUserId, sLoginGroupId, nTransactionType, sSymbol, sSeries, sManagerIP, nMarketId,
-           nToken, nOrderPrice, nOriginalQuantity
-    FROM tbl_WAEQSIPOrders
-    WHERE DATE(dtLastProcessed) = CURDATE() AND nOriginalQuantity > 0
-      AND sSIPId IN (SELECT l.sSIPId FROM tbl_WAEQSIPInstallmentLog l
-                     WHERE l.nRequest = 1 AND DATE(l.dtCreated) = CURDATE())
-      AND (dtFrom IS NULL OR dtActualInstallmentDate BETWEEN dtFrom AND dtTo)
-    ORDER BY sSIPId;
+    SELECT o.sSIPId, o.sLoginUserId, o.sLoginGroupId, o.nTransactionType, o.sSymbol, o.sSeries, o.sManagerIP, o.nMarketId,
+           o.nToken, i.nOrderPrice, i.nOriginalQuantity
+    FROM tbl_WAEQSIPInstallments i
+    JOIN tbl_WAEQSIPOrders o ON o.sSIPId = i.sSIPId
+    WHERE i.nInstallmentId IN (SELECT MAX(nInstallmentId) FROM tbl_WAEQSIPInstallments
+                               WHERE nRequest = 1 AND DATE(dtCreatedOn) = CURDATE()
+                                 AND (dtFrom IS NULL OR dtInstallmentDate BETWEEN dtFrom AND dtTo)
+                               GROUP BY sSIPId)
+    ORDER BY o.sSIPId;
   ELSE
     SELECT sSIPId, sLoginUserId, sLoginGroupId, nTransactionType, sSymbol, sSeries, sManagerIP, nMarketId,
            nCapPrice, nDayId, nWeekId, dtInstallmentDate, dtActualInstallmentDate, nFrequencyTypeId,
@@ -114,8 +50,8 @@ BEGIN
   ORDER BY sMappedManagerIP;
 END //
 
--- Logs every installment of the <EQSIPList><SIP .../></EQSIPList> batch; the accepted ones
--- (nRequest 1) also move their order on: status, counters, next date, price and quantity.
+-- Records every installment of the <EQSIPList><SIP .../></EQSIPList> batch; the accepted ones
+-- (nRequest 1) also move their order on: status, remaining count, next date, price and quantity.
 -- Returns the number of orders updated.
 CREATE PROCEDURE stp_WAEQSIPUpdateOrdersAddInstallmentsMaintainLogs(IN p_sXml LONGTEXT)
 BEGIN
@@ -132,29 +68,23 @@ BEGIN
     SET vSIPId = ExtractValue(p_sXml, CONCAT(sAt, 'sSIPId'));
     SET sNext = ExtractValue(p_sXml, CONCAT(sAt, 'dtInstallmentDate'));
     SET sThis = ExtractValue(p_sXml, CONCAT(sAt, 'dtActualInstallmentDate'));
-    INSERT INTO tbl_WAEQSIPInstallmentLog (sSIPId, nAutoMode, nStatusId, nInstallmentNo, nOrderPrice, nOriginalQuantity,
-        nRequest, sRemarks, nRemainingInstallments, dtNextInstallmentDate, dtInstallmentDate, nOdinSentStatus,
-        sExportMode, sCreatedBy)
-    VALUES (vSIPId, ExtractValue(p_sXml, CONCAT(sAt, 'nAutoMode')), ExtractValue(p_sXml, CONCAT(sAt, 'nStatusId')),
-        ExtractValue(p_sXml, CONCAT(sAt, 'nInstallmentNo')), ExtractValue(p_sXml, CONCAT(sAt, 'nOrderPrice')),
-        ExtractValue(p_sXml, CONCAT(sAt, 'nOriginalQuantity')), ExtractValue(p_sXml, CONCAT(sAt, 'nRequest')),
-        ExtractValue(p_sXml, CONCAT(sAt, 'sRemarks')), ExtractValue(p_sXml, CONCAT(sAt, 'nRemainingInstallments')),
-        IF(sNext = '', NULL, STR_TO_DATE(sNext, '%m/%d/%Y')), IF(sThis = '', NULL, STR_TO_DATE(sThis, '%d %b %Y')),
-        ExtractValue(p_sXml, CONCAT(sAt, 'nOdinSentStatus')), ExtractValue(p_sXml, CONCAT(sAt, 'sExportmode')),
-        ExtractValue(p_sXml, CONCAT(sAt, 'sCreatedBy')));
+    INSERT INTO tbl_WAEQSIPInstallments (sSIPId, nInstallmentNo, dtInstallmentDate, nOrderPrice, nOriginalQuantity, nRequest,
+        sRemarks, nStatusId, sExportMode, nOdinSentStatus, sCreatedBy)
+    VALUES (vSIPId, ExtractValue(p_sXml, CONCAT(sAt, 'nInstallmentNo')), IF(sThis = '', NULL, STR_TO_DATE(sThis, '%d %b %Y')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'nOrderPrice')), ExtractValue(p_sXml, CONCAT(sAt, 'nOriginalQuantity')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'nRequest')), ExtractValue(p_sXml, CONCAT(sAt, 'sRemarks')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'nStatusId')), ExtractValue(p_sXml, CONCAT(sAt, 'sExportmode')),
+        ExtractValue(p_sXml, CONCAT(sAt, 'nOdinSentStatus')), ExtractValue(p_sXml, CONCAT(sAt, 'sCreatedBy')));
     IF ExtractValue(p_sXml, CONCAT(sAt, 'nRequest')) = '1' THEN
       UPDATE tbl_WAEQSIPOrders
       SET nStatusId = ExtractValue(p_sXml, CONCAT(sAt, 'nStatusId')),
-          nInstallmentNo = ExtractValue(p_sXml, CONCAT(sAt, 'nInstallmentNo')),
           nRemainingInstallments = ExtractValue(p_sXml, CONCAT(sAt, 'nRemainingInstallments')),
           nOrderPrice = ExtractValue(p_sXml, CONCAT(sAt, 'nOrderPrice')),
           nOriginalQuantity = ExtractValue(p_sXml, CONCAT(sAt, 'nOriginalQuantity')),
           dtActualInstallmentDate = IF(sThis = '', dtActualInstallmentDate, STR_TO_DATE(sThis, '%d %b %Y')),
           dtInstallmentDate = IF(sNext = '', NULL, STR_TO_DATE(sNext, '%m/%d/%Y')),
-          nOdinSentStatus = ExtractValue(p_sXml, CONCAT(sAt, 'nOdinSentStatus')),
-          sExportMode = ExtractValue(p_sXml, CONCAT(sAt, 'sExportmode')),
           sModifiedBy = ExtractValue(p_sXml, CONCAT(sAt, 'sModifiedBy')),
-          dtLastProcessed = NOW()
+          dtModifiedOn = NOW()
       WHERE sSIPId = vSIPId;
       SET nRowsEffected = nRowsEffected + ROW_COUNT();
     END IF;

@@ -54,7 +54,13 @@ namespace AdminBL.Tests
         {
             if (nLTP >= 0)
                 Sql(GenericConfigManager.ODINFEED_CONN_STRING, "REPLACE INTO tbl_MarketWatch VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, 100)", nMarketId, nToken, nBuy, nSell, nLTP, nClose, strDPR);
-            Sql(GenericConfigManager.ODIN_CONN_STRING, "REPLACE INTO tbl_EQSIPPriceTick VALUES (@p0, @p1, @p2, @p3)", nMarketId, nToken, nTick, nLot);
+            Sql(GenericConfigManager.ODIN_CONN_STRING, "REPLACE INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, nPriceTick, nRegularLot) VALUES (@p0, @p1, @p4, 'EQ', @p2, @p3)",
+                nMarketId, nToken, nTick, nLot, "SYM" + nToken);
+        }
+
+        private static void Manager(string strManagerIP, string strCommonPath)
+        {
+            Assert.True(EQSIPMaster.SaveManagerSettings(new EQSIPMaster { ManagerIP = strManagerIP, MappedManagerIP = strManagerIP, EQSIPCOMMONFilePath = strCommonPath }).ResponseStatus);
         }
 
         private static string Folder(string strName)
@@ -81,7 +87,7 @@ namespace AdminBL.Tests
 
         private static string Remarks(string strSIPId)
         {
-            DataRow dr = Row("SELECT sRemarks, nRequest FROM tbl_WAEQSIPInstallmentLog WHERE sSIPId = @p0 ORDER BY nLogId DESC", strSIPId);
+            DataRow dr = Row("SELECT sRemarks, nRequest FROM tbl_WAEQSIPInstallments WHERE sSIPId = @p0 ORDER BY nInstallmentId DESC", strSIPId);
             return dr == null ? null : dr["nRequest"] + ":" + dr["sRemarks"];
         }
 
@@ -95,7 +101,7 @@ namespace AdminBL.Tests
         {
             string strOut = Folder("auto");
             string strTpl = Templates(Path.Combine(strOut, "tpl"));
-            Sql(strWebAdmin, "REPLACE INTO tbl_WAEQSIPManagerPath (sManagerIP, sMappedManagerIP, sEQSIPCOMFilePath) VALUES ('EQT-M1', 'EQT-M1', @p0)", strOut);
+            Manager("EQT-M1", strOut);
             Feed(1, 5001, 9900, 10100, 10000, 9800, "95.00-101.20", 25, 1);
             Feed(8, 5002, 2440, 2460, 2450, 2400, "23.00-26.00", 5, 10);
             Feed(1, 5003, 10000, 10000, 10000, 10000, "90.00-110.00", 5, 5);
@@ -125,7 +131,7 @@ namespace AdminBL.Tests
 
             DataRow dr = Row("SELECT * FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTA00000001'");
             Assert.Equal(4, Convert.ToInt32(dr["nRemainingInstallments"]));
-            Assert.Equal(8, Convert.ToInt32(dr["nInstallmentNo"]));
+            Assert.Equal(8, Convert.ToInt32(Row("SELECT nInstallmentNo FROM tbl_WAEQSIPInstallments WHERE sSIPId = 'EQTA00000001'")[0]));
             Assert.Equal(new DateTime(2026, 2, 5), Convert.ToDateTime(dr["dtInstallmentDate"]));
             Assert.Equal(10100, Convert.ToInt32(dr["nOrderPrice"]));
             Assert.Equal("1:", Remarks("EQTA00000001"));
@@ -140,7 +146,7 @@ namespace AdminBL.Tests
         {
             string strBaseDir = Folder("excel");
             Templates(Path.Combine(strBaseDir, "Files", "EQSIP", "ExchangeFileFormat"));
-            Sql(strWebAdmin, "REPLACE INTO tbl_WAEQSIPManagerPath (sManagerIP, sMappedManagerIP) VALUES ('EQT-M2', 'EQT-M2')");
+            Manager("EQT-M2", null);
             Feed(1, 5011, 1990, 2010, 2000, 1950, "18.00-22.00", 5, 1);
             Feed(8, 5012, 1990, 2010, 2000, 1950, "18.00-22.00", 5, 1);
             Order("EQTB00000001", 1, 1, 5011, 1, 7, "2026-01-06", "EQT-M2");
@@ -161,7 +167,7 @@ namespace AdminBL.Tests
         {
             string strOut = Folder("retry");
             string strTpl = Templates(Path.Combine(strOut, "tpl"));
-            Sql(strWebAdmin, "REPLACE INTO tbl_WAEQSIPManagerPath (sManagerIP, sMappedManagerIP, sEQSIPCOMFilePath) VALUES ('EQT-M3', 'EQT-M3', @p0)", strOut);
+            Manager("EQT-M3", strOut);
             Feed(1, 5021, 0, 0, -1, 0, "", 5, 1);
             Feed(1, 5022, 0, 0, -1, 0, "", 5, 1);
             Order("EQTC00000001", 1, 1, 5021, 1, 3, "2026-01-07", "EQT-M3");
@@ -182,7 +188,7 @@ namespace AdminBL.Tests
         [Fact]
         public void GetEqSIPOrders_MSMQ_ServiceCheckFailsSoOrdersStayDue()
         {
-            Sql(strWebAdmin, "REPLACE INTO tbl_WAEQSIPManagerPath (sManagerIP, sMappedManagerIP) VALUES ('EQT-M4', 'EQT-M4')");
+            Manager("EQT-M4", null);
             Feed(1, 5031, 4990, 5010, 5000, 4900, "45.00-55.00", 5, 1);
             Order("EQTD00000001", 1, 1, 5031, 1, 3, "2026-01-08", "EQT-M4");
 
@@ -241,11 +247,25 @@ namespace AdminBL.Tests
         }
 
         [Fact]
-        public void AutoFundHoldSwitch_OffBySetting()
+        public void AutoFundHoldSwitch_NeedsSettingAndDatabaseOn()
         {
+            EQSIPMaster.SaveEQSIPMiscConfigSettings(new EQSIPMaster { AutoFundHoldAllowed = "ON", AutoFundHoldDefaultProduct = "EQT7", LogToEmailId = "eqt@127.0.0.1", EnteredBy = "eqt" });
             Assert.Equal("OFF", PGConfigManager.PG_MELVAZO_AUTO_FUNDHOLD);
             Assert.False(EQSIP.CheckIfMELVAZOAutoFundHoldAllowed());
-            Assert.Equal("false", EQSIP.GetEQSIPMiscConfigSettingsDetails()[0]);
+            Assert.Equal(new[] { "false", "eqt@127.0.0.1" }, EQSIP.GetEQSIPMiscConfigSettingsDetails());
+            try
+            {
+                PGConfigManager.PG_MELVAZO_AUTO_FUNDHOLD = "ON";
+                Assert.True(EQSIP.CheckIfMELVAZOAutoFundHoldAllowed());
+                Assert.Equal("true", EQSIP.GetEQSIPMiscConfigSettingsDetails()[0]);
+                EQSIPMaster.SaveEQSIPMiscConfigSettings(new EQSIPMaster { AutoFundHoldAllowed = "OFF", AutoFundHoldDefaultProduct = "EQT7", LogToEmailId = "eqt@127.0.0.1", EnteredBy = "eqt" });
+                Assert.False(EQSIP.CheckIfMELVAZOAutoFundHoldAllowed());
+            }
+            finally
+            {
+                PGConfigManager.PG_MELVAZO_AUTO_FUNDHOLD = "OFF";
+                EQSIP.CheckIfMELVAZOAutoFundHoldAllowed();
+            }
         }
 
         [Fact]

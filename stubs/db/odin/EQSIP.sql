@@ -1,13 +1,5 @@
--- Stand-in for the trading host's ODIN database: the price tick and regular lot of each scrip,
--- as the EQSIP run reads them (tick in paise).
-CREATE TABLE tbl_EQSIPPriceTick (
-  nMarketSegmentId INT NOT NULL,
-  nToken INT NOT NULL,
-  nPriceTick INT NOT NULL,
-  nRegularLot INT NOT NULL,
-  PRIMARY KEY (nMarketSegmentId, nToken)
-);
-
+-- Stand-in for the trading host's ODIN database: the price tick (paise) and regular lot of each
+-- scrip, from the scrip master of ScripMaster.sql, as the EQSIP run reads them.
 DELIMITER //
 
 -- Price tick and regular lot of every scrip named in <ScripDetails><Sequence SegmentId=".." Token=".."/></ScripDetails>.
@@ -23,7 +15,7 @@ BEGIN
     SET i = i + 1;
   END WHILE;
   SELECT p.nToken, p.nMarketSegmentId, p.nPriceTick, p.nRegularLot
-  FROM tbl_EQSIPPriceTick p
+  FROM tbl_ScripMaster p
   JOIN (SELECT DISTINCT nMarketSegmentId, nToken FROM tmp_PTScrips) s
     ON s.nMarketSegmentId = p.nMarketSegmentId AND s.nToken = p.nToken;
   DROP TEMPORARY TABLE tmp_PTScrips;
