@@ -1,5 +1,42 @@
 -- Message master: the text of each message code (MsgManager.GetMsgCodeValue reads it;
 -- MsgConfigSettings lists and saves it).
+-- Product 19 ("SV", the market watch) keeps the captions of the market watch columns as its
+-- messages: the code is the column id, and saving them also renames the columns in the column
+-- master, which MsgConfigSettings then pushes to the cache service (profile 5).
+CREATE TABLE tbl_WAProductMaster (
+  nProductId INT NOT NULL PRIMARY KEY,
+  sProductCode VARCHAR(10) NOT NULL,
+  sProductName VARCHAR(100) NOT NULL,
+  nStatus INT NOT NULL DEFAULT 1
+);
+
+INSERT INTO tbl_WAProductMaster (nProductId, sProductCode, sProductName, nStatus) VALUES
+  (0, 'WA', 'Web Admin', 1),
+  (1, 'WEB', 'Internet Trading', 1),
+  (2, 'MOB', 'Mobile Trading', 1),
+  (19, 'SV', 'Market Watch', 1);
+
+-- The columns a front end can show, per column profile (ColumnPreference lists them; product 19's
+-- message save renames them; RedisDataUpdate pushes them to the cache service).
+CREATE TABLE tbl_WAColumnMaster (
+  nColumnProfileId INT NOT NULL,
+  sColumnId VARCHAR(20) NOT NULL,
+  sColumnName VARCHAR(50) NOT NULL,
+  sDisplayName VARCHAR(100) NOT NULL,
+  cIsDefault CHAR(1) NOT NULL DEFAULT 'N',
+  nColumnWidth INT NOT NULL DEFAULT 80,
+  nSequence INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (nColumnProfileId, sColumnId)
+);
+
+INSERT INTO tbl_WAColumnMaster (nColumnProfileId, sColumnId, sColumnName, sDisplayName, cIsDefault, nColumnWidth, nSequence) VALUES
+  (5, 'SV_SYMBOL', 'Symbol', 'Symbol', 'Y', 120, 1),
+  (5, 'SV_LTP', 'LastTradedPrice', 'LTP', 'Y', 80, 2),
+  (5, 'SV_CHG', 'NetChange', 'Change', 'N', 70, 3),
+  (5, 'SV_VOL', 'Volume', 'Volume', 'N', 90, 4),
+  (5, 'SV_BID', 'BestBuyPrice', 'Bid', 'N', 80, 5),
+  (5, 'SV_ASK', 'BestSellPrice', 'Ask', 'N', 80, 6);
+
 CREATE TABLE tbl_WAMsgMaster (
   nProductId INT NOT NULL DEFAULT 0,
   sMsgCode VARCHAR(20) NOT NULL PRIMARY KEY,
@@ -176,11 +213,81 @@ INSERT INTO tbl_WAMsgMaster (nProductId, sMsgCode, sMsgText) VALUES
   (0, 'WA1014', 'Member quantity must be numeric'),
   (0, 'WA1015', 'Member quantity must be between 1 and 999999999'),
   (0, 'WAMF287', 'Record already exists'),
-  (0, 'WAMF415', 'Record already exists');
+  (0, 'WAMF415', 'Record already exists'),
+  (19, 'SV_SYMBOL', 'Symbol'),
+  (19, 'SV_LTP', 'LTP'),
+  (19, 'SV_CHG', 'Change'),
+  (19, 'SV_VOL', 'Volume'),
+  (19, 'SV_BID', 'Bid'),
+  (19, 'SV_ASK', 'Ask');
 
 DELIMITER //
 CREATE PROCEDURE stp_WAGetMsgCodeValue(IN p_sMsgCode VARCHAR(20))
 BEGIN
   SELECT sMsgText FROM tbl_WAMsgMaster WHERE sMsgCode = p_sMsgCode;
+END //
+
+-- Active products.
+CREATE PROCEDURE stp_GetProductMaster()
+BEGIN
+  SELECT nProductId, sProductName FROM tbl_WAProductMaster WHERE nStatus = 1 ORDER BY nProductId;
+END //
+
+-- Every product with its code, status and the number of messages it has.
+CREATE PROCEDURE stp_GetProductDetails()
+BEGIN
+  SELECT p.nProductId, p.sProductCode, p.sProductName, p.nStatus, COUNT(m.sMsgCode) AS nMsgCount
+  FROM tbl_WAProductMaster p LEFT JOIN tbl_WAMsgMaster m ON m.nProductId = p.nProductId
+  GROUP BY p.nProductId, p.sProductCode, p.sProductName, p.nStatus
+  ORDER BY p.nProductId;
+END //
+
+-- The messages of one product.
+CREATE PROCEDURE stp_WAGetMsgMaster(IN p_sProduct VARCHAR(10))
+BEGIN
+  SELECT nProductId, sMsgCode, sMsgText FROM tbl_WAMsgMaster
+  WHERE CAST(nProductId AS CHAR) = TRIM(p_sProduct)
+  ORDER BY sMsgCode;
+END //
+
+-- Saves message texts: <MsgMaster><Msg sMsgCode="WA3" sMsgText="..."/>...</MsgMaster>. Every code
+-- must exist and every text be given, else nothing is saved. Type "SV" also renames the columns
+-- whose id is the code. Returns nothing on success, else one row with the reason.
+CREATE PROCEDURE stp_WAUpdateMsgMaster(IN p_sXml LONGTEXT, IN p_sType VARCHAR(10))
+BEGIN
+  DECLARE nCount INT DEFAULT IFNULL(ExtractValue(p_sXml, 'count(/MsgMaster/Msg)'), 0);
+  DECLARE i INT DEFAULT 1;
+  DECLARE sCode VARCHAR(20);
+  DECLARE sText VARCHAR(500);
+  DECLARE sError VARCHAR(200) DEFAULT NULL;
+  IF nCount = 0 THEN
+    SET sError = 'No message to save';
+  END IF;
+  WHILE sError IS NULL AND i <= nCount DO
+    SET sCode = ExtractValue(p_sXml, CONCAT('/MsgMaster/Msg[', i, ']/@sMsgCode'));
+    SET sText = ExtractValue(p_sXml, CONCAT('/MsgMaster/Msg[', i, ']/@sMsgText'));
+    IF NOT EXISTS (SELECT 1 FROM tbl_WAMsgMaster WHERE sMsgCode = sCode) THEN
+      SET sError = CONCAT('Message code ', sCode, ' not found');
+    ELSEIF TRIM(sText) = '' THEN
+      SET sError = CONCAT('Message text of ', sCode, ' is blank');
+    END IF;
+    SET i = i + 1;
+  END WHILE;
+  IF sError IS NOT NULL THEN
+    SELECT sError;
+  ELSE
+    SET i = 1;
+    WHILE i <= nCount DO
+      SET sCode = ExtractValue(p_sXml, CONCAT('/MsgMaster/Msg[', i, ']/@sMsgCode'));
+      -- ExtractValue leaves entities as they are.
+      SET sText = REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(ExtractValue(p_sXml, CONCAT('/MsgMaster/Msg[', i, ']/@sMsgText')),
+        '&lt;', '<'), '&gt;', '>'), '&quot;', '"'), '&apos;', ''''), '&amp;', '&');
+      UPDATE tbl_WAMsgMaster SET sMsgText = sText WHERE sMsgCode = sCode;
+      IF p_sType = 'SV' THEN
+        UPDATE tbl_WAColumnMaster SET sDisplayName = sText WHERE sColumnId = sCode;
+      END IF;
+      SET i = i + 1;
+    END WHILE;
+  END IF;
 END //
 DELIMITER ;
