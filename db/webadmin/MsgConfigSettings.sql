@@ -1,20 +1,9 @@
 -- Message master: the text of each message code (MsgManager.GetMsgCodeValue reads it;
 -- MsgConfigSettings lists and saves it).
--- Product 19 ("SV", the market watch) keeps the captions of the market watch columns as its
--- messages: the code is the column id, and saving them also renames the columns in the column
--- master, which MsgConfigSettings then pushes to the cache service (profile 5).
-CREATE TABLE tbl_WAProductMaster (
-  nProductId INT NOT NULL PRIMARY KEY,
-  sProductCode VARCHAR(10) NOT NULL,
-  sProductName VARCHAR(100) NOT NULL,
-  nStatus INT NOT NULL DEFAULT 1
-);
-
-INSERT INTO tbl_WAProductMaster (nProductId, sProductCode, sProductName, nStatus) VALUES
-  (0, 'WA', 'Web Admin', 1),
-  (1, 'WEB', 'Internet Trading', 1),
-  (2, 'MOB', 'Mobile Trading', 1),
-  (19, 'SV', 'Market Watch', 1);
+-- Product 19 (the trading terminal) keeps the captions of its market watch columns as messages:
+-- the code is the column id, and saving them (save type "SV") also renames the columns in the
+-- column master, which MsgConfigSettings then pushes to the cache service (profile 5). The
+-- product master is in AdminMenu.sql.
 
 -- The columns a front end can show, per column profile (ColumnPreference lists them; product 19's
 -- message save renames them; RedisDataUpdate pushes them to the cache service).
@@ -227,19 +216,13 @@ BEGIN
   SELECT sMsgText FROM tbl_WAMsgMaster WHERE sMsgCode = p_sMsgCode;
 END //
 
--- Active products.
-CREATE PROCEDURE stp_GetProductMaster()
-BEGIN
-  SELECT nProductId, sProductName FROM tbl_WAProductMaster WHERE nStatus = 1 ORDER BY nProductId;
-END //
-
--- Every product with its code, status and the number of messages it has.
+-- Every product with the number of messages it has.
 CREATE PROCEDURE stp_GetProductDetails()
 BEGIN
-  SELECT p.nProductId, p.sProductCode, p.sProductName, p.nStatus, COUNT(m.sMsgCode) AS nMsgCount
+  SELECT p.nProductId, p.sProductName, p.nDisplayOrder, COUNT(m.sMsgCode) AS nMsgCount
   FROM tbl_WAProductMaster p LEFT JOIN tbl_WAMsgMaster m ON m.nProductId = p.nProductId
-  GROUP BY p.nProductId, p.sProductCode, p.sProductName, p.nStatus
-  ORDER BY p.nProductId;
+  GROUP BY p.nProductId, p.sProductName, p.nDisplayOrder
+  ORDER BY p.nDisplayOrder;
 END //
 
 -- The messages of one product.

@@ -19,9 +19,8 @@ namespace AdminBL.Tests
         public void MsgMaster_ListsProductsAndTheirMessages()
         {
             MsgConfigSettings objSettings = new MsgConfigSettings();
-            Assert.Contains(objSettings.GetProductMaster().Rows.Cast<DataRow>(), r => (string)r["sProductName"] == "Market Watch");
+            Assert.Contains(objSettings.GetProductMaster().Rows.Cast<DataRow>(), r => (int)r["nProductId"] == 19);
             DataRow drDetails = objSettings.GetProductDetails().Rows.Cast<DataRow>().Single(r => (int)r["nProductId"] == 19);
-            Assert.Equal("SV", drDetails["sProductCode"]);
             Assert.Equal(6L, drDetails["nMsgCount"]);
             DataTable dtMessages = objSettings.GetMsgMaster("19");
             Assert.Equal(6, dtMessages.Rows.Count);
