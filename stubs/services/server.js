@@ -3,6 +3,9 @@
 //   shared cache that holds column layouts, connection templates and user data for the front
 //   ends. It keeps what it is sent in memory and answers reads from it, always with a
 //   NodeResponse {isSuccess, message, code, data}.
+// - the SSO server (routes under /sso/, SSO_HOST_IP_ADDRESS): the sign-in service that knows
+//   each user per application instance. It records the 2FA status it is sent and answers
+//   {ResponseStatus, ResponseMessage}.
 // Each service is a block of the route table below: [method, path pattern, handler]. A handler
 // gets (match, body, query) and returns [http status, answer].
 'use strict';
@@ -143,8 +146,31 @@ const cacheRoutes = [
   }]
 ];
 
+// ---- SSO server ---------------------------------------------------------------------------
+const sso = {
+  twoFA: {}              // "AppId/InstanceId/UserId" -> {TwoFAStatus, UpdatedOn}
+};
+
+function ssoAnswer(status, ok, message) {
+  return [status, { ResponseStatus: ok, ResponseMessage: message }];
+}
+
+const ssoRoutes = [
+  ['POST', /^\/sso\/Change2FAStatus$/, (m, body) => {
+    for (const f of ['UserId', 'AppId', 'InstanceId'])
+      if (!body[f]) return ssoAnswer(400, false, f + ' is required');
+    if (body.TwoFAStatus !== 'Y' && body.TwoFAStatus !== 'N') return ssoAnswer(400, false, 'TwoFAStatus must be Y or N');
+    sso.twoFA[[body.AppId, body.InstanceId, body.UserId].join('/')] = { TwoFAStatus: body.TwoFAStatus, UpdatedOn: new Date().toISOString() };
+    return ssoAnswer(200, true, '2FA ' + (body.TwoFAStatus === 'Y' ? 'enabled' : 'disabled') + ' for ' + body.UserId);
+  }],
+  ['GET', /^\/sso\/2FAStatus\/([^/]+)\/([^/]+)\/([^/]+)$/, (m) => {
+    const rec = sso.twoFA[[m[1], m[2], m[3]].map(decodeURIComponent).join('/')];
+    return rec ? [200, Object.assign({ ResponseStatus: true, ResponseMessage: 'Found' }, rec)] : ssoAnswer(404, false, 'No 2FA status for ' + decodeURIComponent(m[3]));
+  }]
+];
+
 // ---- the route table ----------------------------------------------------------------------
-const routes = [].concat(cacheRoutes);
+const routes = [].concat(cacheRoutes, ssoRoutes);
 
 function handle(req, text) {
   const parsed = new URL(req.url, 'http://' + HOST);
