@@ -64,13 +64,9 @@ namespace LORVETRO.AdminBL
                                           GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                     }
 
-                    // This one table is shared by all files, so columns from the first file's
-                    // header stay, a later header adds columns with the same names and throws, and
-                    // rows from earlier files are sent again.
-                    DataTable strHeading = new DataTable("Details");
                     DataTable strerror = new DataTable();
-                    // The archive name uses hour, minute and second without padding, so 1:02:03
-                    // and 10:2:3 both give 123.csv and a repeat clashes on move.
+                    // Each file is archived under its own name followed by the run's hour, minute
+                    // and second without padding.
                     strFileName = DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + ".csv";
 
                     string line = string.Empty;
@@ -82,7 +78,11 @@ namespace LORVETRO.AdminBL
                     {
                         FileStream objFilestrm = new FileStream(strFname, FileMode.Open, FileAccess.Read, FileShare.Read);
                         StreamReader objReader = new StreamReader(objFilestrm);
+                        // Each file gets its own table, counts and report.
+                        DataTable strHeading = new DataTable("Details");
                         nTotalRecCount = 0;
+                        nFailedRecCount = 0;
+                        strErrorFilePath = string.Empty;
 
                         bool bColHeadRow = true;
 
@@ -122,10 +122,8 @@ namespace LORVETRO.AdminBL
                                     }
 
                                     strHeading.Rows.Add(row);
+                                    nTotalRecCount++;
                                 }
-                                // The count includes blank lines even though they add no row, so
-                                // blank lines count toward the success total.
-                                nTotalRecCount++;
                             }
                         }
                         objReader.Close();
@@ -228,16 +226,13 @@ namespace LORVETRO.AdminBL
                         // Example: 100 lines read with 7 error rows gives 93 successes.
                         nSuccessRecCount = nTotalRecCount - nFailedRecCount;
 
-                        // nFailedRecCount and strErrorFilePath are not reset per file, so after a
-                        // file with errors later files also count as failed and attach the old
-                        // report.
                         if (nFailedRecCount == 0)
                         {
                             string strFilesavepath = strRootFolder + "\\Success\\" + DateTime.Now.ToString("ddMMMyyyy");
 
                             if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
 
-                            File.Move(strFname, strFilesavepath + "\\" + strFileName);
+                            File.Move(strFname, strFilesavepath + "\\" + Path.GetFileNameWithoutExtension(strFname) + "_" + strFileName);
                         }
                         else
                         {
@@ -245,7 +240,7 @@ namespace LORVETRO.AdminBL
 
                             if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
 
-                            File.Move(strFname, strFilesavepath + "\\" + strFileName);
+                            File.Move(strFname, strFilesavepath + "\\" + Path.GetFileNameWithoutExtension(strFname) + "_" + strFileName);
                         }
 
                         string strFromMailAddr = GenericConfigManager.SMTP_RESETPASSMAIL_FROM;
