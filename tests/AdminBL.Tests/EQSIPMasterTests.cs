@@ -13,11 +13,12 @@ namespace AdminBL.Tests
         private const string strSaved = "Record saved successfully";
         private const string strExists = "Record already exists";
 
-        /// <summary>SIP orders come from the client side (not in this library): made with SQL.</summary>
+        /// <summary>SIP orders come from the client side (not in this library): made with SQL, next
+        /// installment far ahead so that the installment run's tests do not pick them up.</summary>
         private static void AddOrder(string strSIPId, string strUserId, int nToken, int nInvestedBy, decimal dInvestedVal, decimal dCapPrice, string strBasket = "EQMB")
         {
             using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAEQSIPOrders (sSIPId, sBasketName, sLoginUserId, sLoginGroupId, nMarketId, nToken, sSymbol, sSeries, nFrequencyTypeId, nInvestedBy, nInvestedVal, nCapPrice, nNoOfInstallments, nRemainingInstallments) VALUES (@id, @basket, @user, 'EQMG', 1, @token, 'EQMSYM', 'EQ', 4, @by, @val, @cap, 12, 10)", conn))
+            using (MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAEQSIPOrders (sSIPId, sBasketName, sLoginUserId, sLoginGroupId, nMarketId, nToken, sSymbol, sSeries, nFrequencyTypeId, nInvestedBy, nInvestedVal, nCapPrice, nNoOfInstallments, nRemainingInstallments, dtInstallmentDate) VALUES (@id, @basket, @user, 'EQMG', 1, @token, 'EQMSYM', 'EQ', 4, @by, @val, @cap, 12, 10, '2099-12-31')", conn))
             {
                 cmd.Parameters.AddWithValue("@id", strSIPId);
                 cmd.Parameters.AddWithValue("@basket", strBasket);
@@ -89,6 +90,8 @@ namespace AdminBL.Tests
             Assert.Equal("ON", drMisc["sAutoFundHoldAllowed"]);
             Assert.Equal("EQM7", drMisc["sDefaultProductId"]);
             Assert.Equal("eqm@127.0.0.1", drMisc["sEmailId"]);
+            // Back to the seeded values, which the installment run's tests read.
+            Assert.True(EQSIPMaster.SaveEQSIPMiscConfigSettings(new EQSIPMaster { AutoFundHoldAllowed = "OFF", AutoFundHoldDefaultProduct = "", LogToEmailId = "" }).ResponseStatus);
         }
 
         [Fact]
