@@ -74,12 +74,14 @@ CREATE TABLE tbl_PHOENIXUploadUtilityLog (
   dtLoggedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
--- The application settings table belongs to AppConfigSettings; the upload reads its
--- CONST_SINGLE_USER_INTERFACE_FLAG row, so it is made here only when that file has not made it.
-CREATE TABLE IF NOT EXISTS tbl_ApplicationConfig (
+-- Application-wide switches read by name; the upload reads CONST_SINGLE_USER_INTERFACE_FLAG (ON:
+-- push to every template's feed database).
+CREATE TABLE tbl_ApplicationConfig (
   sParamName VARCHAR(100) NOT NULL PRIMARY KEY,
   sParamValue VARCHAR(1000) NULL
 );
+
+INSERT INTO tbl_ApplicationConfig (sParamName, sParamValue) VALUES ('CONST_SINGLE_USER_INTERFACE_FLAG', 'OFF');
 
 DELIMITER //
 

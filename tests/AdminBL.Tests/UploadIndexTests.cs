@@ -31,6 +31,11 @@ namespace AdminBL.Tests
             return ScripTests.Query(strWA, "SELECT sTemplateId, sServerIp, sDbName, sStatus, sErrMsg FROM tbl_PHOENIXUploadUtilityLog WHERE sEnteredBy = @p0 ORDER BY sTemplateId", strEnteredBy);
         }
 
+        private static void Flag(string strValue)
+        {
+            ScripTests.Query(strWA, "UPDATE tbl_ApplicationConfig SET sParamValue = @p0 WHERE sParamName = 'CONST_SINGLE_USER_INTERFACE_FLAG'", strValue);
+        }
+
         [Fact]
         public void NseUpload_MapsIsinsPushesToTheFeedAndReportsTheRest()
         {
@@ -57,7 +62,7 @@ namespace AdminBL.Tests
             ScripTests.AddScrip(8, 920011, "UIXCCC", "EQUITIES", strSeries: "A", strISIN: "INE0UIX00011");
             ScripTests.AddScrip(32, 920021, "UIXGOLD", "FUTCOM", ScripTests.Expiry(5));
             ScripTests.AddScrip(32, 920022, "UIXGOLD", "FUTCOM", ScripTests.Expiry(35));
-            ScripTests.Query(strWA, "DELETE FROM tbl_ApplicationConfig WHERE sParamName = 'CONST_SINGLE_USER_INTERFACE_FLAG'; INSERT INTO tbl_ApplicationConfig (sParamName, sParamValue) VALUES ('CONST_SINGLE_USER_INTERFACE_FLAG', 'on')");
+            Flag("on");
             ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('UIXT1', NULL, 'Server=127.0.0.1;Uid=adminbl;Database=odinfeed;Pwd=adminbl'), ('UIXT2', NULL, '')");
             try
             {
@@ -83,7 +88,7 @@ namespace AdminBL.Tests
             }
             finally
             {
-                ScripTests.Query(strWA, "DELETE FROM tbl_ApplicationConfig WHERE sParamName = 'CONST_SINGLE_USER_INTERFACE_FLAG'");
+                Flag("OFF");
                 ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates");
             }
         }
