@@ -6,6 +6,9 @@
 // - the SSO server (routes under /sso/, SSO_HOST_IP_ADDRESS): the sign-in service that knows
 //   each user per application instance. It records the 2FA status it is sent and answers
 //   {ResponseStatus, ResponseMessage}.
+// - the scheduler API (routes under /scheduler/, NETNETADMIN_SCHEDULER_API_URL): the admin
+//   scheduler service that runs a manager's user migration. It records each manager sync it is
+//   asked for and answers a RestGenericResponse {ResponseStatus, ResponseObject, Messages}.
 // Each service is a block of the route table below: [method, path pattern, handler]. A handler
 // gets (match, body, query) and returns [http status, answer].
 'use strict';
@@ -169,8 +172,31 @@ const ssoRoutes = [
   }]
 ];
 
+// ---- scheduler API ------------------------------------------------------------------------
+const scheduler = {
+  managerSyncs: {}       // manager IP -> [{TransactionId, RequestedOn}], in the order asked
+};
+
+function restAnswer(status, ok, object, message) {
+  return [status, { ResponseStatus: ok, ResponseObject: object === undefined ? null : object, Messages: message ? [message] : [] }];
+}
+
+const schedulerRoutes = [
+  ['POST', /^\/scheduler\/API\/UserData\/SyncManagerDataBOD$/, (m, body) => {
+    for (const f of ['ManagerIP', 'TransactionId'])
+      if (!body[f]) return restAnswer(400, false, null, f + ' is required');
+    const ip = String(body.ManagerIP);
+    (scheduler.managerSyncs[ip] = scheduler.managerSyncs[ip] || []).push({ TransactionId: String(body.TransactionId), RequestedOn: new Date().toISOString() });
+    return restAnswer(200, true, String(body.TransactionId), 'User data sync queued for Manager IP ' + ip);
+  }],
+  ['GET', /^\/scheduler\/API\/UserData\/SyncManagerDataBOD\/([^/]+)$/, (m) => {
+    const syncs = scheduler.managerSyncs[decodeURIComponent(m[1])];
+    return syncs ? restAnswer(200, true, syncs) : restAnswer(404, false, null, 'No sync asked for Manager IP ' + decodeURIComponent(m[1]));
+  }]
+];
+
 // ---- the route table ----------------------------------------------------------------------
-const routes = [].concat(cacheRoutes, ssoRoutes);
+const routes = [].concat(cacheRoutes, ssoRoutes, schedulerRoutes);
 
 function handle(req, text) {
   const parsed = new URL(req.url, 'http://' + HOST);
