@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Mail;
 using System.Net.Mime;
@@ -202,6 +203,59 @@ namespace LORVETRO.GenericBL
         private static string GetProgramPath(string strPath)
         {
             return Path.IsPathRooted(strPath) ? strPath : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strPath);
+        }
+
+        /// <summary>
+        /// Compresses text the way the admin database and the cache service keep contact data:
+        /// the UTF-8 bytes in GZip form. Null compresses as empty text.
+        /// </summary>
+        public static byte[] Compress(string strData)
+        {
+            byte[] arrPlain = Encoding.UTF8.GetBytes(strData ?? string.Empty);
+            using (MemoryStream objStream = new MemoryStream())
+            {
+                using (GZipStream objZip = new GZipStream(objStream, CompressionMode.Compress))
+                    objZip.Write(arrPlain, 0, arrPlain.Length);
+                return objStream.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Turns contact data in the front office's compressed form (FTCrypto.UnCompressDataXceedZip)
+        /// into the admin's (Compress).
+        /// </summary>
+        public static byte[] ConvertDataFormat(byte[] arrData)
+        {
+            return Compress(FT.Crypto.FTCrypto.UnCompressDataXceedZip(arrData));
+        }
+
+        /// <summary>
+        /// Encrypts a front-office password the way the admin keeps it: TripleDES (ECB, PKCS7) under
+        /// the MD5 of the PASSWORD_ENCRYPTION_KEY setting, as Base64.
+        /// </summary>
+        public static string EncryptPasswordToTDES(string strPassword)
+        {
+            using (TripleDES objTDES = TripleDES.Create())
+            using (MD5 objMD5 = MD5.Create())
+            {
+                string strKey = GenericConfigManager.PASSWORD_ENCRYPTION_KEY;
+                if (string.IsNullOrEmpty(strKey))
+                    throw new InvalidOperationException("The PASSWORD_ENCRYPTION_KEY setting is missing.");
+                objTDES.Key = objMD5.ComputeHash(Encoding.UTF8.GetBytes(strKey));
+                objTDES.Mode = CipherMode.ECB;
+                objTDES.Padding = PaddingMode.PKCS7;
+                byte[] arrPlain = Encoding.UTF8.GetBytes(strPassword ?? string.Empty);
+                using (ICryptoTransform objEncryptor = objTDES.CreateEncryptor())
+                    return Convert.ToBase64String(objEncryptor.TransformFinalBlock(arrPlain, 0, arrPlain.Length));
+            }
+        }
+
+        /// <summary>
+        /// A front-office password as the bytes the admin database keeps (EncryptPasswordToTDES).
+        /// </summary>
+        public static byte[] ConvertODINPwdToBytes(string strPassword)
+        {
+            return Convert.FromBase64String(EncryptPasswordToTDES(strPassword));
         }
     }
 }

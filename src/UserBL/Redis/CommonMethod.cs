@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using LORVETRO.GenericBL;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace LORVETRO.UserBL.Redis
@@ -40,6 +42,38 @@ namespace LORVETRO.UserBL.Redis
                 ErrorLog.WriteLog("CommonMethod.cs", "RedisUpdateUserData", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             return objResponse;
+        }
+
+        /// <summary>
+        /// The cache-service key a kind of user data is kept under, e.g. "WA:UserMigration".
+        /// </summary>
+        public static string GetHashKey(string strDataName)
+        {
+            return string.IsNullOrWhiteSpace(strDataName) ? string.Empty : "WA:" + strDataName.Trim();
+        }
+
+        /// <summary>
+        /// The users' rows as the JSON the cache service keeps: a list of objects, one per row, with
+        /// the column names as keys (binary values as Base64, DBNull as null); with bKeyByUserId an
+        /// object keyed by each row's sLoginUserId instead. No rows give "".
+        /// </summary>
+        public static string FillUserData(DataTable dtUsers, bool bKeyByUserId)
+        {
+            if (dtUsers == null || dtUsers.Rows.Count == 0)
+                return string.Empty;
+            JArray arrUsers = new JArray();
+            JObject objById = new JObject();
+            foreach (DataRow drUser in dtUsers.Rows)
+            {
+                JObject objUser = new JObject();
+                foreach (DataColumn dcColumn in dtUsers.Columns)
+                    objUser[dcColumn.ColumnName] = drUser[dcColumn] == DBNull.Value ? JValue.CreateNull() : JToken.FromObject(drUser[dcColumn]);
+                if (bKeyByUserId)
+                    objById[Convert.ToString(drUser["sLoginUserId"])] = objUser;
+                else
+                    arrUsers.Add(objUser);
+            }
+            return bKeyByUserId ? objById.ToString(Formatting.None) : arrUsers.ToString(Formatting.None);
         }
     }
 }
