@@ -37,7 +37,7 @@ namespace AdminBL.Tests
             AddedumNotice edit = Notice("E", "ANT Fee notice v2", nId);
             edit.Status = "I";
             Assert.True(edit.SaveNoticeMaster().ResponseStatus);
-            DataRow row = Notice("V", "", nId).GetNoticeMaster().ResponseDataset.Tables[0].Rows[0];
+            DataRow row = new AddedumNotice { Mode = "V", NoticeID = nId }.GetNoticeMaster().ResponseDataset.Tables[0].Rows[0];
             Assert.Equal("ANT Fee notice v2", row["sNoticeTitle"]);
             Assert.Equal("I", row["sStatus"]);
 
