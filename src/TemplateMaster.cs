@@ -224,10 +224,9 @@ namespace LORVETRO.AdminBL
 
            try
            {
-               // A null or empty sUserId selects the template master save. Convert.ToString turns
-               // null into "", so both cases land here. Any non-empty value saves a per-user
-               // mapping instead.
-               if (Convert.ToString(sUserId) == "") // Template Master Entry
+               // A null or empty sUserId selects the template master save. Any non-empty value
+               // saves a per-user mapping instead.
+               if (string.IsNullOrEmpty(sUserId)) // Template Master Entry
                {
                    // Parameters are bound by position, so this argument order must match the
                    // parameter order of stp_SaveTemplateMaster exactly. Adding, removing or
