@@ -85,5 +85,17 @@ namespace AdminBL.Tests
             Assert.True(RedisDataUpdate.SyncColumnTemplatesData("WADefaultColumnTemplate", "9403", objData, false, "RDUTYPE").ResponseStatus);
             Assert.Equal("RDU_X", (string)Cached("WADefaultColumnTemplate/9403/RDUTYPE")["sColumnPreference"]);
         }
+
+        [Fact]
+        public void SyncSITemplates_PushesEveryTemplate()
+        {
+            TemplateMasterRedisTests.AddTemplate("RDUT1", 9404, (int)FrontendType.CNT, "");
+            int nTemplates = new TemplateMaster(GenericConfigManager.ODINCONFIG_CONN_STRING).FillTemplateMaster().ResponseDataset.Tables[0].Rows.Count;
+            GenericResponse synced = RedisDataUpdate.SyncSITemplates();
+            Assert.True(synced.ResponseStatus);
+            Assert.Equal(nTemplates, synced.SucessRecords);
+            Assert.Equal(0, synced.FailedRecords);
+            Assert.Equal("dl/9404/path.txt", (string)Cached("TemplateDetails/RDUT1/" + (int)FrontendType.CNT)["sPathDotTxt"]);
+        }
     }
 }
