@@ -380,7 +380,7 @@ namespace LORVETRO.AdminBL
                 // Unknown front-end types map to "IBT", so they return the SITemplate object
                 // stored under "IBT" rather than a front-end variant.
                 string sFrontendName = GetProductFromFrontendType(feType);
-                if (lastModifiedTime.Length > 0 && sFrontendName != "IBT")
+                if (!string.IsNullOrEmpty(lastModifiedTime) && sFrontendName != "IBT")
                 {
                     int nLinkLastModifiedDate = 0;
                     int.TryParse(Convert.ToString(dicTemplates["DynamicLinkLastModified"]), out nLinkLastModifiedDate);

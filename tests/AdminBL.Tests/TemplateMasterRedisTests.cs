@@ -60,7 +60,7 @@ namespace AdminBL.Tests
 
                 int nLinksModified = (int)template["DynamicLinkLastModified"];
                 Assert.True(nLinksModified > 0);
-                Assert.Equal("dl/9501/path.txt", ((RedisSITemplateDiet)TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache("TMR1", (int)FrontendType.DIET, "")).sPathDotTxt);
+                Assert.Equal("dl/9501/path.txt", ((RedisSITemplateDiet)TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache("TMR1", (int)FrontendType.DIET, null)).sPathDotTxt);
                 Assert.Equal("dl/9501/path1.txt", ((RedisSITemplateDiet)TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache("TMR1", (int)FrontendType.DIET, nLinksModified.ToString())).sPathDotTxt1);
                 Assert.Equal("tpl/TMR1/path.txt", ((RedisSITemplateDiet)TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache("TMR1", (int)FrontendType.DIET, (nLinksModified + 1).ToString())).sPathDotTxt);
                 Assert.Equal("", ((RedisSITemplateDiet)TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache("TMR1", (int)FrontendType.TWS, "")).sPathDotTxt);
