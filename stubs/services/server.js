@@ -38,7 +38,7 @@ const cache = {
 };
 
 // FrontendType number -> the product key a template keeps its settings under.
-const FRONTENDS = { 1: 'IBT', 2: 'DIET', 3: 'RIBBON', 4: 'CNT', 5: 'TWS' };
+const FRONTENDS = { 1: 'IBT', 2: 'DIET', 3: 'TWS', 4: 'CNT', 5: 'RIBBON' };
 const USER_ID_FIELDS = ['UserId', 'sUserId', 'sLoginUserId', 'userId'];
 const TEMPLATE_ID_FIELDS = ['sTemplateId', 'TemplateId', 'TemplateID'];
 
