@@ -100,7 +100,7 @@ namespace LORVETRO.AdminBL
                 objBOBPGStruct.UserId = strUserId;
                 objBOBPGStruct.GroupId = strGroupId;
                 // The amount is left-padded with zeros to 16 characters, for example 1250.5
-                // becomes "000000001250.5". The slot holds 20 bytes.
+                // becomes "00000000001250.5". The slot holds 20 bytes.
                 objBOBPGStruct.Amount = dblBlockedAmt.ToString().PadLeft(16, '0');
                 objBOBPGStruct.TransactionId = strTxnRefNo;
                 objBOBPGStruct.AccountNo = strAccountNo;

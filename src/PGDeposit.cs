@@ -127,8 +127,7 @@ namespace LORVETRO.AdminBL
             Buffer.BlockCopy(aByteCashColl, 0, aByteMsg, 106 + iIntegratedPad, aByteCashColl.Length);
             Buffer.BlockCopy(aBytePeriodicity, 0, aByteMsg, 110 + iIntegratedPad, aBytePeriodicity.Length);
             // The transaction id and status also move by 4 because the periodicity field is wider.
-            // TransactionId and RequestStatusFlag are never copied in Add, so they are null here
-            // and GetBytes throws.
+            // Both come from the caller's struct, which Add keeps as it was given.
             Buffer.BlockCopy(aByteTxnId, 0, aByteMsg, 114 + iIntegratedPad + iPeriodicityPad, aByteTxnId.Length);
             Buffer.BlockCopy(aByteReqStatus, 0, aByteMsg, 134 + iIntegratedPad + iPeriodicityPad, aByteReqStatus.Length);
 
