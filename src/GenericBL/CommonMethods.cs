@@ -11,31 +11,41 @@ namespace LORVETRO.GenericBL
     public static class CommonMethods
     {
         /// <summary>
-        /// Decrypts a trading-system manager's database password as it is stored in the OM
-        /// settings row: Base64 of DES (CBC) under an all-zero key and IV, read as UTF-8. Anything
-        /// that does not decrypt gives "".
+        /// Decrypts a manager's stored database password: Base64, DES with an all-zero key and IV,
+        /// UTF-8. A value that cannot be decrypted gives "" (the runtime refuses the all-zero key as
+        /// a weak DES key, so every stored password gives "").
         /// </summary>
-        public static string Decrypting(string sDatatoDecrypt)
+        public static string DecryptPassword(string strEncryptedPassword)
         {
             try
             {
                 byte[] bytKey = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0 };
                 byte[] bytIV = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0 };
-                byte[] bytIn = Convert.FromBase64String(sDatatoDecrypt);
+                byte[] bytIn = Convert.FromBase64String(strEncryptedPassword);
                 using (DESCryptoServiceProvider objDES = new DESCryptoServiceProvider())
-                using (ICryptoTransform objDecryptor = objDES.CreateDecryptor(bytKey, bytIV))
-                using (MemoryStream objMemoryStream = new MemoryStream())
+                using (MemoryStream objStream = new MemoryStream())
                 {
-                    CryptoStream objCryptoStream = new CryptoStream(objMemoryStream, objDecryptor, CryptoStreamMode.Write);
-                    objCryptoStream.Write(bytIn, 0, bytIn.Length);
-                    objCryptoStream.FlushFinalBlock();
-                    return Encoding.UTF8.GetString(objMemoryStream.ToArray());
+                    using (CryptoStream objCrypto = new CryptoStream(objStream, objDES.CreateDecryptor(bytKey, bytIV), CryptoStreamMode.Write))
+                    {
+                        objCrypto.Write(bytIn, 0, bytIn.Length);
+                        objCrypto.FlushFinalBlock();
+                    }
+                    return Encoding.UTF8.GetString(objStream.ToArray());
                 }
             }
             catch
             {
                 return "";
             }
+        }
+
+        /// <summary>
+        /// The OM settings row's manager database password, decrypted as DecryptPassword does (the
+        /// same stored form).
+        /// </summary>
+        public static string Decrypting(string sDatatoDecrypt)
+        {
+            return DecryptPassword(sDatatoDecrypt);
         }
     }
 }
