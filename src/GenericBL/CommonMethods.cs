@@ -38,5 +38,14 @@ namespace LORVETRO.GenericBL
                 return "";
             }
         }
+
+        /// <summary>
+        /// The OM settings row's manager database password, decrypted as DecryptPassword does (the
+        /// same stored form).
+        /// </summary>
+        public static string Decrypting(string sDatatoDecrypt)
+        {
+            return DecryptPassword(sDatatoDecrypt);
+        }
     }
 }
