@@ -18,18 +18,28 @@ namespace AdminBL.Tests
     /// from a throw-away launcher domain, so System.Web's hosting code never runs in the tests' own
     /// domain (under Mono that would leave ConfigurationManager.AppSettings null there).
     /// </summary>
-    public abstract class WebHostFixture : IDisposable
+    public class WebHostFixture : IDisposable
     {
         public readonly AspNetHost Host;
         private readonly AppDomain objLauncherDomain;
         private readonly string strSiteDir;
 
-        /// <summary>Makes the rows the web application reads once, before it starts.</summary>
-        protected abstract void Prepare();
-
-        protected WebHostFixture()
+        public WebHostFixture()
         {
-            Prepare();
+            // The rows the web application reads once, made before it starts: the "MIG" migration
+            // template for managers 10.14.0.1 (with its database row) and 10.14.0.2, categories 904
+            // and 905; connection templates UDF1 (also pushed to the cache service) and UDF2, the
+            // latter as user UDFU1's template.
+            Assert.True(UserMigrationTemplate.InsertUpdateMigrationTemplate("A", 0, "MIG", "ops@adminbl.test", 0, false, false, false, false,
+                false, false, true, true, "10.14.0.1,10.14.0.2", "904,905", "UDF", false, false).ResponseStatus);
+            UserDataFetcherTests.Sql(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAOdinManagerSettings (sManagerIP, sStatus, sDBIP, sDBName, " +
+                "sDBLoginId, sDBPassword, sMode) VALUES ('10.14.0.1', 'Y', '127.0.0.1', 'odin', 'odinmgr', 'fkIoInc2ZsA=', 'ACTIVE')");
+            TemplateMasterRedisTests.AddTemplate("UDF1", 9601, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"UDF-MID1\",\"OMSRedisPassword\":\"pw1\"}");
+            TemplateMasterRedisTests.AddTemplate("UDF2", 9602, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"UDF-MID2\",\"OMSRedisPassword\":\"pw2\"}");
+            Assert.True(TemplateMasterRedis.SyncRedisTemplateMaster("UDF1"));
+            Assert.True(new TemplateMaster(GenericConfigManager.ODINCONFIG_CONN_STRING) { sUserId = "UDFU1", strTemplateId = "UDF2", strEnteredBy = "UDF" }
+                .SaveTemplateMaster().ResponseStatus);
+
             string strBase = AppDomain.CurrentDomain.BaseDirectory;
             string strWeb = strBase;
             while (strWeb != null && !File.Exists(Path.Combine(strWeb, "example", "web", "web.config")))
@@ -123,36 +133,14 @@ namespace AdminBL.Tests
     }
 
     [CollectionDefinition("AspNetHost")]
-    public class AspNetHostCollection : ICollectionFixture<UserDataFetcherFixture> { }
-
-    /// <summary>
-    /// What the handlers read, made before the web application loads its template caches: the
-    /// "MIG" migration template for managers 10.14.0.1 (with its database row) and 10.14.0.2,
-    /// categories 904 and 905; connection templates UDF1 (also pushed to the cache service) and
-    /// UDF2, the latter as user UDFU1's template.
-    /// </summary>
-    public class UserDataFetcherFixture : WebHostFixture
-    {
-        protected override void Prepare()
-        {
-            Assert.True(UserMigrationTemplate.InsertUpdateMigrationTemplate("A", 0, "MIG", "ops@adminbl.test", 0, false, false, false, false,
-                false, false, true, true, "10.14.0.1,10.14.0.2", "904,905", "UDF", false, false).ResponseStatus);
-            UserDataFetcherTests.Sql(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAOdinManagerSettings (sManagerIP, sStatus, sDBIP, sDBName, " +
-                "sDBLoginId, sDBPassword, sMode) VALUES ('10.14.0.1', 'Y', '127.0.0.1', 'odin', 'odinmgr', 'fkIoInc2ZsA=', 'ACTIVE')");
-            TemplateMasterRedisTests.AddTemplate("UDF1", 9601, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"UDF-MID1\",\"OMSRedisPassword\":\"pw1\"}");
-            TemplateMasterRedisTests.AddTemplate("UDF2", 9602, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"UDF-MID2\",\"OMSRedisPassword\":\"pw2\"}");
-            Assert.True(TemplateMasterRedis.SyncRedisTemplateMaster("UDF1"));
-            Assert.True(new TemplateMaster(GenericConfigManager.ODINCONFIG_CONN_STRING) { sUserId = "UDFU1", strTemplateId = "UDF2", strEnteredBy = "UDF" }
-                .SaveTemplateMaster().ResponseStatus);
-        }
-    }
+    public class AspNetHostCollection : ICollectionFixture<WebHostFixture> { }
 
     [Collection("AspNetHost")]
     public class UserDataFetcherTests
     {
         private readonly WebHostFixture objWeb;
 
-        public UserDataFetcherTests(UserDataFetcherFixture objWeb)
+        public UserDataFetcherTests(WebHostFixture objWeb)
         {
             this.objWeb = objWeb;
         }
