@@ -238,8 +238,8 @@ BEGIN
     SET p_SingleUserMigrationRequest = p_UserDataInRedisFlag, p_UserDataInRedisFlag = p_MigrateMapping,
         p_MigrateMapping = p_ScheduleId, p_ScheduleId = p_MigrationStartTime, p_MigrationStartTime = NULL;
   END IF;
-  SET dtStart = COALESCE(STR_TO_DATE(NULLIF(p_MigrationStartTime, ''), '%Y-%m-%d %H:%i:%s'),
-                         STR_TO_DATE(NULLIF(p_MigrationStartTime, ''), '%m/%d/%Y %H:%i:%s'), NOW());
+  SET dtStart = IFNULL(STR_TO_DATE(NULLIF(p_MigrationStartTime, ''),
+                         IF(p_MigrationStartTime LIKE '%/%', '%m/%d/%Y %H:%i:%s', '%Y-%m-%d %H:%i:%s')), NOW());
 
   DROP TEMPORARY TABLE IF EXISTS tmp_Migrate;
   CREATE TEMPORARY TABLE tmp_Migrate AS
