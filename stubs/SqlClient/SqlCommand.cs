@@ -124,6 +124,17 @@ namespace System.Data.SqlClient
         /// </summary>
         public int Fill(DataSet dataSet)
         {
+            return Fill(adapter => adapter.Fill(dataSet));
+        }
+
+        /// <summary>Fills the table from the first result set.</summary>
+        public int Fill(DataTable dataTable)
+        {
+            return Fill(adapter => adapter.Fill(dataTable));
+        }
+
+        private int Fill(Func<MySqlDataAdapter, int> fnFill)
+        {
             SqlConnection conn = objSelectCommand.Connection;
             bool bOpened = conn != null && conn.State == ConnectionState.Closed;
             if (bOpened)
@@ -132,7 +143,7 @@ namespace System.Data.SqlClient
             {
                 using (MySqlCommand cmd = objSelectCommand.CreateMySqlCommand("Fill"))
                 using (MySqlDataAdapter adapter = new MySqlDataAdapter(cmd))
-                    return adapter.Fill(dataSet);
+                    return fnFill(adapter);
             }
             finally
             {
