@@ -29,11 +29,11 @@ if ! rabbitmqctl status >/dev/null 2>&1; then
 fi
 if [ -f stubs/services/server.js ] && ! (exec 3<>/dev/tcp/127.0.0.1/8089) 2>/dev/null; then
   nohup node stubs/services/server.js >/tmp/adminbl-services.log 2>&1 &
-  for i in $(seq 1 20); do (exec 3<>/dev/tcp/127.0.0.1/8089) 2>/dev/null && break; sleep 0.5; done
+  for i in $(seq 1 60); do (exec 3<>/dev/tcp/127.0.0.1/8089) 2>/dev/null && break; sleep 0.5; done
 fi
 if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
   nohup python3 -m smtpd -n -c DebuggingServer 127.0.0.1:2525 >/tmp/adminbl-smtp.log 2>&1 &
-  for i in $(seq 1 20); do (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null && break; sleep 0.5; done
+  for i in $(seq 1 60); do (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null && break; sleep 0.5; done
 fi
 
 # 3. Databases, loaded afresh
