@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -53,13 +52,7 @@ namespace AdminBL.Tests
         public void NoticeStatus_ClientAcceptsAndReports()
         {
             int nId = Save("ANT Mapped notice", 0);
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_NoticeClientMapping VALUES (@n, 'ANTC1', 'ANTG'), (@n, 'ANTC2', 'ANTG')", conn);
-                cmd.Parameters.AddWithValue("@n", nId);
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_NoticeClientMapping VALUES (@p0, 'ANTC1', 'ANTG'), (@p0, 'ANTC2', 'ANTG')", nId);
             Assert.Equal(2, AddedumNotice.GetNoticeClientMapping(nId).ResponseDataset.Tables[0].Rows.Count);
 
             AddedumNotice client = new AddedumNotice { Mode = "G", UserId = "ANTC1", GroupID = "ANTG", NoticeID = nId };

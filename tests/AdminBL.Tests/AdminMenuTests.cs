@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -38,13 +37,7 @@ namespace AdminBL.Tests
         [Fact]
         public void GetRole_EmptyGroupMatchesAnyGroup()
         {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAAdminUsers (sUserId, sGroupId, nRoleId) VALUES (@u, 'AMG', 4)", conn);
-                cmd.Parameters.AddWithValue("@u", "AM_USER");
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAAdminUsers (sUserId, sGroupId, nRoleId) VALUES (@p0, 'AMG', 4)", "AM_USER");
             AdminMenu.ClientId = "AM_USER";
             AdminMenu.GroupId = "";
             Assert.Equal(4, System.Convert.ToInt32(AdminMenu.GetRole(strConn).ResponseDataset.Tables[0].Rows[0]["nRoleId"]));

@@ -67,7 +67,7 @@ namespace AdminBL.Tests
             Save("BRT05", "A");
             Save("BRT06", "A");
             Save("BRT07", "A", false);
-            DPMasterTests.Exec("INSERT INTO tbl_WAClientBranchMapping (sUserId, sBranchId) VALUES ('BRT-C1', 'BRT05')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAClientBranchMapping (sUserId, sBranchId) VALUES ('BRT-C1', 'BRT05')");
 
             GenericResponse mapped = Branch.ValidateBranchMapping("BRT05");
             Assert.True(mapped.ResponseStatus);

@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -26,25 +25,7 @@ namespace AdminBL.Tests
 
         internal static long Count(string strConn, string strTable, string strRef)
         {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            using (MySqlCommand cmd = new MySqlCommand("SELECT COUNT(*) FROM " + strTable + " WHERE sTxnRefNo = @ref", conn))
-            {
-                conn.Open();
-                cmd.Parameters.AddWithValue("@ref", strRef);
-                return Convert.ToInt64(cmd.ExecuteScalar());
-            }
-        }
-
-        internal static void Execute(string strConn, string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                cmd.ExecuteNonQuery();
-            }
+            return Convert.ToInt64(TestDb.Scalar(strConn, "SELECT COUNT(*) FROM " + strTable + " WHERE sTxnRefNo = @p0", strRef));
         }
 
         [Fact]
@@ -118,10 +99,10 @@ namespace AdminBL.Tests
             long nFirst = Convert.ToInt64(payment.GetUniqueID().ResponseDataset.Tables[0].Rows[0]["nUniqueId"]);
             Assert.Equal(nFirst + 1, Convert.ToInt64(payment.GetUniqueID().ResponseDataset.Tables[0].Rows[0]["nUniqueId"]));
 
-            Execute(strPG, "INSERT INTO tbl_PGUserDetails (sUserId, sClientId, sGroupId) VALUES (@p0, @p1, @p2)", "CPU01", "CPC01", "CPG");
+            TestDb.Execute(strPG, "INSERT INTO tbl_PGUserDetails (sUserId, sClientId, sGroupId) VALUES (@p0, @p1, @p2)", "CPU01", "CPC01", "CPG");
             Assert.Equal("CPC01", payment.GetClientUserDetails().ResponseDataset.Tables[0].Rows[0]["sClientId"]);
 
-            Execute(strPG, "INSERT INTO tbl_PGBankMaster (sBankId, sBankName, nStatus) VALUES (@p0, 'CP Bank', 1), (@p1, 'CP Closed Bank', 0)", "CPB01", "CPB02");
+            TestDb.Execute(strPG, "INSERT INTO tbl_PGBankMaster (sBankId, sBankName, nStatus) VALUES (@p0, 'CP Bank', 1), (@p1, 'CP Closed Bank', 0)", "CPB01", "CPB02");
             Assert.Single(payment.GetActiveBankDetails().ResponseDataset.Tables[0].Rows);
             payment.sBankId = "";
             DataRowCollection banks = payment.GetActiveBankDetails().ResponseDataset.Tables[0].Rows;

@@ -21,7 +21,7 @@ namespace AdminBL.Tests
             Assert.Equal(3, ClientTypeMaster.SaveClientTypeDetails("CTMA", "CTM Other", "1", "A", strConn).ResponseCode);
             Assert.Equal(2, ClientTypeMaster.SaveClientTypeDetails("CTMC", "CTM Dealer", "1", "A", strConn).ResponseCode);
 
-            DPMasterTests.Exec("INSERT INTO tbl_WAClientTypeMapping (sLoginUserId, sLoginGroupId, sClientTypeCode) VALUES ('CTM-U1', 'G1', 'CTMA')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAClientTypeMapping (sLoginUserId, sLoginGroupId, sClientTypeCode) VALUES ('CTM-U1', 'G1', 'CTMA')");
             GenericResponse mapped = ClientTypeMaster.SaveClientTypeDetails("CTMA", "CTM Retail", "0", "E", strConn);
             Assert.Equal(4, mapped.ResponseCode);
             Assert.Contains("frmClientTypeMasterDetails.aspx?ClientCode=CTMA&amp;ClientType=CTM%20Retail&amp;Status=0&amp;Mode=E", mapped.Messages[0]);
@@ -38,7 +38,7 @@ namespace AdminBL.Tests
         public void ExportCSVFile_WritesTheMappedClients()
         {
             ClientTypeMaster.SaveClientTypeDetails("CTMX", "Export CTMX", "1", "A", strConn);
-            DPMasterTests.Exec("INSERT INTO tbl_WAClientTypeMapping (sLoginUserId, sLoginGroupId, sClientTypeCode) VALUES ('CTM-U2', 'G2', 'CTMX')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAClientTypeMapping (sLoginUserId, sLoginGroupId, sClientTypeCode) VALUES ('CTM-U2', 'G2', 'CTMX')");
             DataTable clients = (DataTable)ClientTypeMaster.GetClientTypeDetails("CTMX", "", "0", "E", strConn).ResponseObject;
 
             string strPath = Path.Combine(Path.GetTempPath(), "ctm-export.csv");

@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -17,14 +16,8 @@ namespace AdminBL.Tests
         /// </summary>
         private static void AddProfile(int nId)
         {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAColumnProfile (nColumnProfileId, sProfileName) VALUES (@id, 'CP test');" +
-                    "INSERT INTO tbl_WAColumnMaster (nColumnProfileId, sColumnId, sColumnName, sDisplayName, nSequence) VALUES (@id, 'CP_A', 'A', 'Col A', 1), (@id, 'CP_B', 'B', 'Col B', 2), (@id, 'CP_C', 'C', 'Col C', 3)", conn);
-                cmd.Parameters.AddWithValue("@id", nId);
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAColumnProfile (nColumnProfileId, sProfileName) VALUES (@p0, 'CP test');" +
+                "INSERT INTO tbl_WAColumnMaster (nColumnProfileId, sColumnId, sColumnName, sDisplayName, nSequence) VALUES (@p0, 'CP_A', 'A', 'Col A', 1), (@p0, 'CP_B', 'B', 'Col B', 2), (@p0, 'CP_C', 'C', 'Col C', 3)", nId);
         }
 
         [Fact]

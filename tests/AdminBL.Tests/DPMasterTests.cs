@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -11,23 +10,10 @@ namespace AdminBL.Tests
     {
         private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
 
-        /// <summary>Runs parameterized SQL on webadmin for rows no save job makes (values bind to @p0, @p1 ...).</summary>
-        internal static void Exec(string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, conn))
-            {
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                conn.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         private static void Map(string strBenId, string strUserId, string strDPId, int nDefault)
         {
-            Exec("INSERT INTO tbl_WADPClientMapping (sClientBenefId, nExchange, sUserId, sDPId, bDefault) VALUES (@p0, 1, @p1, @p2, @p3)",
-                 strBenId, strUserId, strDPId, nDefault);
+            TestDb.Execute(strConn, "INSERT INTO tbl_WADPClientMapping (sClientBenefId, nExchange, sUserId, sDPId, bDefault) VALUES (@p0, 1, @p1, @p2, @p3)",
+                strBenId, strUserId, strDPId, nDefault);
         }
 
         [Fact]
@@ -61,7 +47,7 @@ namespace AdminBL.Tests
         public void DPMapping_ListInactivateAndDefaults()
         {
             DPMaster.SaveDPDetails("DPT02", "Mapping Depository", "CDSL", "1", "G1", "admin", 0, strConn, "A", "CDSL");
-            Exec("INSERT INTO tbl_WAUserList (sUserId, sUserName, sGroupId) VALUES ('DPT-U1', 'Mapping Client', 'G1')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAUserList (sUserId, sUserName, sGroupId) VALUES ('DPT-U1', 'Mapping Client', 'G1')");
             Map("DPTB1", "DPT-U1", "DPT02", 1);
             Map("DPTB2", "DPT-U1", "DPT02", 0);
             Map("DPTB3", "DPT-U2", "DPT02", 0);
@@ -82,7 +68,7 @@ namespace AdminBL.Tests
             Assert.Equal(-1, System.Convert.ToInt32(defaults.Rows.Cast<DataRow>().Single(r => (string)r["sUserId"] == "DPT-U2")["Return"]));
             Assert.False(objDP.CheckDefaultDP("DPT-U1", 1, "DPT02"));
 
-            Exec("INSERT INTO tbl_WAEDISRequest (sUserId, sClientBenefId) VALUES ('DPT-U1', 'DPTB2')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAEDISRequest (sUserId, sClientBenefId) VALUES ('DPT-U1', 'DPTB2')");
             GenericResponse used = objDP.InactiveDPClientBeneficiaryId("DPTB2", "admin", 1);
             Assert.Equal(200, used.ResponseCode);
             Assert.Equal("Client Beneficiary ID Inactivation Fail Used In Transaction", used.Messages[0]);

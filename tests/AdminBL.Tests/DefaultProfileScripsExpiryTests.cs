@@ -11,13 +11,13 @@ namespace AdminBL.Tests
 
         private static void AddExpiredProfileScrip(int nProfileId)
         {
-            ScripTests.Query(strOC, "INSERT INTO tbl_SystemProfile (nProfileId, sProfileName, nSegmentId, nToken, sSymbol, nExpiryDate, nStrikePrice, sOptionType, sInstrumentName, nAssetToken) VALUES (@p0, 'DPE', 2, 940001, 'DPESYM', @p1, 500, 'CE', 'OPTSTK', 940000)",
+            TestDb.Execute(strOC, "INSERT INTO tbl_SystemProfile (nProfileId, sProfileName, nSegmentId, nToken, sSymbol, nExpiryDate, nStrikePrice, sOptionType, sInstrumentName, nAssetToken) VALUES (@p0, 'DPE', 2, 940001, 'DPESYM', @p1, 500, 'CE', 'OPTSTK', 940000)",
                 nProfileId, ScripTests.Expiry(-2));
         }
 
         private static DataRow ProfileScrip(int nProfileId)
         {
-            return ScripTests.Query(strOC, "SELECT nToken, nOldToken, nExpiryDate FROM tbl_SystemProfile WHERE nProfileId = @p0", nProfileId).Rows[0];
+            return TestDb.Table(strOC, "SELECT nToken, nOldToken, nExpiryDate FROM tbl_SystemProfile WHERE nProfileId = @p0", nProfileId).Rows[0];
         }
 
         [Fact]
@@ -33,7 +33,7 @@ namespace AdminBL.Tests
             Assert.Equal(new object[] { 940002, 940001, ScripTests.Expiry(20) }, new[] { rolled["nToken"], rolled["nOldToken"], rolled["nExpiryDate"] });
 
             AddExpiredProfileScrip(9402);
-            ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('DPET1', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL)");
+            TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('DPET1', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL)");
             GenericConfigManager.SINGLEINTERFACE_ACTIVE_STATUS = "ON";
             try
             {
@@ -43,7 +43,7 @@ namespace AdminBL.Tests
             finally
             {
                 GenericConfigManager.SINGLEINTERFACE_ACTIVE_STATUS = "OFF";
-                ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates");
+                TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates");
             }
         }
     }

@@ -10,8 +10,8 @@ namespace AdminBL.Tests
         [Fact]
         public void EDISReport_WithAndWithoutVersion()
         {
-            DPMasterTests.Exec("INSERT INTO tbl_WAEDISRequest (sUserId, sGroupId, sChannel, sProduct, sProductType, sVersion, sStatus, sDepository, dtRequest) VALUES "
-                             + "('EDT-U1', 'G1', 'WEB', 'EQ', 'CNC', '1', 'S', 'CDSL', '2026-12-10 10:00'), ('EDT-U1', 'G1', 'WEB', 'EQ', 'CNC', '2', 'S', 'CDSL', '2026-12-11 10:00')");
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAEDISRequest (sUserId, sGroupId, sChannel, sProduct, sProductType, sVersion, sStatus, sDepository, dtRequest) VALUES "
+                + "('EDT-U1', 'G1', 'WEB', 'EQ', 'CNC', '1', 'S', 'CDSL', '2026-12-10 10:00'), ('EDT-U1', 'G1', 'WEB', 'EQ', 'CNC', '2', 'S', 'CDSL', '2026-12-11 10:00')");
 
             GenericResponse all = EDIS.GetEDISReport("edt-u1", "G1", "WEB", "EQ", "S", "CDSL", "10/12/2026", "11/12/2026", "CNC");
             Assert.True(all.ResponseStatus);
@@ -28,8 +28,8 @@ namespace AdminBL.Tests
         [Fact]
         public void PledgeReport_FoundAndNone()
         {
-            DPMasterTests.Exec("INSERT INTO tbl_WAPledgeRequest (sUserId, sGroupId, sChannel, sProduct, sRequestType, sStatus, sDepository, dtRequest) "
-                             + "VALUES ('EDT-U2', 'G1', 'MOB', 'EQ', 'PLEDGE', 'S', 'NSDL', '2026-12-09 10:00')");
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAPledgeRequest (sUserId, sGroupId, sChannel, sProduct, sRequestType, sStatus, sDepository, dtRequest) "
+                + "VALUES ('EDT-U2', 'G1', 'MOB', 'EQ', 'PLEDGE', 'S', 'NSDL', '2026-12-09 10:00')");
 
             GenericResponse found = EDIS.GetPledgeReport("edt-u2", "G1", "MOB", "EQ", "S", "NSDL", "09/12/2026", "09/12/2026", "PLEDGE");
             Assert.True(found.ResponseStatus);

@@ -10,7 +10,6 @@ using System.Text;
 using System.Threading.Tasks;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -22,33 +21,6 @@ namespace AdminBL.Tests
         private const string strDepositQueue = @"localhost\private$\efhdeposits";
 
         #region helpers (also used by the BOBPGRequest, PGDeposit and PGHoldDeposit tests)
-
-        internal static object Scalar(string strConn, string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        internal static DataTable Table(string strConn, string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                DataTable dt = new DataTable();
-                using (MySqlDataReader reader = cmd.ExecuteReader())
-                    dt.Load(reader);
-                return dt;
-            }
-        }
 
         internal static void EmptyQueue(string strPath)
         {
@@ -107,7 +79,7 @@ namespace AdminBL.Tests
         /// <summary>The gateway's answer to a request, as the bank gateway writes it in pg.</summary>
         private static void BankAnswers(string strTxnRefNo, string strCode, string strDesc)
         {
-            Scalar(strPG, "UPDATE tbl_PGBOBRequestResponse SET bResponseRecd = 1, sResponseCode = @p1, sResponseDesc = @p2, dtResponseDate = NOW() WHERE sTxnRefNo = @p0",
+            TestDb.Execute(strPG, "UPDATE tbl_PGBOBRequestResponse SET bResponseRecd = 1, sResponseCode = @p1, sResponseDesc = @p2, dtResponseDate = NOW() WHERE sTxnRefNo = @p0",
                 strTxnRefNo, strCode, strDesc);
         }
 
@@ -127,12 +99,12 @@ namespace AdminBL.Tests
             Assert.Equal("Server=127.0.0.1;DataBase=odin;Uid=odinmgr;Pwd=", objSent.ODINDBConn);
             Assert.StartsWith("EPI", objSent.PGTransactionRefNo);
 
-            DataRow drRequest = Table(strPG, "SELECT * FROM tbl_PGBankRequest WHERE sTxnRefNo = @p0", objSent.PGTransactionRefNo).Rows[0];
+            DataRow drRequest = TestDb.Table(strPG, "SELECT * FROM tbl_PGBankRequest WHERE sTxnRefNo = @p0", objSent.PGTransactionRefNo).Rows[0];
             Assert.Equal(("EFHU1", 102.00m, "HOLD", "P", "1,2", "127.0.0.1"),
                 ((string)drRequest["sClientId"], (decimal)drRequest["nAmount"], (string)drRequest["sTransactionType"], (string)drRequest["sRequestStatus"],
                  (string)drRequest["sPeriodicityIds"], (string)drRequest["sManagerIP"]));
-            Assert.Equal(0L, Convert.ToInt64(Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGBankRequest WHERE sClientId IN ('EFHU1B', 'EFHU1C')")));
-            DataRow drBOB = Table(strPG, "SELECT * FROM tbl_PGBOBRequestResponse WHERE sTxnRefNo = @p0", objSent.PGTransactionRefNo).Rows[0];
+            Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGBankRequest WHERE sClientId IN ('EFHU1B', 'EFHU1C')")));
+            DataRow drBOB = TestDb.Table(strPG, "SELECT * FROM tbl_PGBOBRequestResponse WHERE sTxnRefNo = @p0", objSent.PGTransactionRefNo).Rows[0];
             Assert.Equal((2, 10200m, "EFHB1"), (Convert.ToInt32(drBOB["nRequestType"]), (decimal)drBOB["nBlockedAmt"], (string)drBOB["sBatchId"]));
 
             byte[] arrData = Receive(PGConfigManager.PG_BOB_WRITE_QUEUEPATH, true);
@@ -145,18 +117,18 @@ namespace AdminBL.Tests
         [Fact]
         public void ProcessFundHoldRequests_SendsNothingWhenTheLinkIsDownTheManagerUnknownOrNoProduct()
         {
-            Scalar(strPG, "UPDATE tbl_PGBankConnectionStatus SET bStatus = 0, sErrorDesc = 'Link down' WHERE sBankId = 'BOB'");
+            TestDb.Execute(strPG, "UPDATE tbl_PGBankConnectionStatus SET bStatus = 0, sErrorDesc = 'Link down' WHERE sBankId = 'BOB'");
             try
             {
                 Assert.Empty(EQSIPFundHoldReqRes.ProcessFundHoldRequests("127.0.0.1", new List<EQSIPScrip> { Scrip("EFHU6", 100, 100, 1) }, Misc("1"), "BOB", "EFHB6", 0));
             }
             finally
             {
-                Scalar(strPG, "UPDATE tbl_PGBankConnectionStatus SET bStatus = 1, sErrorDesc = '' WHERE sBankId = 'BOB'");
+                TestDb.Execute(strPG, "UPDATE tbl_PGBankConnectionStatus SET bStatus = 1, sErrorDesc = '' WHERE sBankId = 'BOB'");
             }
             Assert.Empty(EQSIPFundHoldReqRes.ProcessFundHoldRequests("127.0.0.9", new List<EQSIPScrip> { Scrip("EFHU6", 100, 100, 1, true, "127.0.0.9") }, Misc("1"), "BOB", "EFHB6", 0));
             Assert.Empty(EQSIPFundHoldReqRes.ProcessFundHoldRequests("127.0.0.1", new List<EQSIPScrip> { Scrip("EFHU6", 100, 100, 1) }, Misc("0"), "BOB", "EFHB6", 0));
-            Assert.Equal(0L, Convert.ToInt64(Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGBankRequest WHERE sClientId = 'EFHU6'")));
+            Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGBankRequest WHERE sClientId = 'EFHU6'")));
         }
 
         [Fact]
@@ -189,9 +161,9 @@ namespace AdminBL.Tests
                 Assert.Empty(lstSent);
 
                 // Product 1: allocation, one limit deposit per periodicity in pg and the manager's database, one message each to the OMS.
-                Assert.Equal(10200m, Scalar(strPG, "SELECT nAmount FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0 AND nProductId = 1", dictRef["EFHU2"]));
-                Assert.Equal("1:10200,2:10200", Scalar(strPG, "SELECT GROUP_CONCAT(nPeriodicity, ':', nCashCollateral ORDER BY nPeriodicity) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", dictRef["EFHU2"]));
-                Assert.Equal(2L, Convert.ToInt64(Scalar(strODIN, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", dictRef["EFHU2"])));
+                Assert.Equal(10200m, TestDb.Scalar(strPG, "SELECT nAmount FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0 AND nProductId = 1", dictRef["EFHU2"]));
+                Assert.Equal("1:10200,2:10200", TestDb.Scalar(strPG, "SELECT GROUP_CONCAT(nPeriodicity, ':', nCashCollateral ORDER BY nPeriodicity) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", dictRef["EFHU2"]));
+                Assert.Equal(2L, Convert.ToInt64(TestDb.Scalar(strODIN, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", dictRef["EFHU2"])));
                 foreach (long nPeriodicity in new long[] { 1, 2 })
                 {
                     byte[] arrDeposit = Receive(strDepositQueue, false);
@@ -201,13 +173,13 @@ namespace AdminBL.Tests
                 }
                 Assert.Null(Receive(strDepositQueue, false, 0.5));
                 // Product 8: the allocation alone, in pg and the manager's database. The refused hold: nothing allocated.
-                Assert.Equal(1000m, Scalar(strPG, "SELECT nAmount FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0 AND nProductId = 8", dictRef["EFHU4"]));
-                Assert.Equal(1000m, Scalar(strODIN, "SELECT nAmount FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0 AND nProductId = 8", dictRef["EFHU4"]));
-                Assert.Equal(0L, Convert.ToInt64(Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", dictRef["EFHU4"])));
-                Assert.Equal(0L, Convert.ToInt64(Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0", dictRef["EFHU3"])));
-                Assert.Equal("EFHU2:S-,EFHU3:FY,EFHU4:SY", Scalar(strPG, "SELECT GROUP_CONCAT(sClientId, ':', sRequestStatus, IFNULL(cRequestFlag, '-') ORDER BY sClientId) FROM tbl_PGBankRequest WHERE sTxnRefNo IN (@p0, @p1, @p2)",
+                Assert.Equal(1000m, TestDb.Scalar(strPG, "SELECT nAmount FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0 AND nProductId = 8", dictRef["EFHU4"]));
+                Assert.Equal(1000m, TestDb.Scalar(strODIN, "SELECT nAmount FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0 AND nProductId = 8", dictRef["EFHU4"]));
+                Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", dictRef["EFHU4"])));
+                Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0", dictRef["EFHU3"])));
+                Assert.Equal("EFHU2:S-,EFHU3:FY,EFHU4:SY", TestDb.Scalar(strPG, "SELECT GROUP_CONCAT(sClientId, ':', sRequestStatus, IFNULL(cRequestFlag, '-') ORDER BY sClientId) FROM tbl_PGBankRequest WHERE sTxnRefNo IN (@p0, @p1, @p2)",
                     dictRef["EFHU2"], dictRef["EFHU3"], dictRef["EFHU4"]));
-                Assert.Equal("EFHU2:1:,EFHU3:0:Insufficient funds,EFHU4:1:", Scalar(strPG, "SELECT GROUP_CONCAT(sUserId, ':', nStatus, ':', sFailureReason ORDER BY sUserId) FROM tbl_PGAutoFundHoldRequests WHERE sBatchId = 'EFHB2'"));
+                Assert.Equal("EFHU2:1:,EFHU3:0:Insufficient funds,EFHU4:1:", TestDb.Scalar(strPG, "SELECT GROUP_CONCAT(sUserId, ':', nStatus, ':', sFailureReason ORDER BY sUserId) FROM tbl_PGAutoFundHoldRequests WHERE sBatchId = 'EFHB2'"));
 
                 string[] arrCsv = File.ReadAllLines(Directory.GetFiles(strFolder, "AutoFundHold_*.csv").Single());
                 Assert.Equal("Row No,User Id,Scrip Name,Amount,Transaction Date,Reason for Failure", arrCsv[0]);
@@ -250,17 +222,17 @@ namespace AdminBL.Tests
                 Task<byte[]> taskManager = Task.Run(() =>
                 {
                     byte[] arrDeposit = Receive(strDepositQueue, false);
-                    Scalar(strPG, "UPDATE tbl_PGFundPeriodicityMapping SET nStatus = 0, sErrorDesc = 'Limit refused' WHERE sTxnRefNo = @p0", Text(arrDeposit, 118, 20));
+                    TestDb.Execute(strPG, "UPDATE tbl_PGFundPeriodicityMapping SET nStatus = 0, sErrorDesc = 'Limit refused' WHERE sTxnRefNo = @p0", Text(arrDeposit, 118, 20));
                     return arrDeposit;
                 });
                 Assert.True(EQSIPFundHoldReqRes.ProcessFundHoldResponses(lstSent, Path.GetTempPath(), "", ""));
 
                 Assert.Equal("", Text(taskManager.Result, 138, 10));
-                Assert.Equal(0L, Convert.ToInt64(Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0", strRef)));
-                Assert.Equal(0L, Convert.ToInt64(Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", strRef)));
-                Assert.Equal(0L, Convert.ToInt64(Scalar(strODIN, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", strRef)));
-                Assert.Equal("FN", Scalar(strPG, "SELECT CONCAT(sRequestStatus, cRequestFlag) FROM tbl_PGBankRequest WHERE sTxnRefNo = @p0", strRef));
-                Assert.Equal("Limit refused", Scalar(strPG, "SELECT sFailureReason FROM tbl_PGAutoFundHoldRequests WHERE sTxnRefNo = @p0", strRef));
+                Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundAllocationRequest WHERE sTxnRefNo = @p0", strRef)));
+                Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", strRef)));
+                Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strODIN, "SELECT COUNT(*) FROM tbl_PGFundPeriodicityMapping WHERE sTxnRefNo = @p0", strRef)));
+                Assert.Equal("FN", TestDb.Scalar(strPG, "SELECT CONCAT(sRequestStatus, cRequestFlag) FROM tbl_PGBankRequest WHERE sTxnRefNo = @p0", strRef));
+                Assert.Equal("Limit refused", TestDb.Scalar(strPG, "SELECT sFailureReason FROM tbl_PGAutoFundHoldRequests WHERE sTxnRefNo = @p0", strRef));
             }
             finally
             {

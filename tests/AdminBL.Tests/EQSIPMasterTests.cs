@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -17,19 +16,8 @@ namespace AdminBL.Tests
         /// installment far ahead so that the installment run's tests do not pick them up.</summary>
         private static void AddOrder(string strSIPId, string strUserId, int nToken, int nInvestedBy, decimal dInvestedVal, decimal dCapPrice, string strBasket = "EQMB")
         {
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAEQSIPOrders (sSIPId, sBasketName, sLoginUserId, sLoginGroupId, nMarketId, nToken, sSymbol, sSeries, nFrequencyTypeId, nInvestedBy, nInvestedVal, nCapPrice, nNoOfInstallments, nRemainingInstallments, dtInstallmentDate) VALUES (@id, @basket, @user, 'EQMG', 1, @token, 'EQMSYM', 'EQ', 4, @by, @val, @cap, 12, 10, '2099-12-31')", conn))
-            {
-                cmd.Parameters.AddWithValue("@id", strSIPId);
-                cmd.Parameters.AddWithValue("@basket", strBasket);
-                cmd.Parameters.AddWithValue("@user", strUserId);
-                cmd.Parameters.AddWithValue("@token", nToken);
-                cmd.Parameters.AddWithValue("@by", nInvestedBy);
-                cmd.Parameters.AddWithValue("@val", dInvestedVal);
-                cmd.Parameters.AddWithValue("@cap", dCapPrice);
-                conn.Open();
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAEQSIPOrders (sSIPId, sBasketName, sLoginUserId, sLoginGroupId, nMarketId, nToken, sSymbol, sSeries, nFrequencyTypeId, nInvestedBy, nInvestedVal, nCapPrice, nNoOfInstallments, nRemainingInstallments, dtInstallmentDate) VALUES (@p0, @p1, @p2, 'EQMG', 1, @p3, 'EQMSYM', 'EQ', 4, @p4, @p5, @p6, 12, 10, '2099-12-31')",
+                strSIPId, strBasket, strUserId, nToken, nInvestedBy, dInvestedVal, dCapPrice);
         }
 
         private static DataRow Order(string strSIPId)
@@ -115,17 +103,8 @@ namespace AdminBL.Tests
 
         private static void AddOdinScrip(int nSegment, int nToken, string strSymbol, string strSeries, string strDesc)
         {
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.ODIN_CONN_STRING))
-            using (MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, sSecurityDesc) VALUES (@seg, @token, @symbol, @series, @desc)", conn))
-            {
-                cmd.Parameters.AddWithValue("@seg", nSegment);
-                cmd.Parameters.AddWithValue("@token", nToken);
-                cmd.Parameters.AddWithValue("@symbol", strSymbol);
-                cmd.Parameters.AddWithValue("@series", strSeries);
-                cmd.Parameters.AddWithValue("@desc", strDesc);
-                conn.Open();
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.ODIN_CONN_STRING, "INSERT INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, sSecurityDesc) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                nSegment, nToken, strSymbol, strSeries, strDesc);
         }
 
         private static int Assign(int nExchange, string strSymbolFilter, string strFiltered, params object[][] arrScrips)
@@ -257,23 +236,12 @@ namespace AdminBL.Tests
         public void InstallmentsAndMessageLog()
         {
             AddOrder("EQMIN1", "EQMINU", 920020, 1, 5, 0);
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAEQSIPInstallments (sSIPId, nInstallmentNo, nOrderPrice, nOriginalQuantity, sRemarks) VALUES (@id, 1, 12345, 5, 'EQM sent')", conn))
-            {
-                cmd.Parameters.AddWithValue("@id", "EQMIN1");
-                conn.Open();
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAEQSIPInstallments (sSIPId, nInstallmentNo, nOrderPrice, nOriginalQuantity, sRemarks) VALUES (@p0, 1, 12345, 5, 'EQM sent')", "EQMIN1");
             DataRow drInstallment = EQSIPMaster.GetSystematicDetailedOrderBook("EQMIN1", 1).ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal("EQM sent", drInstallment["sRemarks"]);
 
             EQSIPMaster.LogMessage("EQMIN1, EQMNONE");
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (MySqlCommand cmd = new MySqlCommand("SELECT COUNT(*) FROM tbl_WAEQSIPMessageLog WHERE sSIPId LIKE 'EQM%'", conn))
-            {
-                conn.Open();
-                Assert.Equal(1L, Convert.ToInt64(cmd.ExecuteScalar()));
-            }
+            Assert.Equal(1L, Convert.ToInt64(TestDb.Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT COUNT(*) FROM tbl_WAEQSIPMessageLog WHERE sSIPId LIKE 'EQM%'")));
         }
     }
 }

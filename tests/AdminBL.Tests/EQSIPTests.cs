@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -16,35 +15,10 @@ namespace AdminBL.Tests
         private static readonly string strWebAdmin = GenericConfigManager.WEBADMIN_CONN_STRING;
         private static readonly string strBase = "/tmp/adminbl-tests/eqsip";
 
-        private static void Sql(string strConn, string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, conn))
-            {
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                conn.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        private static DataRow Row(string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strWebAdmin))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, conn))
-            {
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                DataTable dt = new DataTable();
-                new MySqlDataAdapter(cmd).Fill(dt);
-                return dt.Rows.Count > 0 ? dt.Rows[0] : null;
-            }
-        }
-
         private static void Order(string strSIPId, int nTransactionType, int nMarketId, int nToken, int nInvestedBy, int nInvestedVal,
             string strDate, string strManager, int nFrequency = 4, int nCapPrice = 0)
         {
-            Sql(strWebAdmin, "INSERT INTO tbl_WAEQSIPOrders (sSIPId, sLoginUserId, sLoginGroupId, nTransactionType, nMarketId, nToken, sSymbol, sSeries, "
+            TestDb.Execute(strWebAdmin, "INSERT INTO tbl_WAEQSIPOrders (sSIPId, sLoginUserId, sLoginGroupId, nTransactionType, nMarketId, nToken, sSymbol, sSeries, "
                 + "sManagerIP, nCapPrice, nInvestedBy, nInvestedVal, nFrequencyTypeId, nSpecificDate, nMonthlyOpt, nNoOfInstallments, "
                 + "nRemainingInstallments, dtInstallmentDate, sCreatedByProduct) VALUES (@p0, 'EQTC1', 'EQTG1', @p1, @p2, @p3, @p4, 'EQ', @p5, @p6, @p7, @p8, @p9, 5, 1, 12, 5, @p10, 'WEB')",
                 strSIPId, nTransactionType, nMarketId, nToken, "SYM" + nToken, strManager, nCapPrice, nInvestedBy, nInvestedVal, nFrequency, strDate);
@@ -53,8 +27,8 @@ namespace AdminBL.Tests
         private static void Feed(int nMarketId, int nToken, int nBuy, int nSell, int nLTP, int nClose, string strDPR, int nTick, int nLot)
         {
             if (nLTP >= 0)
-                Sql(GenericConfigManager.ODINFEED_CONN_STRING, "REPLACE INTO tbl_MarketWatch VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, 100)", nMarketId, nToken, nBuy, nSell, nLTP, nClose, strDPR);
-            Sql(GenericConfigManager.ODIN_CONN_STRING, "REPLACE INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, nPriceTick, nRegularLot) VALUES (@p0, @p1, @p4, 'EQ', @p2, @p3)",
+                TestDb.Execute(GenericConfigManager.ODINFEED_CONN_STRING, "REPLACE INTO tbl_MarketWatch VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, 100)", nMarketId, nToken, nBuy, nSell, nLTP, nClose, strDPR);
+            TestDb.Execute(GenericConfigManager.ODIN_CONN_STRING, "REPLACE INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, nPriceTick, nRegularLot) VALUES (@p0, @p1, @p4, 'EQ', @p2, @p3)",
                 nMarketId, nToken, nTick, nLot, "SYM" + nToken);
         }
 
@@ -87,7 +61,7 @@ namespace AdminBL.Tests
 
         private static string Remarks(string strSIPId)
         {
-            DataRow dr = Row("SELECT sRemarks, nRequest FROM tbl_WAEQSIPInstallments WHERE sSIPId = @p0 ORDER BY nInstallmentId DESC", strSIPId);
+            DataRow dr = TestDb.Table(strWebAdmin, "SELECT sRemarks, nRequest FROM tbl_WAEQSIPInstallments WHERE sSIPId = @p0 ORDER BY nInstallmentId DESC", strSIPId).Rows.Cast<DataRow>().FirstOrDefault();
             return dr == null ? null : dr["nRequest"] + ":" + dr["sRemarks"];
         }
 
@@ -129,16 +103,16 @@ namespace AdminBL.Tests
                 WithCheckSum("NSE,SYM5003,EQ,BUY,95,102,MARGIN,DAY,0,EQTC1,EQTG1,EQTA00000003"),
             }, File.ReadAllLines(arrFiles[0]));
 
-            DataRow dr = Row("SELECT * FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTA00000001'");
+            DataRow dr = TestDb.Table(strWebAdmin, "SELECT * FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTA00000001'").Rows[0];
             Assert.Equal(4, Convert.ToInt32(dr["nRemainingInstallments"]));
-            Assert.Equal(8, Convert.ToInt32(Row("SELECT nInstallmentNo FROM tbl_WAEQSIPInstallments WHERE sSIPId = 'EQTA00000001'")[0]));
+            Assert.Equal(8, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nInstallmentNo FROM tbl_WAEQSIPInstallments WHERE sSIPId = 'EQTA00000001'")));
             Assert.Equal(new DateTime(2026, 2, 5), Convert.ToDateTime(dr["dtInstallmentDate"]));
             Assert.Equal(10100, Convert.ToInt32(dr["nOrderPrice"]));
             Assert.Equal("1:", Remarks("EQTA00000001"));
             Assert.Equal("0:EQSIPLIC", Remarks("EQTA00000004"));
             Assert.Equal("0:EQSIPSIP", Remarks("EQTA5"));
             Assert.Equal("0:EQSIPDPR", Remarks("EQTA00000006"));
-            Assert.Equal(5, Convert.ToInt32(Row("SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTA00000004'")[0]));
+            Assert.Equal(5, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTA00000004'")));
         }
 
         [Fact]
@@ -159,7 +133,7 @@ namespace AdminBL.Tests
             // At market the exchange files carry price 0; the BSE quantity is 50000 / 20.10 = 24.
             Assert.Equal(new[] { "1,SYM5011,EQ,1,7,0,2,DAY,EQTC1,EQTB00000001" }, File.ReadAllLines(Directory.GetFiles(strImport, "*_EQT-M2_NSE.txt").Single()));
             Assert.Equal(new[] { "SYM5012|B|24|0|M|2|EOTODY|EQTC1|EQTB00000002" }, File.ReadAllLines(Directory.GetFiles(strImport, "*_EQT-M2_BSE.txt").Single()));
-            Assert.Equal(24, Convert.ToInt32(Row("SELECT nOriginalQuantity FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTB00000002'")[0]));
+            Assert.Equal(24, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nOriginalQuantity FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTB00000002'")));
         }
 
         [Fact]
@@ -182,7 +156,7 @@ namespace AdminBL.Tests
             Assert.Equal(new[] { WithCheckSum("NSE,SYM5021,EQ,BUY,3,50.1,MARGIN,DAY,1,EQTC1,EQTG1,EQTC00000001") },
                 File.ReadAllLines(Directory.GetFiles(strOut, "*_EQT-M3.csv").Single()));
             Assert.Equal("0:EQSIPMKT", Remarks("EQTC00000002"));
-            Assert.Equal(5, Convert.ToInt32(Row("SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTC00000002'")[0]));
+            Assert.Equal(5, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTC00000002'")));
         }
 
         [Fact]
@@ -197,7 +171,7 @@ namespace AdminBL.Tests
 
             // Under Mono the Windows service list throws, so the OMS counts as not running.
             Assert.Null(Remarks("EQTD00000001"));
-            Assert.Equal(5, Convert.ToInt32(Row("SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTD00000001'")[0]));
+            Assert.Equal(5, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTD00000001'")));
         }
 
         [Fact]
@@ -219,7 +193,7 @@ namespace AdminBL.Tests
         [Fact]
         public void InstallmentCalendar_AndHolidays()
         {
-            Sql(strWebAdmin, "REPLACE INTO tbl_WAEQSIPNonBusinessDays VALUES ('2027-03-08', 'EQT'), ('2027-03-09', 'EQT')");
+            TestDb.Execute(strWebAdmin, "REPLACE INTO tbl_WAEQSIPNonBusinessDays VALUES ('2027-03-08', 'EQT'), ('2027-03-09', 'EQT')");
             DataTable dtHolidays = EQSIP.GetNonBusinessDays();
             Assert.True(EQSIP.GetHolidaysStatus(new DateTime(2027, 3, 8), dtHolidays));
             Assert.False(EQSIP.GetHolidaysStatus(new DateTime(2027, 3, 10)));

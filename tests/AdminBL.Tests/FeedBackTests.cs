@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -12,15 +11,9 @@ namespace AdminBL.Tests
         [Fact]
         public void FeedBack_FiltersCategoriesAndImage()
         {
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAFeedBack (sReferenceId, sUserId, sGroupId, sFirstName, sLastName, nCategoryId, nType, sFeedBack, sEmailStatus, sImageName, bImage, dtCreatedOn) VALUES " +
-                    "('FBT1', 'FBTU1', 'FBTG', 'Fbtanya', 'Rao', 1, 2, 'Slow order window', 'N', 'shot.png', @img, '2026-02-10 09:00'), " +
-                    "('FBT2', 'FBTU2', 'FBTG', 'Fbtarun', 'Das', 2, 1, 'Thanks', 'Y', NULL, NULL, '2026-02-12 09:00')", conn);
-                cmd.Parameters.AddWithValue("@img", new byte[] { 1, 2, 3 });
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAFeedBack (sReferenceId, sUserId, sGroupId, sFirstName, sLastName, nCategoryId, nType, sFeedBack, sEmailStatus, sImageName, bImage, dtCreatedOn) VALUES " +
+                "('FBT1', 'FBTU1', 'FBTG', 'Fbtanya', 'Rao', 1, 2, 'Slow order window', 'N', 'shot.png', @p0, '2026-02-10 09:00'), " +
+                "('FBT2', 'FBTU2', 'FBTG', 'Fbtarun', 'Das', 2, 1, 'Thanks', 'Y', NULL, NULL, '2026-02-12 09:00')", new byte[] { 1, 2, 3 });
 
             GenericResponse all = FeedBack.GetFeebackData("admin", "G1", "", "Fbta", "", "", "FBTG", "", "", "10/02/2026", "2026-02-12", 0);
             Assert.True(all.ResponseStatus);

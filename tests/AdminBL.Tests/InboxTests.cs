@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -36,15 +35,9 @@ namespace AdminBL.Tests
         {
             new Inbox(strConn) { SubCategoryName = "IBT Orders" }.InsertUpdateSubCategory("");
             int nSubject = SubjectId("IBT Orders");
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAAdminMail (sClientId, sGroupId, sClientName, nSubCategoryId, sRefNo, sContent, dtSentDate) VALUES " +
-                    "('IBTC1', 'IBTG', 'Ibt Client', @s, 'IBT-R1', 'Order not placed', '2026-04-01 10:00'), " +
-                    "('IBTC1', 'IBTG', 'Ibt Client', @s, 'IBT-R2', 'Order rejected', '2026-04-02 10:00')", conn);
-                cmd.Parameters.AddWithValue("@s", nSubject);
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAAdminMail (sClientId, sGroupId, sClientName, nSubCategoryId, sRefNo, sContent, dtSentDate) VALUES " +
+                "('IBTC1', 'IBTG', 'Ibt Client', @p0, 'IBT-R1', 'Order not placed', '2026-04-01 10:00'), " +
+                "('IBTC1', 'IBTG', 'Ibt Client', @p0, 'IBT-R2', 'Order rejected', '2026-04-02 10:00')", nSubject);
 
             Inbox inbox = new Inbox(strConn);
             Assert.True(inbox.GetAdminMailDetails(0, "IBTC1", "G1", "", "M1", "IBTG", "01/04/2026", "2026-04-02", "").ResponseStatus);

@@ -35,7 +35,7 @@ namespace AdminBL.Tests
             Assert.Equal("Group id is not provided | Phone no. should not be more than 20 characters | ", rows[3]["sErrorMessage"]);
             Assert.Equal("User Id & Group Id is not provided please provide atleast Group Id | Atleast one contact no should be provide | Group id is not provided | ", rows[4]["sErrorMessage"]);
 
-            DataTable saved = ScripTests.Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT sUserId, sRMNumber, sBranchNumber FROM tbl_WAMemberContactDetails WHERE sGroupId = 'MCUG1' ORDER BY sUserId");
+            DataTable saved = TestDb.Table(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT sUserId, sRMNumber, sBranchNumber FROM tbl_WAMemberContactDetails WHERE sGroupId = 'MCUG1' ORDER BY sUserId");
             Assert.Equal(2, saved.Rows.Count);
             Assert.Equal("+918001234567", saved.Rows[0]["sBranchNumber"]);
             Assert.Equal("9876543210", saved.Rows[1]["sRMNumber"]);

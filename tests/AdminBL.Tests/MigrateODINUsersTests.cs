@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -14,22 +13,10 @@ namespace AdminBL.Tests
     {
         private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
 
-        private static object Sql(string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand(strSql, conn);
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                return cmd.ExecuteScalar();
-            }
-        }
-
         // A manager whose database is the stand-in odin, logged in as odinmgr.
         private static void AddManager(string strIP)
         {
-            Sql("INSERT INTO tbl_WAOdinManagerSettings (sManagerIP, sStatus, sDBIP, sDBName, sDBLoginId, sDBPassword, sMode) " +
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAOdinManagerSettings (sManagerIP, sStatus, sDBIP, sDBName, sDBLoginId, sDBPassword, sMode) " +
                 "VALUES (@p0, 'Y', '127.0.0.1', 'odin', 'odinmgr', 'fkIoInc2ZsA=', 'ACTIVE')", strIP);
         }
 
@@ -46,7 +33,7 @@ namespace AdminBL.Tests
             GenericResponse first = MigrateODINUsers.Migrate(strConn, "10.13.0.1", "901", 'N', 'N', 'Y', 'Y', 'N', "LMIG1", "LTXN1");
             Assert.True(first.ResponseStatus);
             Assert.Equal(2, Convert.ToInt32(first.ResponseDataset.Tables[1].Rows[0]["nCount"]));
-            Assert.Equal("Bala Iyer", Sql("SELECT sName FROM tbl_WAODINUsers WHERE sUserId = 'L901B' AND sManagerIP = '10.13.0.1'"));
+            Assert.Equal("Bala Iyer", TestDb.Scalar(strConn, "SELECT sName FROM tbl_WAODINUsers WHERE sUserId = 'L901B' AND sManagerIP = '10.13.0.1'"));
 
             DataRow manager = ((DataTable)MigrateODINUsers.GetManagerDetails(strConn, "10.13.0.1", "901").ResponseObject).Rows.Cast<DataRow>().Single();
             Assert.Equal("COMPLETED", manager["sMigrationStatus"]);
@@ -62,10 +49,10 @@ namespace AdminBL.Tests
         {
             AddManager("10.13.0.2");
             Assert.True(MigrateODINUsers.MigrateSelected(strConn, "10.13.0.2", 'Y', "LMIG2", "902", "LTXN3", 'Y').ResponseStatus);
-            Assert.Equal(GenericMethods.ConvertODINPwdToBytes("Pass@902a"), (byte[])Sql("SELECT sODINPassword FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902A' AND sEnteredBy = 'LMIG2'"));
-            Assert.Equal(GenericMethods.Compress("chitra.sen@example.com"), (byte[])Sql("SELECT sEmail FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902A' AND sEnteredBy = 'LMIG2'"));
-            Assert.Equal(GenericMethods.Compress("0331234502"), (byte[])Sql("SELECT sTelephoneNo FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902A' AND sEnteredBy = 'LMIG2'"));
-            Assert.Equal("LTXN3", Sql("SELECT sTransactionId FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902C' AND sEnteredBy = 'LMIG2'"));
+            Assert.Equal(GenericMethods.ConvertODINPwdToBytes("Pass@902a"), (byte[])TestDb.Scalar(strConn, "SELECT sODINPassword FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902A' AND sEnteredBy = 'LMIG2'"));
+            Assert.Equal(GenericMethods.Compress("chitra.sen@example.com"), (byte[])TestDb.Scalar(strConn, "SELECT sEmail FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902A' AND sEnteredBy = 'LMIG2'"));
+            Assert.Equal(GenericMethods.Compress("0331234502"), (byte[])TestDb.Scalar(strConn, "SELECT sTelephoneNo FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902A' AND sEnteredBy = 'LMIG2'"));
+            Assert.Equal("LTXN3", TestDb.Scalar(strConn, "SELECT sTransactionId FROM tbl_WABulkMigratedODINUsers WHERE sUserId = 'L902C' AND sEnteredBy = 'LMIG2'"));
 
             DataTable staged = (DataTable)MigrateODINUsers.GetMigrateSelectedUserList(strConn, "10.13.0.2", "902", "L902", "", "LMIG2").ResponseObject;
             Assert.Equal(new[] { "L902A", "L902B", "L902C" }, staged.Rows.Cast<DataRow>().Select(r => (string)r["sUserId"]));
@@ -74,9 +61,9 @@ namespace AdminBL.Tests
             Assert.True(picked.ResponseStatus);
             Assert.Equal("LTXN3", picked.ResponseObject);
             Assert.Equal(2, Convert.ToInt32(picked.ResponseDataset.Tables[1].Rows[0]["nCount"]));
-            Assert.Equal("D902N", Sql("SELECT sDealerCode FROM tbl_WAODINUsers WHERE sUserId = 'L902C'"));
-            Assert.Equal("APP1", Sql("SELECT sAppId FROM tbl_WAUserSSODetails WHERE sUserId = 'L902A'"));
-            Assert.Null(Sql("SELECT sUserId FROM tbl_WAODINUsers WHERE sUserId = 'L902B'"));
+            Assert.Equal("D902N", TestDb.Scalar(strConn, "SELECT sDealerCode FROM tbl_WAODINUsers WHERE sUserId = 'L902C'"));
+            Assert.Equal("APP1", TestDb.Scalar(strConn, "SELECT sAppId FROM tbl_WAUserSSODetails WHERE sUserId = 'L902A'"));
+            Assert.Null(TestDb.Scalar(strConn, "SELECT sUserId FROM tbl_WAODINUsers WHERE sUserId = 'L902B'"));
 
             GenericResponse rest = MigrateList("ALL", "10.13.0.2", "902", 'N', "LMIG2", "LTXN4", 'Y');
             DataTable users = rest.ResponseDataset.Tables[1];
@@ -105,7 +92,7 @@ namespace AdminBL.Tests
             GenericResponse single = MigrateList("ALL", "10.13.0.4", "903", 'N', "LMIG3", "LTXN7", 'Y');
             Assert.False(single.ResponseStatus);
             Assert.Equal("Manager IP= 10.13.0.4,User= L903A,Error Message= User belongs to Manager IP 10.13.0.3", single.Messages.Single());
-            Assert.Equal("10.13.0.3", Sql("SELECT sManagerIP FROM tbl_WAODINUsers WHERE sUserId = 'L903A'"));
+            Assert.Equal("10.13.0.3", TestDb.Scalar(strConn, "SELECT sManagerIP FROM tbl_WAODINUsers WHERE sUserId = 'L903A'"));
         }
 
         [Fact]
@@ -135,7 +122,7 @@ namespace AdminBL.Tests
             Assert.Equal("Hari Nair", migrated.ResponseDataset.Tables[1].Rows[0]["sName"]);
 
             MigrateODINUsers.TruncateBulkMigratedUserData(strConn);
-            Assert.Equal(0L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM tbl_WABulkMigratedODINUsers")));
+            Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strConn, "SELECT COUNT(*) FROM tbl_WABulkMigratedODINUsers")));
         }
     }
 }

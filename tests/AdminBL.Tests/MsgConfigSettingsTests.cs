@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -30,13 +29,7 @@ namespace AdminBL.Tests
         [Fact]
         public void UpdateMsgMaster_SavesTextsMsgManagerReads_OrNothing()
         {
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAMsgMaster (nProductId, sMsgCode, sMsgText) VALUES (1, @code, 'old')", conn);
-                cmd.Parameters.AddWithValue("@code", "MCS1");
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAMsgMaster (nProductId, sMsgCode, sMsgText) VALUES (1, @p0, 'old')", "MCS1");
             GenericResponse saved = Save("1", "<MsgMaster><Msg sMsgCode=\"MCS1\" sMsgText=\"Orders &amp; trades saved\"/></MsgMaster>");
             Assert.True(saved.ResponseStatus);
             Assert.Equal("Record saved successfully", saved.Messages[0]);

@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -14,14 +13,10 @@ namespace AdminBL.Tests
         [Fact]
         public void Recommendation_HistoryOrdersAndExecution()
         {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                new MySqlCommand("INSERT INTO tbl_MURecoMaster (sRecoId, sMasterRecoId, sScripName, sBuySell, nPrice, nQuantity, dtCreatedOn) VALUES " +
-                    "('RCT1', 'RCTM', 'ABC', 'B', 100, 10, '2026-01-01 10:00'), ('RCT2', 'RCTM', 'ABC', 'B', 105, 10, '2026-01-01 11:00')", conn).ExecuteNonQuery();
-                new MySqlCommand("INSERT INTO tbl_MURecoOrders (sRecoId, sClientId, nQuantity, nTradedQty, sOrderStatus) VALUES ('RCT2', 'RCTC1', 10, 4, 'PARTIAL')", conn).ExecuteNonQuery();
-                new MySqlCommand("INSERT INTO tbl_MURecoOrdersHistory (sRecoId, sClientId, nQuantity, nTradedQty, sOrderStatus) VALUES ('RCT1', 'RCTC1', 5, 5, 'TRADED')", conn).ExecuteNonQuery();
-            }
+            TestDb.Execute(strConn, "INSERT INTO tbl_MURecoMaster (sRecoId, sMasterRecoId, sScripName, sBuySell, nPrice, nQuantity, dtCreatedOn) VALUES " +
+                "('RCT1', 'RCTM', 'ABC', 'B', 100, 10, '2026-01-01 10:00'), ('RCT2', 'RCTM', 'ABC', 'B', 105, 10, '2026-01-01 11:00')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_MURecoOrders (sRecoId, sClientId, nQuantity, nTradedQty, sOrderStatus) VALUES ('RCT2', 'RCTC1', 10, 4, 'PARTIAL')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_MURecoOrdersHistory (sRecoId, sClientId, nQuantity, nTradedQty, sOrderStatus) VALUES ('RCT1', 'RCTC1', 5, 5, 'TRADED')");
 
             DataTable history = Recommendation.GetRecoHistory("RCT2", strConn).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "RCT1", "RCT2" }, history.Rows.Cast<DataRow>().Select(r => (string)r["sRecoId"]));

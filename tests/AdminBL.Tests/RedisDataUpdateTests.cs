@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -10,21 +9,12 @@ namespace AdminBL.Tests
 {
     public class RedisDataUpdateTests
     {
-        private static object Sql(string strSql, int nId)
-        {
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand(strSql, conn);
-                cmd.Parameters.AddWithValue("@id", nId);
-                return cmd.ExecuteScalar();
-            }
-        }
+        private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
 
         private static void AddProfile(int nId, string strLayout)
         {
-            Sql("INSERT INTO tbl_WAColumnProfile VALUES (@id, 'RDU test', '" + strLayout + "');" +
-                "INSERT INTO tbl_WAColumnMaster (nColumnProfileId, sColumnId, sColumnName, sDisplayName, cIsDefault, nColumnWidth, nSequence) VALUES (@id, 'RDU_X', 'X', 'Col X', 'Y', 55, 1), (@id, 'RDU_Y', 'Y', 'Col Y', 'N', 65, 2)", nId);
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAColumnProfile VALUES (@p0, 'RDU test', @p1);" +
+                "INSERT INTO tbl_WAColumnMaster (nColumnProfileId, sColumnId, sColumnName, sDisplayName, cIsDefault, nColumnWidth, nSequence) VALUES (@p0, 'RDU_X', 'X', 'Col X', 'Y', 55, 1), (@p0, 'RDU_Y', 'Y', 'Col Y', 'N', 65, 2)", nId, strLayout);
         }
 
         private static JToken Cached(string strRoute)
@@ -80,7 +70,7 @@ namespace AdminBL.Tests
             GenericResponse refused = RedisDataUpdate.SyncColumnTemplatesData("WADefaultColumnTemplate", "9403", objData, true, "RDUTYPE/extra");
             Assert.False(refused.ResponseStatus);
             Assert.Equal("Failed to sync data in redis for Method: WADefaultColumnTemplate  ColProfId/UserId: 9403", refused.Messages[0]);
-            Assert.Equal(1L, Sql("SELECT COUNT(*) FROM tbl_WAFailedCacheRequest WHERE sUrl LIKE '%RDUTYPE/extra' AND sRequestBody LIKE '%9403%' AND @id = 0", 0));
+            Assert.Equal(1L, TestDb.Scalar(strConn, "SELECT COUNT(*) FROM tbl_WAFailedCacheRequest WHERE sUrl LIKE '%RDUTYPE/extra' AND sRequestBody LIKE '%9403%'"));
 
             Assert.True(RedisDataUpdate.SyncColumnTemplatesData("WADefaultColumnTemplate", "9403", objData, false, "RDUTYPE").ResponseStatus);
             Assert.Equal("RDU_X", (string)Cached("WADefaultColumnTemplate/9403/RDUTYPE")["sColumnPreference"]);

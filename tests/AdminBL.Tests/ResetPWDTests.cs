@@ -1,6 +1,5 @@
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -9,21 +8,10 @@ namespace AdminBL.Tests
     {
         private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
 
-        private static void Sql(string strSql, string strValue)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand(strSql, conn);
-                cmd.Parameters.AddWithValue("@v", strValue);
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         [Fact]
         public void SubmitResetPWD_ResetsAKnownUserOnly()
         {
-            Sql("INSERT INTO tbl_WAAdminUsers (sUserId, sGroupId, sFName, sLName, sEmail) VALUES (@v, 'RPG', ' Ravi ', 'Pai', 'rp@example.com')", "RP_USER");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAAdminUsers (sUserId, sGroupId, sFName, sLName, sEmail) VALUES (@p0, 'RPG', ' Ravi ', 'Pai', 'rp@example.com')", "RP_USER");
             ResetPWD reset = new ResetPWD(strConn) { UserId = "RP_USER", LastModifiedBy = "RP_ADMIN" };
             Assert.True(reset.GetUserdetailsForResetPWD().ResponseStatus);
             Assert.Equal("RPG", reset.GroupId);
@@ -44,14 +32,14 @@ namespace AdminBL.Tests
         {
             ResetPWD reset = new ResetPWD(strConn);
             Assert.Equal("", reset.GetDefaultPassword());
-            Sql("UPDATE tbl_WADefaultPassword SET sPassword = @v", GenericMethods.EncryptPassword("Def@ult1"));
+            TestDb.Execute(strConn, "UPDATE tbl_WADefaultPassword SET sPassword = @p0", GenericMethods.EncryptPassword("Def@ult1"));
             try
             {
                 Assert.Equal("Def@ult1", reset.GetDefaultPassword());
             }
             finally
             {
-                Sql("UPDATE tbl_WADefaultPassword SET sPassword = @v", "");
+                TestDb.Execute(strConn, "UPDATE tbl_WADefaultPassword SET sPassword = @p0", "");
             }
         }
     }

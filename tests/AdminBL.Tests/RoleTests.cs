@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -82,14 +81,8 @@ namespace AdminBL.Tests
             Assert.Equal("Y", details.Tables[0].Rows[0]["sECipherFlag"]);
             Assert.Contains(details.Tables[1].Rows.Cast<DataRow>(), r => (string)r["sValChange"] == "RT rules changed");
 
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WAECipherLogs (sUserId, sGroupId, sUniqueId, sLogText, dtLogDate) VALUES (@u, 'G1', 'RTDEV', 'enciphered', @d)", conn);
-                cmd.Parameters.AddWithValue("@u", "RTUSER");
-                cmd.Parameters.AddWithValue("@d", new System.DateTime(2026, 3, 10, 15, 0, 0));
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAECipherLogs (sUserId, sGroupId, sUniqueId, sLogText, dtLogDate) VALUES (@p0, 'G1', 'RTDEV', 'enciphered', @p1)",
+                "RTUSER", new System.DateTime(2026, 3, 10, 15, 0, 0));
             Assert.Single(role.GetECipherLogs("RTUSER", "RTDEV", "10/03/2026", "10/03/2026", "admin", "G1").Tables[0].Rows);
             Assert.Empty(role.GetECipherLogs("RTUSER", "", "2026-03-11", "", "admin", "G1").Tables[0].Rows);
         }

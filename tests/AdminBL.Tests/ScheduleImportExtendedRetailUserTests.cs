@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -13,17 +12,6 @@ namespace AdminBL.Tests
     {
         private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
         private const string Header = "ClientId,ClientName,Email,Mobile,PAN,BranchId,Products";
-
-        private static object Scalar(string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand(strSql, conn);
-                for (int i = 0; i < arrValues.Length; i++) cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                return cmd.ExecuteScalar();
-            }
-        }
 
         private static void Branch(string strId)
         {
@@ -80,10 +68,10 @@ namespace AdminBL.Tests
 
             // The saved user: the admin's group, the default products, an encrypted password that
             // was mailed, and the branch mapping.
-            Assert.Equal("HO|100|SIPAA1234A|Y", Scalar("SELECT CONCAT_WS('|', sGroupId, sProductsAllowed, sPANNo, cPwdSent) FROM tbl_WAUserMaster WHERE sUserId = 'SIU02'"));
-            Assert.Equal(10, GenericMethods.DecryptPassword((string)Scalar("SELECT sPassword FROM tbl_WAUserMaster WHERE sUserId = 'SIU02'")).Length);
-            Assert.Equal("SIB1", Scalar("SELECT sBranchId FROM tbl_WAClientBranchMapping WHERE sUserId = 'SIU04'"));
-            Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM tbl_WAUserMaster WHERE sUserId IN ('SIU01', 'SIU03')"));
+            Assert.Equal("HO|100|SIPAA1234A|Y", TestDb.Scalar(strConn, "SELECT CONCAT_WS('|', sGroupId, sProductsAllowed, sPANNo, cPwdSent) FROM tbl_WAUserMaster WHERE sUserId = 'SIU02'"));
+            Assert.Equal(10, GenericMethods.DecryptPassword((string)TestDb.Scalar(strConn, "SELECT sPassword FROM tbl_WAUserMaster WHERE sUserId = 'SIU02'")).Length);
+            Assert.Equal("SIB1", TestDb.Scalar(strConn, "SELECT sBranchId FROM tbl_WAClientBranchMapping WHERE sUserId = 'SIU04'"));
+            Assert.Equal(0L, TestDb.Scalar(strConn, "SELECT COUNT(*) FROM tbl_WAUserMaster WHERE sUserId IN ('SIU01', 'SIU03')"));
         }
 
         [Fact]
@@ -91,7 +79,7 @@ namespace AdminBL.Tests
         {
             Branch("SIB2");
             Branch("SIB3");
-            Scalar("INSERT INTO tbl_WASpecialPAN (sPANNo, sGroupId) VALUES ('SISPL1234S', 'HO')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WASpecialPAN (sPANNo, sGroupId) VALUES ('SISPL1234S', 'HO')");
             bool bRunSucces = false;
             string strRoot = NewRoot();
             GenericResponse first = Run(strRoot, ref bRunSucces, Header,
@@ -103,7 +91,7 @@ namespace AdminBL.Tests
             Assert.Single(Directory.GetFiles(Path.Combine(strRoot, "Success"), "*.csv", SearchOption.AllDirectories));
             Assert.False(Directory.Exists(Path.Combine(strRoot, "Attachment")));
 
-            Scalar("INSERT INTO tbl_WAAdminBranchMapping (sUserId, sBranchId) VALUES ('CHIEF', 'SIB2')");
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAAdminBranchMapping (sUserId, sBranchId) VALUES ('CHIEF', 'SIB2')");
             try
             {
                 GenericResponse second = Run(NewRoot(), ref bRunSucces, Header,
@@ -114,11 +102,11 @@ namespace AdminBL.Tests
                     "SIU10,Other Branch,ten@adminbl.test,,SIPHH1234H,SIB3,100");
                 Assert.Equal(new[] { "PAN belongs to another user", "ClientId already exists", "Products 1111 exceed those of CHIEF", "Branch SIB3 is not mapped to CHIEF" },
                              second.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["Reason"]));
-                Assert.Equal("Second Name", Scalar("SELECT sUserName FROM tbl_WAUserMaster WHERE sUserId = 'SIU05'"));
+                Assert.Equal("Second Name", TestDb.Scalar(strConn, "SELECT sUserName FROM tbl_WAUserMaster WHERE sUserId = 'SIU05'"));
             }
             finally
             {
-                Scalar("DELETE FROM tbl_WAAdminBranchMapping WHERE sUserId = 'CHIEF'");
+                TestDb.Execute(strConn, "DELETE FROM tbl_WAAdminBranchMapping WHERE sUserId = 'CHIEF'");
             }
         }
 
@@ -133,7 +121,7 @@ namespace AdminBL.Tests
             GenericResponse response = Run(strRoot, ref bRunSucces, "ClientId,PAN,ClientName,Email,BranchId", "SIU13,SIPLL1234L,Thirteen,t13@adminbl.test,SIB4");
             Assert.True(response.ResponseStatus);
             Assert.Equal(2, Directory.GetFiles(Path.Combine(strRoot, "Success"), "ExtendedRetailUserUpload*.csv", SearchOption.AllDirectories).Length);
-            Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM tbl_WAUserMaster WHERE sUserId IN ('SIU12', 'SIU13')"));
+            Assert.Equal(2L, TestDb.Scalar(strConn, "SELECT COUNT(*) FROM tbl_WAUserMaster WHERE sUserId IN ('SIU12', 'SIU13')"));
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace AdminBL.Tests
 
         private static DataTable Log(string strEnteredBy)
         {
-            return ScripTests.Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT sTemplateId, sServerIp, sDbName, sStatus, sErrMsg FROM tbl_DefaultProfileScripsLog WHERE sEnteredBy = @p0 ORDER BY sTemplateId", strEnteredBy);
+            return TestDb.Table(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT sTemplateId, sServerIp, sDbName, sStatus, sErrMsg FROM tbl_DefaultProfileScripsLog WHERE sEnteredBy = @p0 ORDER BY sTemplateId", strEnteredBy);
         }
 
         [Fact]
@@ -42,13 +42,13 @@ namespace AdminBL.Tests
         [Fact]
         public void SingleInterface_LoadsEveryTemplateButTheChartTemplate()
         {
-            ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('SMDT1', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL), ('SMDT2', '', NULL), ('DEFAULTCHARTTEMPLATE', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL)");
+            TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('SMDT1', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL), ('SMDT2', '', NULL), ('DEFAULTCHARTTEMPLATE', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL)");
             GenericConfigManager.SINGLEINTERFACE_ACTIVE_STATUS = "ON";
             try
             {
                 GenericResponse response = ScripMasterDetails.SaveProfileDetails(strOC, Profile(9302, 1, 930002), "SMDADMIN2");
                 Assert.Equal(0, response.ResponseCode);
-                Assert.Single(ScripTests.Query(strOC, "SELECT 1 FROM tbl_SystemProfile WHERE nProfileId = 9302").Rows);
+                Assert.Single(TestDb.Table(strOC, "SELECT 1 FROM tbl_SystemProfile WHERE nProfileId = 9302").Rows);
                 DataTable log = Log("SMDADMIN2");
                 Assert.Equal(new[] { "SMDT1:Success", "SMDT2:Fail" }, log.Rows.Cast<DataRow>().Select(r => r["sTemplateId"] + ":" + r["sStatus"]));
                 Assert.Equal("Could not find OC Connection string for DefaultProfile", log.Rows[1]["sErrMsg"]);
@@ -56,7 +56,7 @@ namespace AdminBL.Tests
             finally
             {
                 GenericConfigManager.SINGLEINTERFACE_ACTIVE_STATUS = "OFF";
-                ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates");
+                TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates");
             }
         }
     }

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -25,26 +24,11 @@ namespace AdminBL.Tests
             return DateTime.Today.AddDays(nDays).ToString("ddMMMyyyy", System.Globalization.CultureInfo.InvariantCulture).ToUpper();
         }
 
-        internal static DataTable Query(string strConn, string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            using (MySqlCommand cmd = new MySqlCommand(strSql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                DataTable dt = new DataTable();
-                using (MySqlDataReader reader = cmd.ExecuteReader())
-                    dt.Load(reader);
-                return dt;
-            }
-        }
-
         /// <summary>A contract of the host's scrip master (mapped segment id).</summary>
         internal static void AddScrip(int nSeg, int nToken, string strSymbol, string strInst, int nExpiry = 0, double dStrike = -1,
             string strOpt = "", string strSeries = "", string strISIN = null, int nAsset = 0, int nTradeable = 1)
         {
-            Query(strOdin, "INSERT INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, sInstrumentName, nExpiryDate, nStrikePrice, sOptionType, sISINCode, nAssetToken, nTradeable) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10)",
+            TestDb.Execute(strOdin, "INSERT INTO tbl_ScripMaster (nMarketSegmentId, nToken, sSymbol, sSeries, sInstrumentName, nExpiryDate, nStrikePrice, sOptionType, sISINCode, nAssetToken, nTradeable) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10)",
                 nSeg, nToken, strSymbol, strSeries, strInst, nExpiry, dStrike, strOpt, strISIN, nAsset, nTradeable);
         }
 
@@ -55,7 +39,7 @@ namespace AdminBL.Tests
             if (bScrips) return;
             bScrips = true;
             AddScrip(1, 910001, "SCTREL", "EQUITIES", strSeries: "EQ", strISIN: "INE0SCT00001");
-            Query(strOdin, "UPDATE tbl_ScripMaster SET sSecurityDesc = 'SCT Refineries Ltd', nFIIFlag = 1, sGlobalNormalFlag = '1', nSPOS = 12, nSPOSType = 12 WHERE nToken = 910001");
+            TestDb.Execute(strOdin, "UPDATE tbl_ScripMaster SET sSecurityDesc = 'SCT Refineries Ltd', nFIIFlag = 1, sGlobalNormalFlag = '1', nSPOS = 12, nSPOSType = 12 WHERE nToken = 910001");
             AddScrip(2, 910002, "SCTNIF", "OPTIDX", Expiry(10), 22000, "CE", nAsset: 910000);
             AddScrip(2, 910003, "SCTNIF", "OPTIDX", Expiry(-1), 22000, "CE", nAsset: 910000);
             AddScrip(2, 910004, "SCTNIF", "FUTIDX", Expiry(10), -1, "XX", nAsset: 910000);
@@ -122,11 +106,11 @@ namespace AdminBL.Tests
             Assert.Empty(Scrip.GetContractInfoData(strOdin, "2", "SCTNIF", ExpiryText(10), "OPTIDX", "23000", "CE").Tables[0].Rows);
             Assert.Equal("SCTNIF", Scrip.GetSecurityInfoData(strOdin, 2, 910002).Tables[0].Rows[0]["sSymbol"]);
 
-            Query(strOdin, "INSERT INTO tbl_ODINBannedSecurity (nMarketSegmentId, nToken) VALUES (2, 910004)");
+            TestDb.Execute(strOdin, "INSERT INTO tbl_ODINBannedSecurity (nMarketSegmentId, nToken) VALUES (2, 910004)");
             Assert.Equal(1, Scrip.GetBannedScripStatus(strOdin, 2, 910004));
             Assert.Equal(0, Scrip.GetBannedScripStatus(strOdin, 2, 910002));
 
-            Query(strOC, "INSERT INTO tbl_OCScripSPOS (nMarketSegmentId, nToken, nTokenSPOS, nSPOSFlag, nPOSFlag) VALUES (1, 910001, 1, 12, 12), (512, 910009, 1, 0, 0)");
+            TestDb.Execute(strOC, "INSERT INTO tbl_OCScripSPOS (nMarketSegmentId, nToken, nTokenSPOS, nSPOSFlag, nPOSFlag) VALUES (1, 910001, 1, 12, 12), (512, 910009, 1, 0, 0)");
             Assert.Equal(3, Scrip.GetMCXSXSPOSStatus(strOC, 1, 910001));
             Assert.Equal(1, Scrip.GetMCXSXSPOSStatus(strOC, 512, 910009));
             Assert.Equal(0, Scrip.GetMCXSXSPOSStatus(strOC, 512, 910008));

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -14,24 +13,12 @@ namespace AdminBL.Tests
     {
         private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
 
-        private static object Sql(string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand(strSql, conn);
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                return cmd.ExecuteScalar();
-            }
-        }
-
         // A user with a 2FA row, optionally known to SSO (enabled) and to the cache service.
         private static void AddUser(string strUserId, bool bSSO, bool bCached)
         {
-            Sql("INSERT INTO tbl_WAUserTokenDetails (sUserId, sGroupId, nLoginAttempts) VALUES (@p0, 'SLAG', 3)", strUserId);
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAUserTokenDetails (sUserId, sGroupId, nLoginAttempts) VALUES (@p0, 'SLAG', 3)", strUserId);
             if (bSSO)
-                Sql("INSERT INTO tbl_WAUserSSODetails VALUES (@p0, 'SLAG', 'SLAAPP', 'SLAINST', 'Y')", strUserId);
+                TestDb.Execute(strConn, "INSERT INTO tbl_WAUserSSODetails VALUES (@p0, 'SLAG', 'SLAAPP', 'SLAINST', 'Y')", strUserId);
             if (bCached)
                 RestClientHelper.Post<NodeResponse>(ConfigManager.CACHE_SERVICE_URL + "saveUserData",
                     new JObject { ["key"] = "SLA:" + strUserId, ["value"] = new JObject { ["UserId"] = strUserId, ["TokenState"] = 0 }.ToString() }, false);
@@ -159,7 +146,7 @@ namespace AdminBL.Tests
             Assert.Equal("SLA terms", settings["sDisclaimer"]);
 
             Assert.False(sla.checkQuestionStatus(nPetId));
-            Sql("INSERT INTO tbl_WAUserTwoFAAnswers VALUES ('SLAU9', @p0, 'Rex')", nPetId);
+            TestDb.Execute(strConn, "INSERT INTO tbl_WAUserTwoFAAnswers VALUES ('SLAU9', @p0, 'Rex')", nPetId);
             Assert.True(sla.checkQuestionStatus(nPetId));
         }
     }

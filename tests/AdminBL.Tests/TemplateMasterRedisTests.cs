@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -24,16 +23,8 @@ namespace AdminBL.Tests
                 strOCSessionRedisURL = "127.0.0.1:6379", JSONData = strJson
             }.SaveTemplateMaster();
             Assert.True(saved.ResponseStatus);
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.ODINCONFIG_CONN_STRING))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO tbl_WALinkTemplateFiles (nLinkTemplateId, nFrontEndType, sPathDotTxt, sPathDotTxt1) VALUES (@id, @fe, @path, @path1)", conn);
-                cmd.Parameters.AddWithValue("@id", nLinkTemplateId);
-                cmd.Parameters.AddWithValue("@fe", nFrontEnd);
-                cmd.Parameters.AddWithValue("@path", "dl/" + nLinkTemplateId + "/path.txt");
-                cmd.Parameters.AddWithValue("@path1", "dl/" + nLinkTemplateId + "/path1.txt");
-                cmd.ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "INSERT INTO tbl_WALinkTemplateFiles (nLinkTemplateId, nFrontEndType, sPathDotTxt, sPathDotTxt1) VALUES (@p0, @p1, @p2, @p3)",
+                nLinkTemplateId, nFrontEnd, "dl/" + nLinkTemplateId + "/path.txt", "dl/" + nLinkTemplateId + "/path1.txt");
         }
 
         private static void WithFlag(string strFlag, System.Action action)

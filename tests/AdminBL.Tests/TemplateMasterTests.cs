@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Xunit;
 
 namespace AdminBL.Tests
@@ -20,11 +19,7 @@ namespace AdminBL.Tests
         [Fact]
         public void SaveTemplateMaster_AddDuplicateEditAndRead()
         {
-            using (MySqlConnection conn = new MySqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            {
-                conn.Open();
-                new MySqlCommand("INSERT INTO tbl_MUNewsCategoryGroupMapping VALUES (7, 'TMTG'), (3, 'TMTG')", conn).ExecuteNonQuery();
-            }
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_MUNewsCategoryGroupMapping VALUES (7, 'TMTG'), (3, 'TMTG')");
             GenericResponse added = Template("TMT1").SaveTemplateMaster();
             Assert.True(added.ResponseStatus);
             Assert.Equal("Record saved successfully", added.Messages[0]);

@@ -23,17 +23,17 @@ namespace AdminBL.Tests
 
         private static DataTable Feed(string strIndex)
         {
-            return ScripTests.Query(strFeed, "SELECT nToken FROM tbl_IndexConstituents WHERE sIndexName = @p0 ORDER BY nToken", strIndex);
+            return TestDb.Table(strFeed, "SELECT nToken FROM tbl_IndexConstituents WHERE sIndexName = @p0 ORDER BY nToken", strIndex);
         }
 
         private static DataTable Log(string strEnteredBy)
         {
-            return ScripTests.Query(strWA, "SELECT sTemplateId, sServerIp, sDbName, sStatus, sErrMsg FROM tbl_PHOENIXUploadUtilityLog WHERE sEnteredBy = @p0 ORDER BY sTemplateId", strEnteredBy);
+            return TestDb.Table(strWA, "SELECT sTemplateId, sServerIp, sDbName, sStatus, sErrMsg FROM tbl_PHOENIXUploadUtilityLog WHERE sEnteredBy = @p0 ORDER BY sTemplateId", strEnteredBy);
         }
 
         private static void Flag(string strValue)
         {
-            ScripTests.Query(strWA, "UPDATE tbl_ApplicationConfig SET sParamValue = @p0 WHERE sParamName = 'CONST_SINGLE_USER_INTERFACE_FLAG'", strValue);
+            TestDb.Execute(strWA, "UPDATE tbl_ApplicationConfig SET sParamValue = @p0 WHERE sParamName = 'CONST_SINGLE_USER_INTERFACE_FLAG'", strValue);
         }
 
         [Fact]
@@ -63,7 +63,7 @@ namespace AdminBL.Tests
             ScripTests.AddScrip(32, 920021, "UIXGOLD", "FUTCOM", ScripTests.Expiry(5));
             ScripTests.AddScrip(32, 920022, "UIXGOLD", "FUTCOM", ScripTests.Expiry(35));
             Flag("on");
-            ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('UIXT1', NULL, 'Server=127.0.0.1;Uid=adminbl;Database=odinfeed;Pwd=adminbl'), ('UIXT2', NULL, '')");
+            TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('UIXT1', NULL, 'Server=127.0.0.1;Uid=adminbl;Database=odinfeed;Pwd=adminbl'), ('UIXT2', NULL, '')");
             try
             {
                 DataSet bse = UploadIndex.GetScripDetails(8, "920011,920019").ResponseDataset;
@@ -89,7 +89,7 @@ namespace AdminBL.Tests
             finally
             {
                 Flag("OFF");
-                ScripTests.Query(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates");
+                TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates");
             }
         }
     }

@@ -6,7 +6,6 @@ using System.Web;
 using System.Web.Hosting;
 using LORVETRO.AdminBL;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -32,7 +31,7 @@ namespace AdminBL.Tests
             // latter as user UDFU1's template.
             Assert.True(UserMigrationTemplate.InsertUpdateMigrationTemplate("A", 0, "MIG", "ops@adminbl.test", 0, false, false, false, false,
                 false, false, true, true, "10.14.0.1,10.14.0.2", "904,905", "UDF", false, false).ResponseStatus);
-            UserDataFetcherTests.Sql(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAOdinManagerSettings (sManagerIP, sStatus, sDBIP, sDBName, " +
+            TestDb.Execute(GenericConfigManager.WEBADMIN_CONN_STRING, "INSERT INTO tbl_WAOdinManagerSettings (sManagerIP, sStatus, sDBIP, sDBName, " +
                 "sDBLoginId, sDBPassword, sMode) VALUES ('10.14.0.1', 'Y', '127.0.0.1', 'odin', 'odinmgr', 'fkIoInc2ZsA=', 'ACTIVE')");
             TemplateMasterRedisTests.AddTemplate("UDF1", 9601, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"UDF-MID1\",\"OMSRedisPassword\":\"pw1\"}");
             TemplateMasterRedisTests.AddTemplate("UDF2", 9602, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"UDF-MID2\",\"OMSRedisPassword\":\"pw2\"}");
@@ -145,21 +144,9 @@ namespace AdminBL.Tests
             this.objWeb = objWeb;
         }
 
-        internal static object Sql(string strConn, string strSql, params object[] arrValues)
-        {
-            using (MySqlConnection conn = new MySqlConnection(strConn))
-            {
-                conn.Open();
-                MySqlCommand cmd = new MySqlCommand(strSql, conn);
-                for (int i = 0; i < arrValues.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, arrValues[i]);
-                return cmd.ExecuteScalar();
-            }
-        }
-
         private static object User(string strColumn, string strUserId)
         {
-            return Sql(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT " + strColumn + " FROM tbl_WAODINUsers WHERE sUserId = @p0", strUserId);
+            return TestDb.Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT " + strColumn + " FROM tbl_WAODINUsers WHERE sUserId = @p0", strUserId);
         }
 
         // A front-office user of manager 10.14.0.2 as the front office posts it.
@@ -237,7 +224,7 @@ namespace AdminBL.Tests
             Assert.True((bool)synced["ResponseStatus"], synced.ToString());
             string strTxn = (string)synced["ResponseObject"];
             Assert.StartsWith("CHIEF_", strTxn);
-            Assert.Equal(1, Sql(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT nStatus FROM tbl_WAUserMigrationControl WHERE sTransactionId = @p0 AND sManagerIP = '10.14.0.1'", strTxn));
+            Assert.Equal(1, TestDb.Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT nStatus FROM tbl_WAUserMigrationControl WHERE sTransactionId = @p0 AND sManagerIP = '10.14.0.1'", strTxn));
 
             JObject unknown = objWeb.Post("SyncManagerData", new { ManagerIP = "10.14.9.9" });
             Assert.False((bool)unknown["ResponseStatus"]);
