@@ -62,8 +62,8 @@ namespace LORVETRO.AdminBL
                         string templateId = dsTemplateId.Tables[0].Rows[0]["sTemplateId"].ToString();
                         // FEType must parse as an integer here; an empty or non-numeric value
                         // throws and is reported through the catch below as a general processing
-                        // error. A time not sent goes as "", the local look-up's "none".
-                        var templateDetails = TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache(templateId, Convert.ToInt32(sFEType), sLastUpdateTime ?? string.Empty);
+                        // error.
+                        var templateDetails = TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache(templateId, Convert.ToInt32(sFEType), sLastUpdateTime);
                         if (templateDetails != null)
                         {
                             objResponse.ResponseStatus = true;
