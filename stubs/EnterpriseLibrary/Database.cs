@@ -64,22 +64,30 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                     return cmd.ExecuteNonQuery();
                 // SQL Server answers -1 for a procedure in which no INSERT, UPDATE or DELETE ran;
                 // MariaDB reports 0 for such a CALL, so the session's write counters tell.
-                long nWrites = CountWrites(cmd.Connection);
+                long nWrites = Convert.ToInt64(ReadWriteCounters(cmd.Connection)[1]);
                 int nRows = cmd.ExecuteNonQuery();
                 // A procedure says SET NOCOUNT ON with SET @NOCOUNT = 1: -1 whatever it wrote.
-                using (MySqlCommand objCheck = new MySqlCommand("SELECT @NOCOUNT; SET @NOCOUNT = NULL", (MySqlConnection)cmd.Connection, (MySqlTransaction)cmd.Transaction))
-                    if (Convert.ToString(objCheck.ExecuteScalar()) == "1")
-                        return -1;
-                return CountWrites(cmd.Connection) == nWrites ? -1 : nRows;
+                object[] arrAfter = ReadWriteCounters(cmd.Connection);
+                if (Convert.ToString(arrAfter[0]) == "1")
+                    return -1;
+                return Convert.ToInt64(arrAfter[1]) == nWrites ? -1 : nRows;
             });
         }
 
-        private static long CountWrites(DbConnection conn)
+        /// <summary>
+        /// The session's @NOCOUNT and the sum of its INSERT, UPDATE, DELETE and REPLACE counters.
+        /// Each call runs on a connection of its own, so @NOCOUNT starts unset.
+        /// </summary>
+        private static object[] ReadWriteCounters(DbConnection conn)
         {
-            using (MySqlCommand cmd = new MySqlCommand("SELECT SUM(VARIABLE_VALUE) FROM information_schema.SESSION_STATUS WHERE VARIABLE_NAME IN "
+            using (MySqlCommand cmd = new MySqlCommand("SELECT @NOCOUNT, SUM(VARIABLE_VALUE) FROM information_schema.SESSION_STATUS WHERE VARIABLE_NAME IN "
                 + "('COM_INSERT', 'COM_INSERT_SELECT', 'COM_UPDATE', 'COM_UPDATE_MULTI', 'COM_DELETE', 'COM_DELETE_MULTI', 'COM_REPLACE', 'COM_REPLACE_SELECT')",
                 (MySqlConnection)conn))
-                return Convert.ToInt64(cmd.ExecuteScalar());
+            using (MySqlDataReader reader = cmd.ExecuteReader())
+            {
+                reader.Read();
+                return new[] { reader.GetValue(0), reader.GetValue(1) };
+            }
         }
 
         public object ExecuteScalar(string strProcName, params object[] arrValues)
