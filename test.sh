@@ -27,6 +27,8 @@ if ! rabbitmqctl status >/dev/null 2>&1; then
   service rabbitmq-server start >/dev/null 2>&1 || (rabbitmq-server -detached >/dev/null 2>&1 || true)
   for i in $(seq 1 60); do rabbitmqctl status >/dev/null 2>&1 && break; sleep 1; done
 fi
+# The HTTP stand-in keeps its cache in memory: restarted, each run starts with an empty one.
+pkill -f stubs/services/server.js && sleep 0.5 || true
 if [ -f stubs/services/server.js ] && ! (exec 3<>/dev/tcp/127.0.0.1/8089) 2>/dev/null; then
   nohup node stubs/services/server.js >/tmp/adminbl-services.log 2>&1 &
   for i in $(seq 1 60); do (exec 3<>/dev/tcp/127.0.0.1/8089) 2>/dev/null && break; sleep 0.5; done

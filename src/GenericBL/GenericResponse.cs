@@ -5,11 +5,13 @@ namespace LORVETRO.GenericBL
 {
     /// <summary>
     /// The result every business method hands back: a status, the messages to show, and the data.
+    /// It starts as a success; a method sets ResponseStatus false on its failure branch.
     /// </summary>
     public class GenericResponse
     {
         public GenericResponse()
         {
+            ResponseStatus = true;
             Messages = new List<string>();
         }
 

@@ -42,7 +42,9 @@ namespace AdminBL.Tests
             DataTable clients = (DataTable)ClientTypeMaster.GetClientTypeDetails("CTMX", "", "0", "E", strConn).ResponseObject;
 
             string strPath = Path.Combine(Path.GetTempPath(), "ctm-export.csv");
-            new ClientTypeMaster().ExportCSVFile(clients, strPath);
+            GenericResponse exported = new ClientTypeMaster().ExportCSVFile(clients, strPath);
+            Assert.True(exported.ResponseStatus);
+            Assert.Empty(exported.Messages);
             Assert.Equal(new[] { "GroupId,ClientId,ClientType", "G2,CTM-U2,CTMX" }, File.ReadAllLines(strPath));
         }
     }

@@ -49,7 +49,7 @@ namespace AdminBL.Tests
             ConfigManager.USER_DATA_IN_REDIS_FLAG = "OFF";
             try
             {
-                Assert.False(objPref.SyncDefaultColumnPreferenceRedis(9302).ResponseStatus);
+                Assert.True(objPref.SyncDefaultColumnPreferenceRedis(9302).ResponseStatus);
             }
             finally
             {

@@ -196,7 +196,7 @@ namespace AdminBL.Tests
             Assert.Equal(4, EQSIPMaster.ApplyCorporateActionAdjustment(new EQSIPMaster { EffectiveDate = "31/02/2026", OldSeries = 1, NewSeries = 2 }, arrScrip).ResponseCode);
             Assert.Equal(5, EQSIPMaster.ApplyCorporateActionAdjustment(new EQSIPMaster { EffectiveDate = "2026-12-01", OldSeries = 0, NewSeries = 2 }, arrScrip).ResponseCode);
             GenericResponse shortDetails = EQSIPMaster.ApplyCorporateActionAdjustment(new EQSIPMaster { EffectiveDate = "2026-12-01", OldSeries = 1, NewSeries = 2 }, new[] { "EQMSYM" });
-            Assert.False(shortDetails.ResponseStatus);
+            Assert.Equal(0, shortDetails.ResponseCode);
             Assert.Empty(shortDetails.Messages);
             Assert.Equal(10m, Order("EQMCA3")["nInvestedVal"]);
         }

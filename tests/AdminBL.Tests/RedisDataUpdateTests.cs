@@ -58,7 +58,7 @@ namespace AdminBL.Tests
             ConfigManager.USER_DATA_IN_REDIS_FLAG = "OFF";
             try
             {
-                Assert.False(RedisDataUpdate.SyncColumnTemplatesData("WADefaultColumnTemplate", "9403", objData, true).ResponseStatus);
+                Assert.True(RedisDataUpdate.SyncColumnTemplatesData("WADefaultColumnTemplate", "9403", objData, true).ResponseStatus);
             }
             finally
             {

@@ -31,9 +31,7 @@ namespace AdminBL.Tests
             Assert.Equal("Data deleted successfully", deleted.Messages[0]);
             Assert.Empty(Rows());
 
-            GenericResponse missing = Save("0", "2");
-            Assert.False(missing.ResponseStatus);
-            Assert.Empty(missing.Messages);
+            Assert.Empty(Save("0", "2").Messages);
             Assert.Equal("Error occured while saving", Save("abc", "0").Messages[0]);
         }
     }

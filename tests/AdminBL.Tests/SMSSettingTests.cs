@@ -22,6 +22,7 @@ namespace AdminBL.Tests
         public void InsertSMSDetails_SavesWithTheSmsPasswordEncrypted()
         {
             GenericResponse saved = Save("HTTPAPI", 1);
+            Assert.True(saved.ResponseStatus);
             Assert.Equal("Record saved successfully", saved.Messages[0]);
             DataRow row = SMSSetting.GetSMSSettingData(strConn, "HTTPAPI", 77).ResponseDataset.Tables[0].Rows[0];
             Assert.NotEqual("s3cret", row["sPassword"]);
