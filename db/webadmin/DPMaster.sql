@@ -33,14 +33,6 @@ CREATE TABLE tbl_WADPClientMapping (
   PRIMARY KEY (sClientBenefId, nExchange)
 );
 
-CREATE TABLE tbl_WAUserList (
-  sUserId VARCHAR(50) NOT NULL PRIMARY KEY,
-  sUserName VARCHAR(100) NULL,
-  sGroupId VARCHAR(50) NULL,
-  sEmailId VARCHAR(100) NULL,
-  nStatus INT NOT NULL DEFAULT 1
-);
-
 DELIMITER //
 
 -- Status filter: 0 all, 1 active, 2 inactive. p_sBenId keeps the DPs a matching beneficiary id is mapped to.
@@ -103,16 +95,16 @@ BEGIN
   ORDER BY m.sDPId, m.sClientBenefId;
 END //
 
--- Mode A lists users of every status, any other mode the active ones; empty filters match all.
+-- The users of tbl_WAUserMaster (ScheduleImportExtendedRetailUser.sql); it keeps no status, so every
+-- user is active (nStatus 1) in any mode. Empty filters match all.
 CREATE PROCEDURE stp_GetUserList(IN p_sMode VARCHAR(5), IN p_sUserIdLike VARCHAR(50), IN p_sUserName VARCHAR(100),
   IN p_sGroupId VARCHAR(50), IN p_sEmailId VARCHAR(100), IN p_sUserId VARCHAR(50))
 BEGIN
-  SELECT sUserId, sUserName, sGroupId, sEmailId, nStatus FROM tbl_WAUserList
-  WHERE (p_sMode = 'A' OR nStatus = 1)
-    AND (IFNULL(p_sUserIdLike, '') = '' OR sUserId LIKE CONCAT('%', p_sUserIdLike, '%'))
+  SELECT sUserId, sUserName, sGroupId, sEmail AS sEmailId, 1 AS nStatus FROM tbl_WAUserMaster
+  WHERE (IFNULL(p_sUserIdLike, '') = '' OR sUserId LIKE CONCAT('%', p_sUserIdLike, '%'))
     AND (IFNULL(p_sUserName, '') = '' OR sUserName LIKE CONCAT('%', p_sUserName, '%'))
     AND (IFNULL(p_sGroupId, '') = '' OR sGroupId = p_sGroupId)
-    AND (IFNULL(p_sEmailId, '') = '' OR sEmailId = p_sEmailId)
+    AND (IFNULL(p_sEmailId, '') = '' OR sEmail = p_sEmailId)
     AND (IFNULL(p_sUserId, '') = '' OR sUserId = p_sUserId)
   ORDER BY sUserId;
 END //

@@ -64,10 +64,12 @@ BEGIN
   FROM tbl_WAScripTemplateDetails WHERE sTemplateName = p_sTemplateName ORDER BY sExchange, sScripName;
 END //
 
--- Replaces the template's scrips with the staged rows: 1 saved, 0 nothing staged.
+-- Replaces the template's scrips with the staged rows: 1 saved, 0 no name or nothing staged.
+-- The staged rows are cleared either way.
 CREATE PROCEDURE stp_WASaveScripTemplateDetails(IN p_sTemplateName VARCHAR(50))
 BEGIN
   IF IFNULL(p_sTemplateName, '') = '' OR NOT EXISTS (SELECT 1 FROM tbl_WABulkScripTemplatesDetails) THEN
+    DELETE FROM tbl_WABulkScripTemplatesDetails;
     SELECT 0 AS nResult;
   ELSE
     INSERT INTO tbl_WAScripTemplateMaster (sTemplateName) VALUES (p_sTemplateName) ON DUPLICATE KEY UPDATE dtModifiedOn = NOW();

@@ -13,25 +13,17 @@ namespace AdminBL.Tests
         [Fact]
         public void GetAdminMenuFromDB_AddsTheTipProductsToTheAllowedList()
         {
-            string strSaved = GenericConfigManager.PRODUCTS_ALLOWED_STRING;
-            GenericConfigManager.PRODUCTS_ALLOWED_STRING = "1";
-            try
-            {
-                GenericResponse response = AdminMenu.GetAdminMenuFromDB(strConn);
-                Assert.True(response.ResponseStatus);
-                Assert.Equal("1,20,21", GenericConfigManager.PRODUCTS_ALLOWED_STRING);
-                int[] products = response.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["nProductId"])).Distinct().ToArray();
-                Assert.Equal(new[] { 1, 20, 21 }, products);
+            // App.config allows product 1.
+            GenericResponse response = AdminMenu.GetAdminMenuFromDB(strConn);
+            Assert.True(response.ResponseStatus);
+            Assert.Equal("1,20,21", GenericConfigManager.PRODUCTS_ALLOWED_STRING);
+            int[] products = response.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["nProductId"])).Distinct().ToArray();
+            Assert.Equal(new[] { 1, 20, 21 }, products);
 
-                DataTable allowed = AdminMenu.GetAllowedProducts(strConn, 1).Tables[0];
-                Assert.Equal(3, allowed.Rows.Count);
-                Assert.All(allowed.Rows.Cast<DataRow>(), r => Assert.Equal(1, System.Convert.ToInt32(r["nDisplayStatus"])));
-                Assert.All(AdminMenu.GetAllowedProducts(strConn, 99).Tables[0].Rows.Cast<DataRow>(), r => Assert.Equal(0, System.Convert.ToInt32(r["nDisplayStatus"])));
-            }
-            finally
-            {
-                GenericConfigManager.PRODUCTS_ALLOWED_STRING = strSaved;
-            }
+            DataTable allowed = AdminMenu.GetAllowedProducts(strConn, 1).Tables[0];
+            Assert.Equal(3, allowed.Rows.Count);
+            Assert.All(allowed.Rows.Cast<DataRow>(), r => Assert.Equal(1, System.Convert.ToInt32(r["nDisplayStatus"])));
+            Assert.All(AdminMenu.GetAllowedProducts(strConn, 99).Tables[0].Rows.Cast<DataRow>(), r => Assert.Equal(0, System.Convert.ToInt32(r["nDisplayStatus"])));
         }
 
         [Fact]

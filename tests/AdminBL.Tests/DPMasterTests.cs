@@ -47,7 +47,6 @@ namespace AdminBL.Tests
         public void DPMapping_ListInactivateAndDefaults()
         {
             DPMaster.SaveDPDetails("DPT02", "Mapping Depository", "CDSL", "1", "G1", "admin", 0, strConn, "A", "CDSL");
-            TestDb.Execute(strConn, "INSERT INTO tbl_WAUserList (sUserId, sUserName, sGroupId) VALUES ('DPT-U1', 'Mapping Client', 'G1')");
             Map("DPTB1", "DPT-U1", "DPT02", 1);
             Map("DPTB2", "DPT-U1", "DPT02", 0);
             Map("DPTB3", "DPT-U2", "DPT02", 0);
@@ -60,7 +59,6 @@ namespace AdminBL.Tests
             Assert.Equal(new[] { "DP Id Information Not Available", "DP Id Information Not Available For Exchange" }, none.Messages);
 
             Assert.Equal(3, DPMaster.GetClientDPDetails().ResponseDataset.Tables[0].Rows.Cast<DataRow>().Count(r => (string)r["sDPId"] == "DPT02"));
-            Assert.Equal("Mapping Client", DPMaster.GetUserDetails(" DPT-U1 ").ResponseDataset.Tables[0].Rows[0]["sUserName"]);
 
             // DPT-U2 has no default DP and comes after DPT-U1, so only a check of every row sees it.
             DPMaster objDP = new DPMaster();

@@ -31,6 +31,11 @@ namespace AdminBL.Tests
             DataTable templates = IndexScripMaster.GetDefaultTemplatesList(strWA).ResponseDataset.Tables[0];
             Assert.Equal(1L, templates.Rows.Cast<DataRow>().Single(r => (string)r["sTemplateName"] == "ISM Template")["nScrips"]);
             Assert.False(IndexScripMaster.SaveTemplateDetails(strWA, "ISM Empty", Scrips()).ResponseStatus);
+
+            // A blank name saves nothing and leaves no staged rows for the next template.
+            Assert.False(IndexScripMaster.SaveTemplateDetails(strWA, "", Scrips("ISM4")).ResponseStatus);
+            Assert.True(IndexScripMaster.SaveTemplateDetails(strWA, "ISM T2", Scrips("ISM5")).ResponseStatus);
+            Assert.Equal("ISM5", IndexScripMaster.GetTemplateDetails(strWA, "ISM T2").ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single()["sScripCode"]);
         }
 
         [Fact]

@@ -72,6 +72,9 @@ namespace AdminBL.Tests
             Assert.Equal(10, GenericMethods.DecryptPassword((string)TestDb.Scalar(strConn, "SELECT sPassword FROM tbl_WAUserMaster WHERE sUserId = 'SIU02'")).Length);
             Assert.Equal("SIB1", TestDb.Scalar(strConn, "SELECT sBranchId FROM tbl_WAClientBranchMapping WHERE sUserId = 'SIU04'"));
             Assert.Equal(0L, TestDb.Scalar(strConn, "SELECT COUNT(*) FROM tbl_WAUserMaster WHERE sUserId IN ('SIU01', 'SIU03')"));
+            // The DP user look-up finds the imported user.
+            DataRow drUser = DPMaster.GetUserDetails(" SIU02 ").ResponseDataset.Tables[0].Rows[0];
+            Assert.Equal("Rao, Asha|asha@adminbl.test", drUser["sUserName"] + "|" + drUser["sEmailId"]);
         }
 
         [Fact]
