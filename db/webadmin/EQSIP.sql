@@ -52,6 +52,9 @@ END //
 
 -- Records every installment of the <EQSIPList><SIP .../></EQSIPList> batch; the accepted ones
 -- (nRequest 1) also move their order on: status, remaining count, next date, price and quantity.
+-- The order's dtActualInstallmentDate, the reference EQSIP.cs computes the following date from,
+-- becomes the next installment's date before it is moved off a non-business day; the processed
+-- date goes to the installment row.
 -- Returns the number of orders updated.
 CREATE PROCEDURE stp_WAEQSIPUpdateOrdersAddInstallmentsMaintainLogs(IN p_sXml LONGTEXT)
 BEGIN
@@ -81,7 +84,9 @@ BEGIN
           nRemainingInstallments = ExtractValue(p_sXml, CONCAT(sAt, 'nRemainingInstallments')),
           nOrderPrice = ExtractValue(p_sXml, CONCAT(sAt, 'nOrderPrice')),
           nOriginalQuantity = ExtractValue(p_sXml, CONCAT(sAt, 'nOriginalQuantity')),
-          dtActualInstallmentDate = IF(sThis = '', dtActualInstallmentDate, STR_TO_DATE(sThis, '%d %b %Y')),
+          dtActualInstallmentDate = IF(sNext = '', dtActualInstallmentDate, fn_WAEQSIPNextInstallmentDate(
+            COALESCE(dtActualInstallmentDate, STR_TO_DATE(sThis, '%d %b %Y')), nFrequencyTypeId, nDayId,
+            IF(nMonthlyOpt = 2, nWeekId, nSpecificDate), nMonthlyOpt)),
           dtInstallmentDate = IF(sNext = '', NULL, STR_TO_DATE(sNext, '%m/%d/%Y')),
           sModifiedBy = ExtractValue(p_sXml, CONCAT(sAt, 'sModifiedBy')),
           dtModifiedOn = NOW()
@@ -93,15 +98,13 @@ BEGIN
   SELECT nRowsEffected;
 END //
 
--- The next installment date after p_sDate (dd-MM-yyyy): daily +1 day, weekly +7, fortnightly
--- +15, monthly on the specific date of the next month (the month's last day when shorter) or,
--- for monthly option 2, on the n-th (p_nSpecificDate carries the week) p_nDayId weekday
--- (0 Sunday) of the next month. p_nHolidayExport 1 moves it forward off non-business days.
--- Returns dd-MM-yyyy text.
-CREATE PROCEDURE stp_WAEQSIPInstallmentDate(IN p_sDate VARCHAR(20), IN p_nFrequencyTypeId INT, IN p_nDayId INT,
-    IN p_nSpecificDate INT, IN p_nMonthlyOpt INT, IN p_nHolidayExport INT, IN p_sSIPId VARCHAR(50))
+-- The installment date after dtDate, not moved off non-business days: daily +1 day, weekly +7,
+-- fortnightly +15, monthly on the specific date of the next month (the month's last day when
+-- shorter) or, for monthly option 2, on the n-th (p_nSpecificDate carries the week) p_nDayId
+-- weekday (0 Sunday) of the next month.
+CREATE FUNCTION fn_WAEQSIPNextInstallmentDate(dtDate DATE, p_nFrequencyTypeId INT, p_nDayId INT,
+    p_nSpecificDate INT, p_nMonthlyOpt INT) RETURNS DATE DETERMINISTIC
 BEGIN
-  DECLARE dtDate DATE DEFAULT STR_TO_DATE(p_sDate, '%d-%m-%Y');
   DECLARE dtFirst DATE;
   DECLARE dtNext DATE;
   DECLARE i INT DEFAULT 1;
@@ -121,6 +124,16 @@ BEGIN
   ELSE
     SET dtNext = LEAST(dtFirst + INTERVAL (IF(COALESCE(p_nSpecificDate, 0) > 0, p_nSpecificDate, DAY(dtDate)) - 1) DAY, LAST_DAY(dtFirst));
   END IF;
+  RETURN dtNext;
+END //
+
+-- The next installment date after p_sDate (dd-MM-yyyy) by fn_WAEQSIPNextInstallmentDate;
+-- p_nHolidayExport 1 moves it forward off non-business days. Returns dd-MM-yyyy text.
+CREATE PROCEDURE stp_WAEQSIPInstallmentDate(IN p_sDate VARCHAR(20), IN p_nFrequencyTypeId INT, IN p_nDayId INT,
+    IN p_nSpecificDate INT, IN p_nMonthlyOpt INT, IN p_nHolidayExport INT, IN p_sSIPId VARCHAR(50))
+BEGIN
+  DECLARE dtNext DATE DEFAULT fn_WAEQSIPNextInstallmentDate(STR_TO_DATE(p_sDate, '%d-%m-%Y'), p_nFrequencyTypeId, p_nDayId,
+    p_nSpecificDate, p_nMonthlyOpt);
   IF p_nHolidayExport = 1 THEN
     WHILE EXISTS (SELECT 1 FROM tbl_WAEQSIPNonBusinessDays WHERE dtNonBusinessDate = dtNext) DO
       SET dtNext = dtNext + INTERVAL 1 DAY;

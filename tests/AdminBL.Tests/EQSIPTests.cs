@@ -175,6 +175,30 @@ namespace AdminBL.Tests
         }
 
         [Fact]
+        public void GetEqSIPOrders_SkippingNonBusinessDays_EachRunMovesTheNextInstallmentOn()
+        {
+            string strOut = Folder("calendar");
+            string strTpl = Templates(Path.Combine(strOut, "tpl"));
+            Manager("EQT-M5", strOut);
+            Feed(1, 5051, 4990, 5010, 5000, 4900, "45.00-55.00", 5, 1);
+            TestDb.Execute(strWebAdmin, "REPLACE INTO tbl_WAEQSIPNonBusinessDays VALUES ('2027-05-18', 'EQT')");
+            Order("EQTG00000001", 1, 1, 5051, 1, 3, "2027-05-03", "EQT-M5", nFrequency: 3);
+            // Monthly on the 5th.
+            Order("EQTG00000002", 1, 1, 5051, 1, 3, "2027-05-05", "EQT-M5");
+
+            foreach (string[] arrWindow in new[] { new[] { "2027-05-03", "2027-05-05" }, new[] { "2027-05-19", "2027-06-05" }, new[] { "2027-06-02", "2027-07-05" } })
+                EQSIP.GetEqSIPOrders(1, (int)ExportMode.AUTO, (int)CSVStructureType.Common, 2, (int)OrderPriceType.MKT, strTpl + "/", Allowed(),
+                    arrWindow[0], arrWindow[1], (int)NonBusinessDayExport.NO, "MARGIN");
+
+            // Fortnightly: the second moved off the 18th, the third 15 days after the 18th.
+            Func<string, string> Dates = strSIPId => string.Join(",", TestDb.Table(strWebAdmin, "SELECT dtInstallmentDate FROM tbl_WAEQSIPInstallments WHERE sSIPId = @p0 ORDER BY nInstallmentId", strSIPId)
+                .Rows.Cast<DataRow>().Select(r => Convert.ToDateTime(r[0]).ToString("MM-dd")));
+            Assert.Equal("05-03,05-19,06-02", Dates("EQTG00000001"));
+            Assert.Equal("05-05,06-05,07-05", Dates("EQTG00000002"));
+            Assert.Equal(new DateTime(2027, 6, 17), Convert.ToDateTime(TestDb.Scalar(strWebAdmin, "SELECT dtInstallmentDate FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTG00000001'")));
+        }
+
+        [Fact]
         public void GetTouchLinePriceTickMarketLot_PricesTheScrips()
         {
             Feed(512, 5041, 11900, 12100, 12000, 11800, "108.00-132.00", 10, 50);
