@@ -1497,11 +1497,11 @@ namespace LORVETRO.AdminBL
             {
                 List<EQSIPScrip> filteredSIPListForExport = null;
                 DataTable dtFileExport = new DataTable();
-                string strFilePath = string.Empty;
                 string strSeparator = ",";
                 string strBulkOrderFileName = string.Empty;
                 foreach (DataRow drEqSIP in dtOdinMgrSettings.Rows)
                 {
+                    string strFilePath = string.Empty;
                     // The file name starts with a timestamp such as "05032024023015123", which
                     // uses the 12-hour "hh". Two runs twelve hours apart in the same second and
                     // millisecond would produce the same name. Each name is rebuilt for every
@@ -1838,7 +1838,7 @@ namespace LORVETRO.AdminBL
                                                                                new XAttribute("sRemarks", SIP.Remarks),
                                                                                new XAttribute("nRemainingInstallments", SIP.RemainingInstallments),
                                                                                new XAttribute("dtInstallmentDate", SIP.CalculatedNextInstallmentDate),
-                                                                               new XAttribute("dtActualInstallmentDate", SIP.InstallmentDate),
+                                                                               new XAttribute("dtActualInstallmentDate", SIP.InstallmentDate ?? string.Empty),
                                                                                nSchedulerId == (int)SchedulerMode.Auto ? new XAttribute("sModifiedBy", "EQSERVICE") : new XAttribute("sModifiedBy", "EQADMIN"),
                                                                                nSchedulerId == (int)SchedulerMode.Auto ? new XAttribute("sCreatedBy", "EQSERVICE") : new XAttribute("sCreatedBy", "EQADMIN"),
                                                                                new XAttribute("nOdinSentStatus", bServiceStatus ? 2 : 1),

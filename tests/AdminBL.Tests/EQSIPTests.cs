@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -35,6 +36,17 @@ namespace AdminBL.Tests
         private static void Manager(string strManagerIP, string strCommonPath)
         {
             Assert.True(EQSIPMaster.SaveManagerSettings(new EQSIPMaster { ManagerIP = strManagerIP, MappedManagerIP = strManagerIP, EQSIPCOMMONFilePath = strCommonPath }).ResponseStatus);
+        }
+
+        /// <summary>
+        /// A manager whose orders go to one common file in a fresh folder, the file templates in its tpl/; returns the folder.
+        /// </summary>
+        private static string CommonFileManager(string strManagerIP, string strName)
+        {
+            string strOut = Folder(strName);
+            Templates(Path.Combine(strOut, "tpl"));
+            Manager(strManagerIP, strOut);
+            return strOut;
         }
 
         private static string Folder(string strName)
@@ -73,9 +85,8 @@ namespace AdminBL.Tests
         [Fact]
         public void GetEqSIPOrders_AutoCommonFile_PricesExportsAndUpdates()
         {
-            string strOut = Folder("auto");
-            string strTpl = Templates(Path.Combine(strOut, "tpl"));
-            Manager("EQT-M1", strOut);
+            string strOut = CommonFileManager("EQT-M1", "auto");
+            string strTpl = Path.Combine(strOut, "tpl");
             Feed(1, 5001, 9900, 10100, 10000, 9800, "95.00-101.20", 25, 1);
             Feed(8, 5002, 2440, 2460, 2450, 2400, "23.00-26.00", 5, 10);
             Feed(1, 5003, 10000, 10000, 10000, 10000, "90.00-110.00", 5, 5);
@@ -86,13 +97,20 @@ namespace AdminBL.Tests
             Order("EQTA00000004", 1, 1, 5003, 1, 10, "2026-01-05", "EQT-M1", nFrequency: 2);
             Order("EQTA5", 1, 1, 5003, 1, 10, "2026-01-05", "EQT-M1");
             Order("EQTA00000006", 1, 1, 5006, 1, 10, "2026-01-05", "EQT-M1");
+            Order("EQTA00000007", 1, 1, 5003, 1, 10, null, "EQT-M1");
+            // A manager with no file path, after one with a path: its file goes to BulkOrderFiles.
+            Manager("EQT-M1B", null);
+            Order("EQTA00000008", 1, 1, 5003, 1, 10, "2026-01-05", "EQT-M1B");
 
             List<EQSIPFundHoldScrip> lstHold = EQSIP.GetEqSIPOrders((int)SchedulerMode.Auto, (int)ExportMode.AUTO, (int)CSVStructureType.Common, 2,
                 (int)OrderPriceType.LTP, strTpl + "/", Allowed(bWeekly: false), "2026-01-05", "2026-01-05", 1, "MARGIN");
+            // An order with no date is due in every window: gone before the other runs.
+            TestDb.Execute(strWebAdmin, "DELETE FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTA00000007'");
 
             Assert.Empty(lstHold);
             string[] arrFiles = Directory.GetFiles(strOut, "*_EQT-M1.csv");
             Assert.Single(arrFiles);
+            Assert.Single(Directory.GetFiles(Path.Combine(strTpl, "BulkOrderFiles"), "*_EQT-M1B.csv"));
             // Buy: LTP 100.00 +2% = 102.00, capped at 101.50, DPR high 101.20, tick 0.25 down to 101.00.
             // Sell by amount: 24.50 -2% = 24.01, tick 0.05 up to 24.05; 100000 / 2405 = 41, lot 10 up to 50.
             // Buy by amount: 102.00; 1000000 / 10200 = 98, lot 5 down to 95.
@@ -112,6 +130,7 @@ namespace AdminBL.Tests
             Assert.Equal("0:EQSIPLIC", Remarks("EQTA00000004"));
             Assert.Equal("0:EQSIPSIP", Remarks("EQTA5"));
             Assert.Equal("0:EQSIPDPR", Remarks("EQTA00000006"));
+            Assert.Equal("0:EQSIPID", Remarks("EQTA00000007"));
             Assert.Equal(5, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTA00000004'")));
         }
 
@@ -139,9 +158,8 @@ namespace AdminBL.Tests
         [Fact]
         public void GetEqSIPOrders_MissingMarketPrice_RetriedThenRejected()
         {
-            string strOut = Folder("retry");
-            string strTpl = Templates(Path.Combine(strOut, "tpl"));
-            Manager("EQT-M3", strOut);
+            string strOut = CommonFileManager("EQT-M3", "retry");
+            string strTpl = Path.Combine(strOut, "tpl");
             Feed(1, 5021, 0, 0, -1, 0, "", 5, 1);
             Feed(1, 5022, 0, 0, -1, 0, "", 5, 1);
             Order("EQTC00000001", 1, 1, 5021, 1, 3, "2026-01-07", "EQT-M3");
@@ -160,26 +178,43 @@ namespace AdminBL.Tests
         }
 
         [Fact]
-        public void GetEqSIPOrders_MSMQ_ServiceCheckFailsSoOrdersStayDue()
+        public void GetEqSIPOrders_MSMQ_QueuedOnlyWhileTheServiceRuns()
         {
+            string strQueue = PGConfigManager.PG_MSMQ_PATH;
+            EQSIPFundHoldReqResTests.EmptyQueue(strQueue);
             Manager("EQT-M4", null);
             Feed(1, 5031, 4990, 5010, 5000, 4900, "45.00-55.00", 5, 1);
             Order("EQTD00000001", 1, 1, 5031, 1, 3, "2026-01-08", "EQT-M4");
-
-            EQSIP.GetEqSIPOrders(1, (int)ExportMode.MSMQ, (int)CSVStructureType.Common, 2, (int)OrderPriceType.MKT,
+            Action Run = () => EQSIP.GetEqSIPOrders(1, (int)ExportMode.MSMQ, (int)CSVStructureType.Common, 2, (int)OrderPriceType.MKT,
                 strBase, Allowed(), "2026-01-08", "2026-01-08", 1, "MARGIN");
 
-            // Under Mono the Windows service list throws, so the OMS counts as not running.
+            // No process named NetNetService: the OMS counts as not running and the order stays due.
+            Run();
             Assert.Null(Remarks("EQTD00000001"));
             Assert.Equal(5, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTD00000001'")));
+
+            string strService = Path.Combine(Folder("service"), "NetNetService");
+            File.Copy("/bin/sleep", strService);
+            Process objService = Process.Start(strService, "60");
+            try
+            {
+                Run();
+            }
+            finally
+            {
+                objService.Kill();
+            }
+            byte[] arrData = EQSIPFundHoldReqResTests.Receive(strQueue, false);
+            Assert.Equal(78 + 201, arrData.Length);
+            Assert.Equal("EQTD00000001_8", EQSIPFundHoldReqResTests.Text(arrData, 78 + 111, 50));
+            Assert.Equal("1:|MSMQ", TestDb.Scalar(strWebAdmin, "SELECT CONCAT(nRequest, ':', sRemarks, '|', sExportMode) FROM tbl_WAEQSIPInstallments WHERE sSIPId = 'EQTD00000001'"));
+            Assert.Equal(4, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTD00000001'")));
         }
 
         [Fact]
         public void GetEqSIPOrders_SkippingNonBusinessDays_EachRunMovesTheNextInstallmentOn()
         {
-            string strOut = Folder("calendar");
-            string strTpl = Templates(Path.Combine(strOut, "tpl"));
-            Manager("EQT-M5", strOut);
+            string strTpl = Path.Combine(CommonFileManager("EQT-M5", "calendar"), "tpl");
             Feed(1, 5051, 4990, 5010, 5000, 4900, "45.00-55.00", 5, 1);
             TestDb.Execute(strWebAdmin, "REPLACE INTO tbl_WAEQSIPNonBusinessDays VALUES ('2027-05-18', 'EQT')");
             Order("EQTG00000001", 1, 1, 5051, 1, 3, "2027-05-03", "EQT-M5", nFrequency: 3);
