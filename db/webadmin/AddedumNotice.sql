@@ -44,10 +44,8 @@ CREATE PROCEDURE stp_NoticeMaster(IN p_sMode VARCHAR(5), IN p_sDescription TEXT,
   IN p_sStatus VARCHAR(5), IN p_nActionOnReject INT, IN p_nShowCheckBox INT, IN p_sCheckBoxLabel VARCHAR(200),
   IN p_sLogOffMessage VARCHAR(500), IN p_nShowToAllClients INT)
 proc: BEGIN
-  DECLARE v_dtFrom DATE DEFAULT CASE WHEN p_sFromDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sFromDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%Y-%m-%d') END;
-  DECLARE v_dtTo DATE DEFAULT CASE WHEN p_sToDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sToDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%Y-%m-%d') END;
+  DECLARE v_dtFrom DATE DEFAULT fn_WAToDate(p_sFromDate);
+  DECLARE v_dtTo DATE DEFAULT fn_WAToDate(p_sToDate);
   IF p_sMode NOT IN ('A', 'E') THEN
     SELECT nNoticeId, sNoticeTitle, sNoticeDescription, DATE_FORMAT(dtFromDate, '%d/%m/%Y') AS sFromDate,
       DATE_FORMAT(dtToDate, '%d/%m/%Y') AS sToDate, sStatus, nActionOnReject, nShowCheckBox, sCheckBoxLabel,
@@ -129,10 +127,8 @@ CREATE PROCEDURE stp_GetIndividualNoticeDetails(IN p_nNoticeId INT, IN p_nStatus
   IN p_sFromDate VARCHAR(20), IN p_sToDate VARCHAR(20), IN p_sClientId VARCHAR(50), IN p_sGroupId VARCHAR(50),
   IN p_sSelGroupId VARCHAR(50), IN p_bAdmin TINYINT, IN p_nType INT)
 BEGIN
-  DECLARE v_dtFrom DATE DEFAULT CASE WHEN p_sFromDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sFromDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%Y-%m-%d') END;
-  DECLARE v_dtTo DATE DEFAULT CASE WHEN p_sToDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sToDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%Y-%m-%d') END;
+  DECLARE v_dtFrom DATE DEFAULT fn_WAToDate(p_sFromDate);
+  DECLARE v_dtTo DATE DEFAULT fn_WAToDate(p_sToDate);
   DECLARE v_sGroup VARCHAR(50) DEFAULT IF(p_bAdmin, IFNULL(p_sSelGroupId, ''), IFNULL(p_sGroupId, ''));
   IF p_nType = 2 THEN
     SELECT m.nNoticeId, n.sNoticeTitle, m.sUserId, m.sGroupId

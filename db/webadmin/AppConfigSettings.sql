@@ -52,6 +52,14 @@ BEGIN
   RETURN REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(p_sText, '&lt;', '<'), '&gt;', '>'), '&quot;', '"'), '&apos;', ''''), '&amp;', '&');
 END //
 
+-- A date given as d/m/Y or Y-m-d (what follows the first space is dropped); NULL when it is
+-- neither. The date filters of the notice, role, feedback and inbox procedures.
+CREATE FUNCTION fn_WAToDate(p_sDate VARCHAR(20)) RETURNS DATE DETERMINISTIC
+BEGIN
+  RETURN CASE WHEN p_sDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sDate, ' ', 1), '%d/%m/%Y')
+    WHEN p_sDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sDate, ' ', 1), '%Y-%m-%d') END;
+END //
+
 CREATE PROCEDURE stp_GetApplicationParams()
 BEGIN
   SELECT a.nProductId, a.sParamName, a.sParamValue, a.sDescription, a.nGroupId, g.sGroupName

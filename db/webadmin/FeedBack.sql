@@ -31,10 +31,8 @@ CREATE PROCEDURE stp_WAGetFeedbackData(IN p_sLoginUserId VARCHAR(50), IN p_sLogi
   IN p_sGroupId VARCHAR(50), IN p_sUserId VARCHAR(50), IN p_sEmailStatus VARCHAR(5), IN p_sFromDate VARCHAR(20),
   IN p_sToDate VARCHAR(20), IN p_nType INT)
 BEGIN
-  DECLARE v_dtFrom DATE DEFAULT CASE WHEN p_sFromDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sFromDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%Y-%m-%d') END;
-  DECLARE v_dtTo DATE DEFAULT CASE WHEN p_sToDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sToDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%Y-%m-%d') END;
+  DECLARE v_dtFrom DATE DEFAULT fn_WAToDate(p_sFromDate);
+  DECLARE v_dtTo DATE DEFAULT fn_WAToDate(p_sToDate);
   SELECT f.sReferenceId, f.sUserId, f.sGroupId, f.sFirstName, f.sLastName, f.nCategoryId, c.sCategoryName, f.nType,
     f.sFeedBack, f.sEmailId, f.sEmailStatus, f.sImageName, (f.bImage IS NOT NULL) AS bHasImage, f.dtCreatedOn
   FROM tbl_WAFeedBack f LEFT JOIN tbl_WAFeedBackCategory c ON c.nCategoryId = f.nCategoryId

@@ -66,10 +66,8 @@ CREATE PROCEDURE stp_WAGetAdminMailDetails(IN p_nId INT, IN p_sClientId VARCHAR(
   IN p_sFlag VARCHAR(5), IN p_sMemberId VARCHAR(50), IN p_sClientGroupId VARCHAR(50), IN p_sFromDate VARCHAR(20),
   IN p_sToDate VARCHAR(20), IN p_sSubCategoryId VARCHAR(20))
 BEGIN
-  DECLARE v_dtFrom DATE DEFAULT CASE WHEN p_sFromDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sFromDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%Y-%m-%d') END;
-  DECLARE v_dtTo DATE DEFAULT CASE WHEN p_sToDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sToDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%Y-%m-%d') END;
+  DECLARE v_dtFrom DATE DEFAULT fn_WAToDate(p_sFromDate);
+  DECLARE v_dtTo DATE DEFAULT fn_WAToDate(p_sToDate);
   SELECT m.nID, s.sSubCategoryName, m.sClientId, m.sGroupId, m.sClientName, m.dtSentDate, m.nReadStatus, m.nReplyStatus,
     m.sContent, m.sRefNo, m.nSubCategoryId, m.sAdminName
   FROM tbl_WAAdminMail m LEFT JOIN tbl_WASubCategoryMaster s ON s.nSubCategoryId = m.nSubCategoryId

@@ -187,10 +187,8 @@ END //
 CREATE PROCEDURE stp_GetECipherLogs(IN p_sUserId VARCHAR(50), IN p_sUniqueId VARCHAR(100), IN p_sFromDate VARCHAR(20),
   IN p_sToDate VARCHAR(20), IN p_sLoginUserId VARCHAR(50), IN p_sLoginGrpId VARCHAR(50))
 BEGIN
-  DECLARE v_dtFrom DATE DEFAULT CASE WHEN p_sFromDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sFromDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sFromDate, ' ', 1), '%Y-%m-%d') END;
-  DECLARE v_dtTo DATE DEFAULT CASE WHEN p_sToDate REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%d/%m/%Y')
-    WHEN p_sToDate REGEXP '^[0-9]{4}-[0-9]{1,2}-[0-9]{1,2}' THEN STR_TO_DATE(SUBSTRING_INDEX(p_sToDate, ' ', 1), '%Y-%m-%d') END;
+  DECLARE v_dtFrom DATE DEFAULT fn_WAToDate(p_sFromDate);
+  DECLARE v_dtTo DATE DEFAULT fn_WAToDate(p_sToDate);
   SELECT nLogId, sUserId, sGroupId, sUniqueId, sLogText, dtLogDate
   FROM tbl_WAECipherLogs
   WHERE (IFNULL(p_sUserId, '') = '' OR sUserId = p_sUserId)
