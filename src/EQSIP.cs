@@ -160,7 +160,7 @@ namespace LORVETRO.AdminBL
                         Scrip.SIPId = Convert.ToString(drSIP["sSIPId"]);
                         // A rejected order stays in SIPList with IsValidationFailed set. It still
                         // goes through the update step, so its rejection and remark are recorded,
-                        // but it is left out of export files.
+                        // but it is left out of export files and the OMS queue.
                         if (string.IsNullOrWhiteSpace(Scrip.SIPId) || Scrip.SIPId.Length < 12)
                             RejectOrder(Scrip, "EQSIPSIP", "SIP Id is not valid", "GetEqSIPOrders");
 
@@ -2240,6 +2240,8 @@ namespace LORVETRO.AdminBL
                         {
                             for (int i = 0; i < filteredSIPListForExport.Count; i++)
                             {
+                                if (filteredSIPListForExport[i].IsValidationFailed)
+                                    continue;
                                 #region Order Details
                                 objDepositStrut.ManagerId = Convert.ToString(drEqSIP["sMappedManagerIP"]).Trim();
                                 objDepositStrut.MarketSegmentId = (int)filteredSIPListForExport[i].MarketId;
@@ -2257,8 +2259,7 @@ namespace LORVETRO.AdminBL
                                     objDepositStrut.BuySell = "2";
                                 }
                                 // The OMS price is the stored integer, not divided by 100 as in
-                                // the files. Failed orders are queued too, because this list is
-                                // not filtered by validation.
+                                // the files.
                                 objDepositStrut.Price = (decimal)filteredSIPListForExport[i].OrderPrice;
                                 objDepositStrut.Validity = "1"; //"EOTODY"
 
@@ -2294,10 +2295,10 @@ namespace LORVETRO.AdminBL
                                 // Whether Add copies it depends on EQSIPOrder.
                                 objEQSIPOrder.Add(objDepositStrut);
                                 strnewcount++;
-                                // Orders are sent in batches of ten, and the last order of each
-                                // manager flushes any partial batch. The counter carries over
+                                // Orders are sent in batches of ten, and the last valid order of
+                                // each manager flushes any partial batch. The counter carries over
                                 // between managers.
-                                if (((strnewcount == 10) || (i == filteredSIPListForExport.Count - 1)) && bServiceStatus)
+                                if (((strnewcount == 10) || (i == filteredSIPListForExport.FindLastIndex(x => !x.IsValidationFailed))) && bServiceStatus)
                                 {
                                     objEQSIPOrder.SendDataToOMS();
                                     strnewcount = 0;

@@ -185,8 +185,10 @@ namespace AdminBL.Tests
             Manager("EQT-M4", null);
             Feed(1, 5031, 4990, 5010, 5000, 4900, "45.00-55.00", 5, 1);
             Order("EQTD00000001", 1, 1, 5031, 1, 3, "2026-01-08", "EQT-M4");
+            // Weekly, refused by the licence: it is not queued, but its remarks are recorded.
+            Order("EQTD00000002", 1, 1, 5031, 1, 3, "2026-01-08", "EQT-M4", nFrequency: 2);
             Action Run = () => EQSIP.GetEqSIPOrders(1, (int)ExportMode.MSMQ, (int)CSVStructureType.Common, 2, (int)OrderPriceType.MKT,
-                strBase, Allowed(), "2026-01-08", "2026-01-08", 1, "MARGIN");
+                strBase, Allowed(bWeekly: false), "2026-01-08", "2026-01-08", 1, "MARGIN");
 
             // No process named NetNetService: the OMS counts as not running and the order stays due.
             Run();
@@ -208,6 +210,7 @@ namespace AdminBL.Tests
             Assert.Equal(78 + 201, arrData.Length);
             Assert.Equal("EQTD00000001_8", EQSIPFundHoldReqResTests.Text(arrData, 78 + 111, 50));
             Assert.Equal("1:|MSMQ", TestDb.Scalar(strWebAdmin, "SELECT CONCAT(nRequest, ':', sRemarks, '|', sExportMode) FROM tbl_WAEQSIPInstallments WHERE sSIPId = 'EQTD00000001'"));
+            Assert.Equal("0:EQSIPLIC", Remarks("EQTD00000002"));
             Assert.Equal(4, Convert.ToInt32(TestDb.Scalar(strWebAdmin, "SELECT nRemainingInstallments FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTD00000001'")));
         }
 
