@@ -2238,6 +2238,7 @@ namespace LORVETRO.AdminBL
 
                         if (bServiceStatus)
                         {
+                            int nLastValidIndex = filteredSIPListForExport.FindLastIndex(x => !x.IsValidationFailed);
                             for (int i = 0; i < filteredSIPListForExport.Count; i++)
                             {
                                 if (filteredSIPListForExport[i].IsValidationFailed)
@@ -2298,7 +2299,7 @@ namespace LORVETRO.AdminBL
                                 // Orders are sent in batches of ten, and the last valid order of
                                 // each manager flushes any partial batch. The counter carries over
                                 // between managers.
-                                if (((strnewcount == 10) || (i == filteredSIPListForExport.FindLastIndex(x => !x.IsValidationFailed))) && bServiceStatus)
+                                if (((strnewcount == 10) || (i == nLastValidIndex)) && bServiceStatus)
                                 {
                                     objEQSIPOrder.SendDataToOMS();
                                     strnewcount = 0;
