@@ -19,11 +19,14 @@ namespace LORVETRO.AdminBL
         #region Declaration
         private static string strWAconn = GenericConfigManager.WEBADMIN_CONN_STRING;
         /// <summary>
-        /// Result tables and the error builder are static, so all callers share them; each upload
-        /// recreates them, so two concurrent uploads can overwrite each other's errors.
+        /// Result tables and the error builder are static but kept per thread, so two concurrent
+        /// uploads each fill their own; each upload recreates them.
         /// </summary>
+        [ThreadStatic]
         private static DataTable dtUploadResult;
+        [ThreadStatic]
         private static DataTable dtUploadResultDB;
+        [ThreadStatic]
         private static StringBuilder sbErrorReport = null;
 
         // DataBase Columns
@@ -82,7 +85,7 @@ namespace LORVETRO.AdminBL
                     objRes.Messages.Add(sTotalErrorCount);
                     string strErrorMessage = "";
                     // This reads a second table, so a result with only one table throws here and
-                    // the exception is logged with no error rows added.
+                    // the upload is reported as failed.
                     if (dsSaveUploadDetails.Tables[1].Rows.Count > 0)
                     {
                         for (int i = 0; i < dsSaveUploadDetails.Tables[1].Rows.Count; i++)
@@ -119,6 +122,8 @@ namespace LORVETRO.AdminBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("CollateralSettingsUpload.cs", "SaveUploadedData", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                objRes.ResponseStatus = false;
+                objRes.Messages = new List<string> { MsgManager.GetMsgCodeValue("WA5") };
             }
             return objRes;
         }
@@ -226,6 +231,8 @@ namespace LORVETRO.AdminBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("CollateralSettingsUpload.cs", "UploadCollateralSettingsUpload", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    // Rethrown so the caller reports the upload as failed, not as file errors only.
+                    throw;
                 }
                 finally
                 {

@@ -46,6 +46,31 @@ namespace AdminBL.Tests
         }
 
         [Fact]
+        public void SaveUploadedData_TwoUploadsAtOnceKeepTheirOwnErrors()
+        {
+            GenericResponse[] arrResponses = new GenericResponse[2];
+            System.Threading.Thread[] arrThreads = new System.Threading.Thread[2];
+            for (int i = 0; i < 2; i++)
+            {
+                int n = i;
+                DataTable sheet = new DataTable();
+                foreach (string strColumn in new[] { "Symbol", "Client Collateral Qty Limit", "Member Collateral Qty Limit" })
+                    sheet.Columns.Add(strColumn);
+                for (int nRow = 0; nRow < 2000; nRow++)
+                    sheet.Rows.Add("CSUTWO" + n, "10", "20");
+                arrThreads[n] = new System.Threading.Thread(() => arrResponses[n] = CollateralSettingsUpload.SaveUploadedData(sheet, new AdminUser { UserId = "CSUTWO" + n }));
+            }
+            foreach (System.Threading.Thread thread in arrThreads) thread.Start();
+            foreach (System.Threading.Thread thread in arrThreads) thread.Join();
+
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal("2000", arrResponses[i].Messages[0]);
+                Assert.All(arrResponses[i].ResponseDataset.Tables[0].Rows.Cast<DataRow>(), r => Assert.Equal("CSUTWO" + i, r["Symbol"]));
+            }
+        }
+
+        [Fact]
         public void SaveCollateralDetails_AddEditDelete()
         {
             Assert.Equal("Collateral limit added successfully", CollateralSettingsUpload.SaveCollateralDetails("CSUDDD", "10", "50", "INE0CSU00004", "admin", 1).Messages[0]);
