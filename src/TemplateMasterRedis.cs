@@ -28,6 +28,11 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static ConcurrentDictionary<string, Dictionary<string, string>> dcTemplateMasterMID = new ConcurrentDictionary<string, Dictionary<string, string>>();
         /// <summary>
+        /// Set once LoadTemplateMaster has read every template. A template cached on its own (by a
+        /// sync) before that does not count as loaded.
+        /// </summary>
+        public static bool bTemplateMasterLoaded = false;
+        /// <summary>
         /// Used to get the SI only Template master and Json values
         /// </summary>
         /// <returns></returns>
@@ -36,13 +41,13 @@ namespace LORVETRO.AdminBL
             ConcurrentDictionary<string, Dictionary<string, object>> dcTemplatesMaster = null;
             try
             {
-                // A non-empty cache is returned as the shared live instance, not a copy, and
-                // nothing is reloaded.
-                if (dcTemplateMaster.Count() > 0) dcTemplatesMaster = dcTemplateMaster;
+                // Once every template has been read, a non-empty cache is returned as the shared
+                // live instance, not a copy, and nothing is reloaded.
+                if (bTemplateMasterLoaded && dcTemplateMaster.Count() > 0) dcTemplatesMaster = dcTemplateMaster;
                 else
                 {
                     // This loads every template one by one, with one database round trip each. Two
-                    // callers arriving while the cache is empty may both load it, and AddOrUpdate
+                    // callers arriving before a load has finished may both load it, and AddOrUpdate
                     // keeps the last write.
                     Database db = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.ODINCONFIG_CONN_STRING, true);
                     DataSet dsAllTemplates = db.ExecuteDataSet("stp_WAGetAllTemplatesName");
@@ -53,6 +58,7 @@ namespace LORVETRO.AdminBL
                         Dictionary<string, object> dicTemplates = GetRedisTemplateMaster(sTemplateId);
                         AddTemplateToLocalCache(sTemplateId, dicTemplates);
                     }
+                    bTemplateMasterLoaded = true;
                     dcTemplatesMaster = dcTemplateMaster;
                 }
             }
@@ -101,9 +107,9 @@ namespace LORVETRO.AdminBL
             Dictionary<string, string> templateDetailsMID = null;
             try
             {
-                // LoadTemplateMaster returns early when dcTemplateMaster already has entries, so
-                // this call fills the MID cache only when both caches are empty.
-                if (dcTemplateMasterMID.Count() == 0)
+                // LoadTemplateMaster returns early once every template has been read, so this
+                // reads them all only the first time, or after the caches were emptied.
+                if (!bTemplateMasterLoaded || dcTemplateMasterMID.Count() == 0)
                     LoadTemplateMaster();
                 // Returns null when the id is not cached.
                 dcTemplateMasterMID.TryGetValue(sManagerInstanceId, out templateDetailsMID);
@@ -124,8 +130,11 @@ namespace LORVETRO.AdminBL
             Dictionary<string, object> templateDetails = null;
             try
             {
-                if (dcTemplateMaster.Count() == 0)
+                if (!bTemplateMasterLoaded || dcTemplateMaster.Count() == 0)
                     LoadTemplateMaster();
+                // A template not cached (its read found nothing or failed) is read again on its own.
+                if (!dcTemplateMaster.ContainsKey(sTemplateId))
+                    AddTemplateToLocalCache(sTemplateId, GetRedisTemplateMaster(sTemplateId));
                 dcTemplateMaster.TryGetValue(sTemplateId, out templateDetails);
             }
             catch (Exception ex)
@@ -209,9 +218,10 @@ namespace LORVETRO.AdminBL
                 }
             }
 
-            // This runs even when the dictionary is empty because the database load failed. The
-            // template id is then cached with no entries.
-            SetTemplateDetails(sTemplateId, dicTemplates);
+            // An empty dictionary (the template was not found or its read failed) is not cached, so
+            // a later lookup reads the template again and a sync keeps the entry it had.
+            if (dicTemplates.Count > 0)
+                SetTemplateDetails(sTemplateId, dicTemplates);
         }
 
         public static Dictionary<string, object> GetRedisTemplateMaster(string sTemplateId)
@@ -319,13 +329,10 @@ namespace LORVETRO.AdminBL
                         if (LORVETRO.GenericBL.ConfigManager.NETNETADMIN_REST_API_LOGGING == "ON")
                             LORVETRO.GenericBL.ErrorLog.WriteLog("DataFetcher.cs ", "CacheServiceGetAsync", string.Format("delete failed code: {0} mesage : {1}", objNodeResponse?.code, objNodeResponse?.message));
                 }
-                else
-                {
-                    // The local entry is removed only when the remote cache is off. With the flag
-                    // "ON", only the remote delete is attempted.
-                    Dictionary<string, object> dicTemplates;
-                    dcTemplateMaster.TryRemove(sTemplateId, out dicTemplates);
-                }
+                // The local entry is removed whatever the flag says, so a lookup that falls back to
+                // the local cache does not serve the deleted template.
+                Dictionary<string, object> dicTemplates;
+                dcTemplateMaster.TryRemove(sTemplateId, out dicTemplates);
             }
             catch (Exception ex)
             {

@@ -64,6 +64,34 @@ namespace AdminBL.Tests
         }
 
         [Fact]
+        public void LocalCache_OneTemplateSyncedBeforeTheFullLoad_OthersStillFound()
+        {
+            AddTemplate("TMR6", 9506, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"TMR-MID6\"}");
+            AddTemplate("TMR7", 9507, (int)FrontendType.DIET, "{\"ManagerInstanceId\":\"TMR-MID7\"}");
+            WithFlag("OFF", () =>
+            {
+                TemplateMasterRedis.dcTemplateMaster.Clear();
+                TemplateMasterRedis.dcTemplateMasterMID.Clear();
+                TemplateMasterRedis.bTemplateMasterLoaded = false;
+                TemplateMasterRedis.SyncRedisTemplateMaster("TMR6");
+                Assert.NotNull(TemplateMasterRedis.GetTemplateDetailsByMID("TMR-MID7"));
+                Assert.NotNull(TemplateMasterRedis.GetTemplateDetails("TMR7"));
+            });
+        }
+
+        [Fact]
+        public void LocalCache_TemplateSyncedBeforeItWasSaved_IsReadAgain()
+        {
+            WithFlag("OFF", () =>
+            {
+                // Not saved yet, so this read finds nothing.
+                TemplateMasterRedis.SyncRedisTemplateMaster("TMR8");
+                AddTemplate("TMR8", 9508, (int)FrontendType.DIET, "");
+                Assert.Equal("dl/9508/path.txt", ((RedisSITemplateDiet)TemplateMasterRedis.GetTemplateDetailsByIdFromLocalCache("TMR8", (int)FrontendType.DIET, "")).sPathDotTxt);
+            });
+        }
+
+        [Fact]
         public void CacheService_FlagOn_SyncReadAndDelete()
         {
             AddTemplate("TMR2", 9502, (int)FrontendType.TWS, "{\"ManagerInstanceId\":\"TMR-MID2\",\"OMSAdminTopic\":\"tmr-topic\"}");
@@ -74,7 +102,7 @@ namespace AdminBL.Tests
             NodeResponse byMid = RestClientHelper.CacheServiceGetAsync(ConfigManager.CACHE_SERVICE_URL + "TemplateDetailsByMgrInstanceId/TMR-MID2").Result;
             Assert.Equal("tmr-topic", (string)((JObject)byMid.data)["OMSAdminTopic"]);
 
-            // Deleted from the service only; reads fall back to the local copy the sync kept.
+            // Deleted from both caches; reads fall back to the database, which still holds it.
             TemplateMasterRedis.DeleteTemplateMasterRedis("TMR2");
             Assert.False(RestClientHelper.CacheServiceGetAsync(ConfigManager.CACHE_SERVICE_URL + "TemplateDetails/TMR2/3").Result.isSuccess);
             Assert.Equal("dl/9502/path.txt", ((RedisSITemplateDiet)TemplateMasterRedis.GetTemplateDetailsById("TMR2", (int)FrontendType.TWS, "").Result).sPathDotTxt);
