@@ -280,13 +280,16 @@ namespace LORVETRO.AdminBL
                            bDPHoldStatus);
                }
            }
-           catch (Exception)
+           catch (Exception ex)
            {
+               ErrorLog.WriteLog("TemplateMaster.cs", "SaveTemplateMaster", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+               objResp.ResponseStatus = false;
+               objResp.Messages.Add(MsgManager.GetMsgCodeValue("WA5"));
            }
            // The procedure's scalar result is read as a status code: "0" means updated and "2"
            // means the DSN name already exists. Any other value, or an empty result when the call
-           // throws, matches neither branch. The response then keeps its default status, code and
-           // messages.
+           // throws, matches neither branch, so the response keeps the status, code and messages
+           // it has by then.
            if (result == "0") // Updating Existing Template
            {
                objResp.ResponseStatus = true;

@@ -41,6 +41,14 @@ namespace AdminBL.Tests
         }
 
         [Fact]
+        public void SaveTemplateMaster_FailedCallIsReportedAsFailed()
+        {
+            GenericResponse tooLong = Template(new string('T', 51)).SaveTemplateMaster();
+            Assert.False(tooLong.ResponseStatus);
+            Assert.Equal("An error occurred, please try again", tooLong.Messages[0]);
+        }
+
+        [Fact]
         public void UserTemplates_SaveUploadAndDeleteInUse()
         {
             Template("TMT2").SaveTemplateMaster();
