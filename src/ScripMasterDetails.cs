@@ -14,12 +14,16 @@ namespace LORVETRO.AdminBL
         string strOCConn = LORVETRO.GenericBL.GenericConfigManager.OCPROFILEDB_CONN_STRING;
 
         /// <summary>
-        /// These statics are shared by every caller and every thread, and each save overwrites
-        /// them, so two concurrent saves can log each other's status or server details.
+        /// These statics are kept per thread, so two concurrent saves each log their own status
+        /// and server details; each save overwrites them.
         /// </summary>
+        [ThreadStatic]
         public static String sStatus = "Fail";
+        [ThreadStatic]
         public static String strErrMsg = string.Empty;
+        [ThreadStatic]
         public static String strServerIP = "";
+        [ThreadStatic]
         public static String strDBName = "";
         #endregion
 
@@ -59,22 +63,21 @@ namespace LORVETRO.AdminBL
                             {
                                 // GetDSNVariables returns "server;database", or an empty string if
                                 // parsing failed. Splitting an empty string gives one element, so
-                                // reading index 1 throws and the outer catch ends the whole loop,
-                                // not just this profile.
+                                // the database name is then left empty and the profile is logged
+                                // as failed below.
                                 string[] strVariables = GetDSNVariables(db_Connection).Split(';');
 
                                 strServerIP = strVariables[0];
-                                strDBName = strVariables[1];
+                                strDBName = strVariables.Length > 1 ? strVariables[1] : "";
 
                                 if (!string.IsNullOrEmpty(strServerIP) && !string.IsNullOrEmpty(strDBName))
                                 {
-                                    // The "Success" status below is set whether or not the save
-                                    // worked, because SaveProfileDetailsInOCdB catches its own
-                                    // errors and returns null. The log only records that the call
-                                    // came back.
+                                    // SaveProfileDetailsInOCdB catches its own errors and returns
+                                    // null, so the save worked only when it returns the status 1.
                                     objResponse.ResponseDataset = SaveProfileDetailsInOCdB(db_Connection, dtTempScripDetails, strEnteredBy, sTemplateId);
-                                    sStatus = "Success";
-                                    strErrMsg = "Scrips are inserted successfully";
+                                    bool bSaved = objResponse.ResponseDataset != null && Convert.ToInt32(objResponse.ResponseDataset.Tables[0].Rows[0][0]) == 1;
+                                    sStatus = bSaved ? "Success" : "Fail";
+                                    strErrMsg = bSaved ? "Scrips are inserted successfully" : "Could not insert scrips in DefaultProfile";
 
                                     SaveProfileDetailsLogIndB(GenericConfigManager.WEBADMIN_CONN_STRING, strEnteredBy, sTemplateId, strServerIP, strDBName, sStatus, strErrMsg);
 
@@ -103,8 +106,9 @@ namespace LORVETRO.AdminBL
                     // With the single interface off, only the one configured profile database is
                     // loaded. strServerIP and strDBName are logged as that call leaves them.
                     objResponse.ResponseDataset = SaveProfileDetailsInOCdB(GenericConfigManager.OCPROFILEDB_CONN_STRING, dtTempScripDetails, strEnteredBy, "");
-                    sStatus = "Success";
-                    strErrMsg = "Scrips are inserted successfully";
+                    bool bSaved = objResponse.ResponseDataset != null && Convert.ToInt32(objResponse.ResponseDataset.Tables[0].Rows[0][0]) == 1;
+                    sStatus = bSaved ? "Success" : "Fail";
+                    strErrMsg = bSaved ? "Scrips are inserted successfully" : "Could not insert scrips in DefaultProfile";
 
 
                     SaveProfileDetailsLogIndB(GenericConfigManager.WEBADMIN_CONN_STRING, strEnteredBy, "", strServerIP, strDBName, sStatus, strErrMsg);

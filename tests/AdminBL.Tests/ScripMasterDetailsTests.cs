@@ -42,7 +42,7 @@ namespace AdminBL.Tests
         [Fact]
         public void SingleInterface_LoadsEveryTemplateButTheChartTemplate()
         {
-            TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('SMDT1', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL), ('SMDT2', '', NULL), ('DEFAULTCHARTTEMPLATE', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL)");
+            TestDb.Execute(GenericConfigManager.ODINCONFIG_CONN_STRING, "DELETE FROM tbl_DATUtilityTemplates; INSERT INTO tbl_DATUtilityTemplates VALUES ('SMDT1', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL), ('SMDT2', '', NULL), ('SMDT3', 'Server=127.0.0.1;Uid=adminbl;Database=smdnone;Pwd=adminbl', NULL), ('DEFAULTCHARTTEMPLATE', 'Server=127.0.0.1;Uid=adminbl;Database=ocprofile;Pwd=adminbl', NULL)");
             GenericConfigManager.SINGLEINTERFACE_ACTIVE_STATUS = "ON";
             try
             {
@@ -50,7 +50,7 @@ namespace AdminBL.Tests
                 Assert.Equal(0, response.ResponseCode);
                 Assert.Single(TestDb.Table(strOC, "SELECT 1 FROM tbl_SystemProfile WHERE nProfileId = 9302").Rows);
                 DataTable log = Log("SMDADMIN2");
-                Assert.Equal(new[] { "SMDT1:Success", "SMDT2:Fail" }, log.Rows.Cast<DataRow>().Select(r => r["sTemplateId"] + ":" + r["sStatus"]));
+                Assert.Equal(new[] { "SMDT1:Success", "SMDT2:Fail", "SMDT3:Fail" }, log.Rows.Cast<DataRow>().Select(r => r["sTemplateId"] + ":" + r["sStatus"]));
                 Assert.Equal("Could not find OC Connection string for DefaultProfile", log.Rows[1]["sErrMsg"]);
             }
             finally
