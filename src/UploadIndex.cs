@@ -11,12 +11,16 @@ namespace LORVETRO.AdminBL
     public class UploadIndex
     {
         /// <summary>
-        /// These static fields are shared by every caller of the class and carry the result of the
-        /// latest feed upload into the log call.
+        /// These static fields are kept per thread and carry the result of the thread's latest feed
+        /// upload into the log call.
         /// </summary>
+        [ThreadStatic]
         public  static string sStatus="Fail";
+        [ThreadStatic]
         public  static  string strErrMsg=string.Empty;
+        [ThreadStatic]
         public  static string strServerIP = "";
+        [ThreadStatic]
         public  static string strDBName = "";
         
         public AdminUser objUser;
@@ -480,9 +484,9 @@ namespace LORVETRO.AdminBL
         /// <summary>
         /// Pushes the constituents to every feed database. With the single interface flag ON, each
         /// template returned by SetManagerDetails is handled in turn and gets its own log row; with
-        /// it off, only the configured feed connection is used. Always returns ResponseCode 0, even
-        /// when an exception was caught here, so callers that replace their response with this one
-        /// report success unless a later step throws.
+        /// it off, only the configured feed connection is used. Returns ResponseCode 0, or 1 when an
+        /// exception was caught here, so callers that replace their response with this one report
+        /// the failed upload.
         /// </summary>
         public static GenericResponse SaveConstituentsInFEEDdb(DataSet dsObj, string strEnteredBy)
         {
@@ -528,13 +532,15 @@ namespace LORVETRO.AdminBL
                 {
                     UploadConstituentsInFEEDdB(GenericConfigManager.ODINFEED_CONN_STRING, dsObj, strEnteredBy, "");
                 }                
+
+                objResponse.ResponseCode = 0;
             }
             catch (Exception ex)
             {
+                objResponse.ResponseCode = 1;
                 ErrorLog.WriteLog("UploadIndex.cs", "SaveConstituentsInFEEDdb", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
 
-            objResponse.ResponseCode = 0;
             return objResponse;
         }
 
