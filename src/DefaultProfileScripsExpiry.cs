@@ -69,7 +69,7 @@ namespace LORVETRO.AdminBL
             }
             else
             {
-                ChangeExpiryForExpiredScrips(strEPOCConnString);
+                objResponse = ChangeExpiryForExpiredScrips(strEPOCConnString);
             }
             #endregion
 
@@ -93,7 +93,7 @@ namespace LORVETRO.AdminBL
                 string strOCPassword = strOCDSNVar[1];
                 Database objDataBaseScripDetails = DatabaseFactory.CreateDatabase(strOCConnString);
 
-                ChangeExpiryForExpiredScrips(strOCConnString);
+                objResponse = ChangeExpiryForExpiredScrips(strOCConnString);
             }
             catch (Exception ex)
             {
