@@ -197,8 +197,8 @@ namespace LORVETRO.AdminBL
                 objSqlBulk.BatchSize = 5000;
                 // Staging rows must be written before the procedure runs, because it selects them
                 // by transaction id.
-                objSqlBulk.WriteToServer(TargetDataTable);
-                objSqlBulk.Close();
+                try { objSqlBulk.WriteToServer(TargetDataTable); }
+                finally { objSqlBulk.Close(); }
                 objSqlBulk = null;
                 #endregion
                 #region Call SP
@@ -492,8 +492,8 @@ namespace LORVETRO.AdminBL
                 objSqlBulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColISIN, DBColISIN));
                 objSqlBulk.BulkCopyTimeout = 0;
                 objSqlBulk.BatchSize = 5000;
-                objSqlBulk.WriteToServer(dtEQScrips);
-                objSqlBulk.Close();
+                try { objSqlBulk.WriteToServer(dtEQScrips); }
+                finally { objSqlBulk.Close(); }
                 objSqlBulk = null;
                 objRes.ResponseStatus = true;
             }

@@ -189,8 +189,8 @@ namespace LORVETRO.AdminBL
                         // size makes rows commit 5000 at a time rather than as one transaction.
                         bulkSchScripsInsert.BulkCopyTimeout = 0;
                         bulkSchScripsInsert.BatchSize = 5000;
-                        bulkSchScripsInsert.WriteToServer(table);
-                        bulkSchScripsInsert.Close();
+                        try { bulkSchScripsInsert.WriteToServer(table); }
+                        finally { bulkSchScripsInsert.Close(); }
                         bulkSchScripsInsert = null;
                     }
                     objResponse.ResponseDataset = objDataBaseScripDetails.ExecuteDataSet("stp_OCInsertLatestExpiryScripDetails");

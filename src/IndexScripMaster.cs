@@ -123,8 +123,8 @@ namespace LORVETRO.AdminBL
                     // middle of the copy.
                     objBulkCopy.BulkCopyTimeout = 0;
                     objBulkCopy.BatchSize = 5000;
-                    objBulkCopy.WriteToServer(dtTemplateDetails);
-                    objBulkCopy.Close();
+                    try { objBulkCopy.WriteToServer(dtTemplateDetails); }
+                    finally { objBulkCopy.Close(); }
                     objBulkCopy = null;
                 }
                 objResponse.ResponseDataset = db.ExecuteDataSet("stp_WASaveScripTemplateDetails", strTemplateName);

@@ -255,8 +255,8 @@ namespace LORVETRO.AdminBL
                     // 5000.
                     objBulk.BulkCopyTimeout = 0;
                     objBulk.BatchSize = 5000;
-                    objBulk.WriteToServer(dtTempScripDetails);
-                    objBulk.Close();
+                    try { objBulk.WriteToServer(dtTempScripDetails); }
+                    finally { objBulk.Close(); }
                     objBulk = null;
                 }
 

@@ -431,9 +431,8 @@ namespace LORVETRO.AdminBL
                // and 2000.
                objBukCopy.BulkCopyTimeout = 0;
                objBukCopy.BatchSize = 5000;
-               objBukCopy.WriteToServer(dt);
-
-               objBukCopy.Close();
+               try { objBukCopy.WriteToServer(dt); }
+               finally { objBukCopy.Close(); }
                objBukCopy = null;
 
                Database dBase = DatabaseFactory.CreateDatabase(strODINConfigConString);

@@ -105,8 +105,8 @@ namespace LORVETRO.AdminBL
                     // the server 5000 at a time.
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtScripdetails);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtScripdetails); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -149,8 +149,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 6));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtObj);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtObj); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -212,8 +212,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(5, 5));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtScripdetails);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtScripdetails); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -251,8 +251,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 6));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtObj);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtObj); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -313,8 +313,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 6));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtScripdetails);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtScripdetails); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -349,8 +349,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 6));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtObj);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtObj); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -408,8 +408,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 6));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtScripdetails);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtScripdetails); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -444,8 +444,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 6));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dtObj);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dtObj); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
 
@@ -694,8 +694,8 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(7, 7));
                     objSqlBulkCopy.BulkCopyTimeout = 0;
                     objSqlBulkCopy.BatchSize = 5000;
-                    objSqlBulkCopy.WriteToServer(dsObj.Tables[0]);
-                    objSqlBulkCopy.Close();
+                    try { objSqlBulkCopy.WriteToServer(dsObj.Tables[0]); }
+                    finally { objSqlBulkCopy.Close(); }
                     objSqlBulkCopy = null;
                 }
                 
