@@ -289,12 +289,12 @@ namespace LORVETRO.AdminBL
             return response;
         }
 
-        public static GenericResponse GetClientDefaultDPDetails()
+        public static GenericResponse GetClientDefaultDPDetails(string strUserId = null, int? intExchgNo = null, string strDefaultDP = null)
         {
             GenericResponse response = new GenericResponse();
             Database wa;
             wa = DatabaseFactory.CreateDatabase(strWAConnection, true);
-            response.ResponseDataset = wa.ExecuteDataSet("stp_GetClientDefaultDPDetails");
+            response.ResponseDataset = wa.ExecuteDataSet("stp_GetClientDefaultDPDetails", strUserId, intExchgNo, strDefaultDP);
             response.Messages = new List<string>();
             if (response.ResponseDataset == null)
             {
@@ -337,7 +337,7 @@ namespace LORVETRO.AdminBL
             bool IsDefaultDP = true;
             DataTable dt = new DataTable();
             GenericResponse response = new GenericResponse();
-            response = GetClientDefaultDPDetails();
+            response = GetClientDefaultDPDetails(strUserId, intExchgNo, strDefaultDP);
             // Tables[0] is read without a null check, so a null dataset throws here instead of
             // returning false.
             dt = response.ResponseDataset.Tables[0];

@@ -133,13 +133,15 @@ BEGIN
   ORDER BY m.sUserId, m.nExchange, m.sDPId;
 END //
 
--- One row per client and exchange with active mappings: Return is 0 when exactly one of them is
--- the default, -1 when none or several are.
-CREATE PROCEDURE stp_GetClientDefaultDPDetails()
+-- One row per client and exchange with active mappings (only the given client's, on the given
+-- exchange, when they are given): Return is 0 when exactly one of them is the default, and it is
+-- at the given default DP when one is given; -1 otherwise.
+CREATE PROCEDURE stp_GetClientDefaultDPDetails(IN p_sUserId VARCHAR(50), IN p_nExchange INT, IN p_sDefaultDP VARCHAR(20))
 BEGIN
   SELECT sUserId, nExchange, MAX(IF(bDefault = 1, sDPId, NULL)) AS sDefaultDPId, SUM(bDefault) AS nDefaultCount,
-    IF(SUM(bDefault) = 1, 0, -1) AS `Return`
+    IF(SUM(bDefault) = 1 AND (IFNULL(p_sDefaultDP, '') = '' OR MAX(IF(bDefault = 1, sDPId, NULL)) = p_sDefaultDP), 0, -1) AS `Return`
   FROM tbl_WADPClientMapping WHERE nStatus = 1
+    AND (IFNULL(p_sUserId, '') = '' OR sUserId = p_sUserId) AND (p_nExchange IS NULL OR nExchange = p_nExchange)
   GROUP BY sUserId, nExchange
   ORDER BY sUserId, nExchange;
 END //

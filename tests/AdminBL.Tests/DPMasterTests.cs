@@ -60,11 +60,13 @@ namespace AdminBL.Tests
 
             Assert.Equal(3, DPMaster.GetClientDPDetails().ResponseDataset.Tables[0].Rows.Cast<DataRow>().Count(r => (string)r["sDPId"] == "DPT02"));
 
-            // DPT-U2 has no default DP and comes after DPT-U1, so only a check of every row sees it.
+            // DPT-U2 has no default DP; DPT-U1's one default on exchange 1 is at DPT02.
             DPMaster objDP = new DPMaster();
             DataTable defaults = DPMaster.GetClientDefaultDPDetails().ResponseDataset.Tables[0];
             Assert.Equal(-1, System.Convert.ToInt32(defaults.Rows.Cast<DataRow>().Single(r => (string)r["sUserId"] == "DPT-U2")["Return"]));
-            Assert.False(objDP.CheckDefaultDP("DPT-U1", 1, "DPT02"));
+            Assert.True(objDP.CheckDefaultDP("DPT-U1", 1, "DPT02"));
+            Assert.False(objDP.CheckDefaultDP("DPT-U1", 1, "DPT01"));
+            Assert.False(objDP.CheckDefaultDP("DPT-U2", 1, "DPT02"));
 
             TestDb.Execute(strConn, "INSERT INTO tbl_WAEDISRequest (sUserId, sClientBenefId) VALUES ('DPT-U1', 'DPTB2')");
             GenericResponse used = objDP.InactiveDPClientBeneficiaryId("DPTB2", "admin", 1);
