@@ -215,13 +215,12 @@ namespace LORVETRO.AdminBL
                     strRefNo = Convert.ToString(dt.Rows[0]["sRefNo"]);
                     strSubCategory = Convert.ToString(dt.Rows[0]["nSubCategoryId"]);
                     strAdminName = Convert.ToString(dt.Rows[0]["sAdminName"]);
+                    iUnReadCount = 0;
                     for (int i = 0; i < iTotalRowCount; i++)
                     {
                         // A message counts as unread only when it is neither read nor replied to.
                         if (!Convert.ToBoolean(dt.Rows[i]["nReadStatus"]) && !Convert.ToBoolean(dt.Rows[i]["nReplyStatus"]))
                         {
-                            // iUnReadCount is never reset, so calling this again on the same
-                            // instance adds to the previous total.
                             iUnReadCount = iUnReadCount + 1;
                         }
                     }
@@ -246,9 +245,9 @@ namespace LORVETRO.AdminBL
                 dbWebAdmin = DatabaseFactory.CreateDatabase(strConnection);
             // Sends the fields loaded by GetAdminMailDetails, together with the admin ids set by
             // the caller. The two zeros are passed as the read and reply flags. The scalar result
-            // is not checked, so the response always comes back with default status and no
-            // messages.
+            // is the new mail's id; without one the reply failed.
             object objVal = dbWebAdmin.ExecuteScalar("stp_WAInsertAdminMail", nID, strAdminUserId, strAdminGroupId, strClientId, strGroupId, strClientName, strAdminName, strSubCategory, strRefNo, 0, 0, strContent);
+            objResponse.ResponseStatus = Convert.ToInt32(objVal) > 0;
 
             return objResponse;
         }

@@ -88,7 +88,7 @@ BEGIN
 END //
 
 -- An admin's mail to a client; with the id of a client mail it is the reply to it, which is then
--- marked read and replied.
+-- marked read and replied. Returns the new mail's id.
 CREATE PROCEDURE stp_WAInsertAdminMail(IN p_nID INT, IN p_sAdminUserId VARCHAR(50), IN p_sAdminGroupId VARCHAR(50),
   IN p_sClientId VARCHAR(50), IN p_sGroupId VARCHAR(50), IN p_sClientName VARCHAR(200), IN p_sAdminName VARCHAR(200),
   IN p_sSubCategoryId VARCHAR(20), IN p_sRefNo VARCHAR(50), IN p_nReadStatus INT, IN p_nReplyStatus INT, IN p_sContent TEXT)
@@ -98,6 +98,7 @@ BEGIN
   VALUES (NULLIF(p_nID, 0), p_sClientId, p_sGroupId, p_sClientName, p_sAdminUserId, p_sAdminGroupId, p_sAdminName,
     CAST(NULLIF(p_sSubCategoryId, '') AS INT), p_sRefNo, p_sContent, IFNULL(p_nReadStatus, 0), IFNULL(p_nReplyStatus, 0), 'A');
   UPDATE tbl_WAAdminMail SET nReadStatus = 1, nReplyStatus = 1 WHERE nID = p_nID AND sDirection = 'C';
+  SELECT LAST_INSERT_ID() AS nID;
 END //
 
 DELIMITER ;
