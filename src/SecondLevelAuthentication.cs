@@ -299,8 +299,8 @@ namespace LORVETRO.AdminBL
             }
             catch (Exception)
             {
-                // Errors are rethrown to the caller. The other question methods return null or
-                // false instead.
+                // Errors are rethrown to the caller, as in checkQuestionStatus. The other question
+                // methods return null instead.
                 throw;
             }
             return objResponse;
@@ -317,6 +317,7 @@ namespace LORVETRO.AdminBL
             }
             catch (Exception ex)
             {
+                ErrorLog.WriteLog("SecondLevelAuthentication.cs", "getUserQuestion", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 return null;
             }
         }
@@ -342,9 +343,9 @@ namespace LORVETRO.AdminBL
             }
             catch (Exception ex)
             {
-                // A database error also gives false, the same as "not used", so callers cannot
-                // tell the two apart.
-                return false;
+                // A database error is rethrown, not given as false ("not used").
+                ErrorLog.WriteLog("SecondLevelAuthentication.cs", "checkQuestionStatus", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
         }
 
@@ -384,6 +385,7 @@ namespace LORVETRO.AdminBL
             }
             catch (Exception ex)
             {
+                ErrorLog.WriteLog("SecondLevelAuthentication.cs", "getQASettings", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 return null;
             }
             return objResponse;
