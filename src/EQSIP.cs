@@ -2239,6 +2239,7 @@ namespace LORVETRO.AdminBL
                         if (bServiceStatus)
                         {
                             int nLastValidIndex = filteredSIPListForExport.FindLastIndex(x => !x.IsValidationFailed);
+                            int nBatchStart = 0;
                             for (int i = 0; i < filteredSIPListForExport.Count; i++)
                             {
                                 if (filteredSIPListForExport[i].IsValidationFailed)
@@ -2301,7 +2302,12 @@ namespace LORVETRO.AdminBL
                                 // between managers.
                                 if (((strnewcount == 10) || (i == nLastValidIndex)) && bServiceStatus)
                                 {
-                                    objEQSIPOrder.SendDataToOMS();
+                                    // A batch the queue did not take is rejected, so its orders
+                                    // stay due and the update step records why.
+                                    if (!objEQSIPOrder.SendDataToOMS())
+                                        foreach (EQSIPScrip sip in filteredSIPListForExport.GetRange(nBatchStart, i + 1 - nBatchStart).Where(x => !x.IsValidationFailed))
+                                            RejectOrder(sip, "EQSIPOMS", "Order not queued to the OMS", "SendOrdersToOMS");
+                                    nBatchStart = i + 1;
                                     strnewcount = 0;
                                     objEQSIPOrder = null;
                                     // A fresh sender is created after each send, so the next batch

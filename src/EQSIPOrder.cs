@@ -491,11 +491,11 @@ namespace LORVETRO.AdminBL
 
         /// <summary>
         /// Builds the whole batch and writes it as a single queue message. Added records stay in
-        /// slData after the send.
+        /// slData after the send. Returns false when the queue did not take the message.
         /// </summary>
-        public void SendDataToOMS()
+        public bool SendDataToOMS()
         {
-            WriteToQueue(GenerateBytes(Multiorderdstruct));
+            return WriteToQueue(GenerateBytes(Multiorderdstruct));
         }
 
         /// <summary>
@@ -624,14 +624,15 @@ namespace LORVETRO.AdminBL
             return dataBytes;
         }
 
-        private void WriteToQueue(byte[] bapData)
+        private bool WriteToQueue(byte[] bapData)
         {
             try
             {
-                qwSendData.WriteMessage(bapData);
+                return qwSendData.WriteMessage(bapData);
             }
             catch (Exception)
             {
+                return false;
             }
         }
 

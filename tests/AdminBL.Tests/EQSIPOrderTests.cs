@@ -65,5 +65,29 @@ namespace AdminBL.Tests
             Assert.Equal(245000, BitConverter.ToInt32(arrData, n + 32));
             Assert.Equal("EQOS00000002_1", Text(arrData, n + 111, 50));
         }
+
+        [Fact]
+        public void SendDataToOMS_SaysWhenTheQueueDidNotTakeTheBatch()
+        {
+            // A queue on a host that cannot be reached, sent from a domain of its own: a failed
+            // connection closes every queue connection of its domain.
+            AppDomain objDomain = AppDomain.CreateDomain("eqo-unreachable", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                objDomain.DoCallBack(SendToUnreachableQueue);
+                Assert.Equal(false, objDomain.GetData("bSent"));
+            }
+            finally
+            {
+                AppDomain.Unload(objDomain);
+            }
+        }
+
+        private static void SendToUnreachableQueue()
+        {
+            EQSIPOrder objOrder = new EQSIPOrder(@"eqo-nohost.invalid\private$\eqoorders", 13020);
+            objOrder.Add(Deposit("EQOS00000003_1", 1, "EQOSYM1", 10, 10100));
+            AppDomain.CurrentDomain.SetData("bSent", objOrder.SendDataToOMS());
+        }
     }
 }
