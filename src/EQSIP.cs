@@ -2371,9 +2371,9 @@ namespace LORVETRO.AdminBL
                 System.Diagnostics.Process[] pProcess = System.Diagnostics.Process.GetProcesses();
                 for (int i = 0; i < services.Length; i++)
                 {
-                    // Either a service named NetNetService or any running NetNetServiceExe process
-                    // counts as running. An empty service list always gives false.
-                    if (services[i].ServiceName == "NetNetService" || serviceExe.Length != 0)
+                    // Either a running service named NetNetService or any running NetNetServiceExe
+                    // process counts as running. An empty service list always gives false.
+                    if ((services[i].ServiceName == "NetNetService" && services[i].Status == ServiceControllerStatus.Running) || serviceExe.Length != 0)
                     {
                         _bServiceStatus = true;
                         break;

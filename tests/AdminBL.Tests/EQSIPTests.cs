@@ -200,6 +200,11 @@ namespace AdminBL.Tests
             Process objService = Process.Start(strService, "60");
             try
             {
+                // The service stopped (its process stopped): still not running.
+                Process.Start("kill", "-STOP " + objService.Id).WaitForExit();
+                Run();
+                Assert.Null(Remarks("EQTD00000001"));
+                Process.Start("kill", "-CONT " + objService.Id).WaitForExit();
                 Run();
             }
             finally
