@@ -106,7 +106,7 @@ namespace LORVETRO.AdminBL
                                         BOBPGRequest objBOBPGRequest = new BOBPGRequest();
                                         foreach (EQSIPScrip EQSIPScrip in SIPListMgrWise)
                                         {
-                                            if (EQSIPScrip.AutoFundHoldFlag)
+                                            if (EQSIPScrip.AutoFundHoldFlag && !EQSIPScrip.IsValidationFailed)
                                             {
                                                 // The manager status comes from the dictionary
                                                 // filled above, which holds only
@@ -140,13 +140,11 @@ namespace LORVETRO.AdminBL
                                                     double dblAmount = Convert.ToDouble(Convert.ToDouble(EQSIPScrip.OrderPrice) * Convert.ToDouble(EQSIPScrip.Quantity)) / 100;
 
                                                     // Only periodicity rows whose sVersionNumber equals
-                                                    // the manager version are used. If the manager entry
-                                                    // was stored with an empty version, no rows are
-                                                    // likely to match. The node is then an empty
-                                                    // Periodicity element and the list is an empty
-                                                    // string.
+                                                    // the manager version are used. If none match (the
+                                                    // manager entry was stored with an empty version, or
+                                                    // the fallback version has no rows), no hold is sent.
                                                     List<DataRow> lstPeriodicityRows = dtPeriodicityMapping.AsEnumerable().Where(Scrp => Scrp.Field<string>("sVersionNumber") == strManagerVersion).ToList();
-                                                    if (lstPeriodicityRows != null)
+                                                    if (lstPeriodicityRows != null && lstPeriodicityRows.Count > 0)
                                                     {
                                                         string strPeriodicityNode = "<Periodicity>";
                                                         string strPeriodicityList = String.Empty;

@@ -115,7 +115,7 @@ namespace AdminBL.Tests
         }
 
         [Fact]
-        public void ProcessFundHoldRequests_SendsNothingWhenTheLinkIsDownTheManagerUnknownOrNoProduct()
+        public void ProcessFundHoldRequests_SendsNothingForARejectedOrderOrWithoutLinkManagerProductOrPeriodicity()
         {
             TestDb.Execute(strPG, "UPDATE tbl_PGBankConnectionStatus SET bStatus = 0, sErrorDesc = 'Link down' WHERE sBankId = 'BOB'");
             try
@@ -128,6 +128,20 @@ namespace AdminBL.Tests
             }
             Assert.Empty(EQSIPFundHoldReqRes.ProcessFundHoldRequests("127.0.0.9", new List<EQSIPScrip> { Scrip("EFHU6", 100, 100, 1, true, "127.0.0.9") }, Misc("1"), "BOB", "EFHB6", 0));
             Assert.Empty(EQSIPFundHoldReqRes.ProcessFundHoldRequests("127.0.0.1", new List<EQSIPScrip> { Scrip("EFHU6", 100, 100, 1) }, Misc("0"), "BOB", "EFHB6", 0));
+            // An order the run rejected.
+            EQSIPScrip objRejected = Scrip("EFHU6", 100, 100, 1);
+            objRejected.IsValidationFailed = true;
+            Assert.Empty(EQSIPFundHoldReqRes.ProcessFundHoldRequests("127.0.0.1", new List<EQSIPScrip> { objRejected }, Misc("1"), "BOB", "EFHB6", 0));
+            // A manager version without limit periodicities.
+            TestDb.Execute(strODIN, "UPDATE tbl_ManagerVersion SET sManagerVersion = '10.0.0.6'");
+            try
+            {
+                Assert.Empty(EQSIPFundHoldReqRes.ProcessFundHoldRequests("127.0.0.1", new List<EQSIPScrip> { Scrip("EFHU6", 100, 100, 1) }, Misc("1"), "BOB", "EFHB6", 0));
+            }
+            finally
+            {
+                TestDb.Execute(strODIN, "UPDATE tbl_ManagerVersion SET sManagerVersion = '10.0.0.7'");
+            }
             Assert.Equal(0L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGBankRequest WHERE sClientId = 'EFHU6'")));
         }
 
