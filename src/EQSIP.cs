@@ -1948,7 +1948,7 @@ namespace LORVETRO.AdminBL
                 else if (strFrequency == "3") // FORTNIGHT
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
-                        dtNextInstallmentDate = dtInstallmentDate.AddDays(15);
+                        dtNextInstallmentDate = dtInstallmentDate.AddDays(14);
                     else
                     {
                         if (!string.IsNullOrEmpty(ActualInstallmentDate))

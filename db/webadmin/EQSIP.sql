@@ -99,7 +99,7 @@ BEGIN
 END //
 
 -- The installment date after dtDate, not moved off non-business days: daily +1 day, weekly +7,
--- fortnightly +15, monthly on the specific date of the next month (the month's last day when
+-- fortnightly +14, monthly on the specific date of the next month (the month's last day when
 -- shorter) or, for monthly option 2, on the n-th (p_nSpecificDate carries the week) p_nDayId
 -- weekday (0 Sunday) of the next month.
 CREATE FUNCTION fn_WAEQSIPNextInstallmentDate(dtDate DATE, p_nFrequencyTypeId INT, p_nDayId INT,
@@ -114,7 +114,7 @@ BEGIN
   ELSEIF p_nFrequencyTypeId = 2 THEN
     SET dtNext = dtDate + INTERVAL 7 DAY;
   ELSEIF p_nFrequencyTypeId = 3 THEN
-    SET dtNext = dtDate + INTERVAL 15 DAY;
+    SET dtNext = dtDate + INTERVAL 14 DAY;
   ELSEIF p_nMonthlyOpt = 2 THEN
     SET dtNext = dtFirst + INTERVAL MOD(COALESCE(p_nDayId, 0) + 1 - DAYOFWEEK(dtFirst) + 7, 7) DAY;
     WHILE i < COALESCE(p_nSpecificDate, 1) AND MONTH(dtNext + INTERVAL 7 DAY) = MONTH(dtFirst) DO

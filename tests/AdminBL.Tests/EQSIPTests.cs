@@ -224,21 +224,21 @@ namespace AdminBL.Tests
         {
             string strTpl = Path.Combine(CommonFileManager("EQT-M5", "calendar"), "tpl");
             Feed(1, 5051, 4990, 5010, 5000, 4900, "45.00-55.00", 5, 1);
-            TestDb.Execute(strWebAdmin, "REPLACE INTO tbl_WAEQSIPNonBusinessDays VALUES ('2027-05-18', 'EQT')");
+            TestDb.Execute(strWebAdmin, "REPLACE INTO tbl_WAEQSIPNonBusinessDays VALUES ('2027-05-17', 'EQT')");
             Order("EQTG00000001", 1, 1, 5051, 1, 3, "2027-05-03", "EQT-M5", nFrequency: 3);
             // Monthly on the 5th.
             Order("EQTG00000002", 1, 1, 5051, 1, 3, "2027-05-05", "EQT-M5");
 
-            foreach (string[] arrWindow in new[] { new[] { "2027-05-03", "2027-05-05" }, new[] { "2027-05-19", "2027-06-05" }, new[] { "2027-06-02", "2027-07-05" } })
+            foreach (string[] arrWindow in new[] { new[] { "2027-05-03", "2027-05-05" }, new[] { "2027-05-18", "2027-06-05" }, new[] { "2027-05-31", "2027-07-05" } })
                 EQSIP.GetEqSIPOrders(1, (int)ExportMode.AUTO, (int)CSVStructureType.Common, 2, (int)OrderPriceType.MKT, strTpl + "/", Allowed(),
                     arrWindow[0], arrWindow[1], (int)NonBusinessDayExport.NO, "MARGIN");
 
-            // Fortnightly: the second moved off the 18th, the third 15 days after the 18th.
+            // Fortnightly: the second moved off the 17th, the third 14 days after the 17th.
             Func<string, string> Dates = strSIPId => string.Join(",", TestDb.Table(strWebAdmin, "SELECT dtInstallmentDate FROM tbl_WAEQSIPInstallments WHERE sSIPId = @p0 ORDER BY nInstallmentId", strSIPId)
                 .Rows.Cast<DataRow>().Select(r => Convert.ToDateTime(r[0]).ToString("MM-dd")));
-            Assert.Equal("05-03,05-19,06-02", Dates("EQTG00000001"));
+            Assert.Equal("05-03,05-18,05-31", Dates("EQTG00000001"));
             Assert.Equal("05-05,06-05,07-05", Dates("EQTG00000002"));
-            Assert.Equal(new DateTime(2027, 6, 17), Convert.ToDateTime(TestDb.Scalar(strWebAdmin, "SELECT dtInstallmentDate FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTG00000001'")));
+            Assert.Equal(new DateTime(2027, 6, 14), Convert.ToDateTime(TestDb.Scalar(strWebAdmin, "SELECT dtInstallmentDate FROM tbl_WAEQSIPOrders WHERE sSIPId = 'EQTG00000001'")));
         }
 
         [Fact]
@@ -272,7 +272,7 @@ namespace AdminBL.Tests
             EQSIP.GetEqSIPOrders(1, (int)ExportMode.AUTO, 1, 2, 2, strBase, Allowed(), "1990-01-01", "1990-01-01", (int)NonBusinessDayExport.NO);
             Assert.Equal("03/10/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "07 Mar 2027", "", "EQTF1", 1, 5, 0, 0, 0, 0));
             Assert.Equal("03/10/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "01 Mar 2027", "", "EQTF1", 2, 5, 0, 1, 0, 0));
-            Assert.Equal("03/10/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "21 Feb 2027", "", "EQTF1", 3, 5, 0, 0, 0, 0));
+            Assert.Equal("03/10/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "22 Feb 2027", "", "EQTF1", 3, 5, 0, 0, 0, 0));
             Assert.Equal("03/10/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "08 Feb 2027", "08 Feb 2027", "EQTF1", 4, 5, 1, 0, 0, 8));
             // Monthly by weekday: the 2nd Monday (day 1) of March 2027 is the 8th, a holiday.
             Assert.Equal("03/10/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "08 Feb 2027", "", "EQTF1", 4, 5, 2, 1, 2, 0));
@@ -282,7 +282,8 @@ namespace AdminBL.Tests
             EQSIP.GetEqSIPOrders(1, (int)ExportMode.AUTO, 1, 2, 2, strBase, Allowed(), "1990-01-01", "1990-01-01", (int)NonBusinessDayExport.YES);
             Assert.Equal("03/08/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "07 Mar 2027", "", "EQTF1", 1, 5, 0, 0, 0, 0));
             Assert.Equal("03/08/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "01 Mar 2027", "", "EQTF1", 2, 5, 0, 1, 0, 0));
-            Assert.Equal("03/16/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "01 Mar 2027", "", "EQTF1", 3, 5, 0, 0, 0, 0));
+            // A fortnight is 14 days.
+            Assert.Equal("03/15/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "01 Mar 2027", "", "EQTF1", 3, 5, 0, 0, 0, 0));
             Assert.Equal("03/08/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "08 Feb 2027", "", "EQTF1", 4, 5, 1, 0, 0, 8));
             Assert.Equal("03/08/2027", EQSIP.GetNextInstallmentDate(dtHolidays, "08 Feb 2027", "", "EQTF1", 4, 5, 2, 1, 2, 0));
         }
