@@ -1646,9 +1646,8 @@ namespace LORVETRO.AdminBL
                     }
                     else if (nExportMode == (int)ExportMode.AUTO)
                     {
-                        // With no separator, the base folder and "BulkOrderFiles" are joined
-                        // directly, so "C:\Svc" gives "C:\SvcBulkOrderFiles".
-                        strExcelName = Path.Combine(new[] { sFolderName + "BulkOrderFiles" });
+                        // The files go to the BulkOrderFiles subfolder of the base folder.
+                        strExcelName = Path.Combine(sFolderName, "BulkOrderFiles");
                         Directory.CreateDirectory(strExcelName);
                     }
                 }

@@ -471,9 +471,9 @@ namespace LORVETRO.AdminBL
                                                 tagDepositStruct depositObj = new tagDepositStruct();
                                                 depositObj.DealerId = lstScrip.ClientId;
                                                 depositObj.Periodicity = long.Parse(arrPeriodicities[iP]);
-                                                // The cast to long truncates any fraction left after
-                                                // scaling by 100.
-                                                depositObj.CashCollateral = (long)(lstScrip.Amount * 100);
+                                                // Rounded after scaling by 100, as the double may land
+                                                // just below the whole amount.
+                                                depositObj.CashCollateral = (long)Math.Round(lstScrip.Amount * 100);
                                                 depositObj.GroupId = lstScrip.GroupId;
                                                 depositObj.ManagerId = lstScrip.ManagerIP;
                                                 depositObj.TransactionId = lstScrip.PGTransactionRefNo;
@@ -821,21 +821,23 @@ namespace LORVETRO.AdminBL
                     string strMailSubject = "Auto Fund Hold Failure Report generated on " + DateTime.Now.ToString("dd/MMM/yyyy HH:mm");
                     string strMailBody = MailBody(dtRecordsCount, strEmailTemplateContent);
 
-                    MailMessage mailMessage = new MailMessage();
-                    mailMessage.From = new MailAddress(strFromMailId);
-                    mailMessage.IsBodyHtml = true;
-                    mailMessage.Body = strMailBody;
-                    mailMessage.Subject = strMailSubject;
-                    mailMessage.To.Add(new MailAddress(strSendLogToEmailId));
-                    mailMessage.Priority = MailPriority.High;
-                    if (blnRolledFlag)
+                    using (MailMessage mailMessage = new MailMessage())
                     {
-                        Attachment att = new Attachment(strLogFileName);
-                        mailMessage.Attachments.Add(att);
+                        mailMessage.From = new MailAddress(strFromMailId);
+                        mailMessage.IsBodyHtml = true;
+                        mailMessage.Body = strMailBody;
+                        mailMessage.Subject = strMailSubject;
+                        mailMessage.To.Add(new MailAddress(strSendLogToEmailId));
+                        mailMessage.Priority = MailPriority.High;
+                        if (blnRolledFlag)
+                        {
+                            Attachment att = new Attachment(strLogFileName);
+                            mailMessage.Attachments.Add(att);
+                        }
+                        // A send failure is caught by the inner handler and returns false. The CSV
+                        // file is still left in the log folder.
+                        smtpSrv.Send(mailMessage);
                     }
-                    // A send failure is caught by the inner handler and returns false. The CSV
-                    // file is still left in the log folder.
-                    smtpSrv.Send(mailMessage);
                     blnStatus = true;
                 }
                 catch (Exception Ex)
