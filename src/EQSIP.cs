@@ -1646,9 +1646,8 @@ namespace LORVETRO.AdminBL
                     }
                     else if (nExportMode == (int)ExportMode.AUTO)
                     {
-                        // With no separator, the base folder and "BulkOrderFiles" are joined
-                        // directly, so "C:\Svc" gives "C:\SvcBulkOrderFiles".
-                        strExcelName = Path.Combine(new[] { sFolderName + "BulkOrderFiles" });
+                        // The files go to the BulkOrderFiles subfolder of the base folder.
+                        strExcelName = Path.Combine(sFolderName, "BulkOrderFiles");
                         Directory.CreateDirectory(strExcelName);
                     }
                 }
@@ -1948,7 +1947,7 @@ namespace LORVETRO.AdminBL
                 else if (strFrequency == "3") // FORTNIGHT
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
-                        dtNextInstallmentDate = dtInstallmentDate.AddDays(15);
+                        dtNextInstallmentDate = dtInstallmentDate.AddDays(14);
                     else
                     {
                         if (!string.IsNullOrEmpty(ActualInstallmentDate))
@@ -2239,6 +2238,7 @@ namespace LORVETRO.AdminBL
                         if (bServiceStatus)
                         {
                             int nLastValidIndex = filteredSIPListForExport.FindLastIndex(x => !x.IsValidationFailed);
+                            int nBatchStart = 0;
                             for (int i = 0; i < filteredSIPListForExport.Count; i++)
                             {
                                 if (filteredSIPListForExport[i].IsValidationFailed)
@@ -2301,7 +2301,12 @@ namespace LORVETRO.AdminBL
                                 // between managers.
                                 if (((strnewcount == 10) || (i == nLastValidIndex)) && bServiceStatus)
                                 {
-                                    objEQSIPOrder.SendDataToOMS();
+                                    // A batch the queue did not take is rejected, so its orders
+                                    // stay due and the update step records why.
+                                    if (!objEQSIPOrder.SendDataToOMS())
+                                        foreach (EQSIPScrip sip in filteredSIPListForExport.GetRange(nBatchStart, i + 1 - nBatchStart).Where(x => !x.IsValidationFailed))
+                                            RejectOrder(sip, "EQSIPOMS", "Order not queued to the OMS", "SendOrdersToOMS");
+                                    nBatchStart = i + 1;
                                     strnewcount = 0;
                                     objEQSIPOrder = null;
                                     // A fresh sender is created after each send, so the next batch
@@ -2365,9 +2370,9 @@ namespace LORVETRO.AdminBL
                 System.Diagnostics.Process[] pProcess = System.Diagnostics.Process.GetProcesses();
                 for (int i = 0; i < services.Length; i++)
                 {
-                    // Either a service named NetNetService or any running NetNetServiceExe process
-                    // counts as running. An empty service list always gives false.
-                    if (services[i].ServiceName == "NetNetService" || serviceExe.Length != 0)
+                    // Either a running service named NetNetService or any running NetNetServiceExe
+                    // process counts as running. An empty service list always gives false.
+                    if ((services[i].ServiceName == "NetNetService" && services[i].Status == ServiceControllerStatus.Running) || serviceExe.Length != 0)
                     {
                         _bServiceStatus = true;
                         break;
