@@ -275,25 +275,29 @@ namespace LORVETRO.AdminBL
 			SqlConnection SqlConnPG = new SqlConnection();
 
 			SqlCommand SqlCmdPG = new SqlCommand();
-			SqlConnPG.ConnectionString = strPGConn;	
-			SqlConnPG.Open();
-			// The PG transaction begins before any write, so all PG steps commit or roll back
-			// together.
-			SqlTransaction SqlTransPG = SqlConnPG.BeginTransaction();
-			SqlCmdPG.Connection = SqlConnPG;		
-			SqlCmdPG.CommandTimeout = 0;
-			SqlCmdPG.Transaction = SqlTransPG;
+			SqlTransaction SqlTransPG = default(SqlTransaction);
 
 			#endregion
 
 			try
 			{
+				// The PG connection opens inside the try, so a failure there still rolls back
+				// and closes the ODIN transaction.
+				SqlConnPG.ConnectionString = strPGConn;	
+				SqlConnPG.Open();
+				// The PG transaction begins before any write, so all PG steps commit or roll back
+				// together.
+				SqlTransPG = SqlConnPG.BeginTransaction();
+				SqlCmdPG.Connection = SqlConnPG;		
+				SqlCmdPG.CommandTimeout = 0;
+				SqlCmdPG.Transaction = SqlTransPG;
+
 				object[] arrValues;
 
 				// The steps run in this order: withdrawal, then allocation, then the cheque
 				// record. Placeholder order must match the order of arrValues.
 				strSQLQuery =   " Exec stp_PGInsertFundWithdrawalRequest @p0, @p1, @p2, @p3, @p4, @p5, @p6";
-				arrValues = new object[]{ _nFromProductCode, _nFromProductCode, _sUserId.Trim(), _dChequeAmt, _sTxnRefNo, _sEnteredBy, _sGroupId };
+				arrValues = new object[]{ _nFromProductCode, _nToProductCode, _sUserId.Trim(), _dChequeAmt, _sTxnRefNo, _sEnteredBy, _sGroupId };
 
 				SetCommandParameters(SqlCmdPG, strSQLQuery, arrValues);
 				SqlCmdPG.ExecuteNonQuery();
@@ -347,7 +351,8 @@ namespace LORVETRO.AdminBL
 				{
 					SqlTransAct.Rollback();
 				}
-				SqlTransPG.Rollback();
+				if(SqlTransPG != null)
+					SqlTransPG.Rollback();
                 ResponseObj.ResponseStatus = false;
 				ResponseObj.Messages.Add("Error occured, while inserting Cheque Payment details");
 			}

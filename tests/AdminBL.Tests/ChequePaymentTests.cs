@@ -31,13 +31,18 @@ namespace AdminBL.Tests
         [Fact]
         public void InsertCheckPaymentDetails_OdinUser_WritesPgAndOdin()
         {
-            GenericResponse response = Payment("CP-REF-01", "CPQ001").InsertCheckPaymentDetails(true);
+            ChequePayment payment = Payment("CP-REF-01", "CPQ001");
+            payment.nToProductCode = 2;
+            GenericResponse response = payment.InsertCheckPaymentDetails(true);
             Assert.True(response.ResponseStatus);
             Assert.Equal("Cheque Payment details inserted successfully for User - CPU01", response.Messages[0]);
             foreach (string strTable in new[] { "tbl_PGFundWithdrawalRequest", "tbl_PGFundAllocationRequest", "tbl_PGChequePaymentDetails" })
                 Assert.Equal(1, Count(strPG, strTable, "CP-REF-01"));
             Assert.Equal(1, Count(strODIN, "tbl_PGFundWithdrawalRequest", "CP-REF-01"));
             Assert.Equal(1, Count(strODIN, "tbl_PGFundAllocationRequest", "CP-REF-01"));
+            // The withdrawal goes from product 1 to product 2, in both databases.
+            foreach (string strConn in new[] { strPG, strODIN })
+                Assert.Equal(2, Convert.ToInt32(TestDb.Scalar(strConn, "SELECT nToProductId FROM tbl_PGFundWithdrawalRequest WHERE sTxnRefNo = @p0", "CP-REF-01")));
 
             Assert.True(Payment("CP-REF-02", "CPQ002").InsertCheckPaymentDetails(false).ResponseStatus);
             Assert.Equal(1, Count(strPG, "tbl_PGChequePaymentDetails", "CP-REF-02"));
