@@ -177,16 +177,16 @@ namespace LORVETRO.AdminBL
         public void GetDefaultPeriodicityPreference()
         {
           
-            // Gathers periodicities from every cached manager database, then moves those in the
-            // stored default order into the assigned list.
+            // Gathers periodicities from every cached manager database of the selected version,
+            // then moves those in the stored default order into the assigned list.
             try
             {
                
                 MakeConnectionStrings(selectedMgrVer);           
                 dicUnAssignedPeriodicityList.Clear();
-                // This walks all cached connections, not only those of the selected version,
-                // because the cache is never pruned.
-                foreach (String ConnectionString in dicConnStrings.Values)
+                // The cache is never pruned, so only the connections whose key starts with the
+                // selected version are walked.
+                foreach (String ConnectionString in dicConnStrings.Where(kvConn => kvConn.Key.StartsWith(selectedMgrVer + valueSeperator)).Select(kvConn => kvConn.Value))
                 {
                     Database dbManager = DatabaseFactory.CreateDatabase(ConnectionString, true);
                     DataTable dt = dbManager.ExecuteDataSet("stp_GetDynamicPeriodicities").Tables[0];

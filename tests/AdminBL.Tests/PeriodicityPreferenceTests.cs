@@ -35,6 +35,11 @@ namespace AdminBL.Tests
             Assert.Equal(new long[] { 6, 1, 5 }, pref.AssignedPeriodicityList.Keys);
             Assert.Equal("Daily", pref.AssignedPeriodicityList[6]);
             Assert.Equal(new long[] { 2, 3, 4, 7, 8 }, pref.UnAssignedPeriodicityList.Keys.OrderBy(k => k));
+
+            // A version no manager runs gets none of the periodicities cached for 10.0.0.7.
+            PeriodicityPreference other = new PeriodicityPreference { WebAdminConString = strConn, SelectedManagerVersion = "9.0.0.1" };
+            other.GetDefaultPeriodicityPreference();
+            Assert.Empty(other.UnAssignedPeriodicityList);
         }
 
         [Fact]
