@@ -71,8 +71,8 @@ namespace LORVETRO.AdminBL
         }
 
         /// <summary>
-        /// The database row is written first, then the message is queued. Any failure is only
-        /// logged, so a row can exist with nothing queued.
+        /// The database row is written first, then the message is queued. Any failure is logged
+        /// and thrown to the caller, so a row that exists with nothing queued is not taken as sent.
         /// </summary>
         public void SendDataToBOBAndUpdatedinDB(string strBankId, string strTxnRefNo, string strUserId,
                                               string strGroupId, int intRequestType, string strAccountNo, double dblBlockedAmt,
@@ -105,11 +105,13 @@ namespace LORVETRO.AdminBL
                 objBOBPGStruct.TransactionId = strTxnRefNo;
                 objBOBPGStruct.AccountNo = strAccountNo;
                 objBOBPGStruct.HoldReleaseFlag = strHoldReleaseFlag;
-                qwSendData.WriteMessage(GenerateBytes(objBOBPGStruct));
+                if (!qwSendData.WriteMessage(GenerateBytes(objBOBPGStruct)))
+                    throw new Exception("Request " + strTxnRefNo + " not written to queue " + PGConfigManager.PG_BOB_WRITE_QUEUEPATH);
             }
             catch (Exception e)
             {
                 ErrorLog.WriteLog("BOBPGRequest.cs", "SendDataToBOBAndUpdatedinDB", e.ToString());
+                throw;
             }
         }
     }

@@ -138,15 +138,19 @@ namespace LORVETRO.AdminBL
         #region Write to OMS Queue
         private void WriteToQueue(byte[] bapData)
         {
+            bool bWritten = false;
             try
             {
-                // Write failures are swallowed, so SendDataToOMS cannot tell which messages were
-                // sent.
-                objQwSendData.WriteMessage(bapData);
+                // The writer answers false when the queue did not take the message.
+                bWritten = objQwSendData.WriteMessage(bapData);
             }
             catch (Exception)
             {
             }
+            // A message the queue did not take throws, so SendDataToOMS stops there and its
+            // caller learns that the deposit was not sent.
+            if (!bWritten)
+                throw new Exception("Deposit message not written to queue " + strQueuePath);
         }
         #endregion Write to OMS Queue
     }

@@ -116,7 +116,8 @@ namespace LORVETRO.AdminBL
             byte[] bapManualDeposit = BitConverter.GetBytes(Convert.ToInt32(pdepositstruct.ManualCollateral));
             byte[] bapReserved = Encoding.ASCII.GetBytes(pdepositstruct.Reserved);
             byte[] bapData = null;
-            // Any other message code leaves bapData null, and WriteToQueue is then handed null.
+            // Any other message code leaves bapData null, which the queue does not take, so
+            // WriteToQueue throws.
             if (this.shortMessageCode.ToString() == "13000")
             {
                 bapData = new byte[150];
@@ -159,16 +160,20 @@ namespace LORVETRO.AdminBL
 
         private void WriteToQueue(byte[] bapData)
         {
-            // Queue write failures are swallowed, so the caller never learns that a message was
-            // lost.
+            // The writer answers false when the queue did not take the message.
+            bool bWritten = false;
             try
             {
-                qwSendData.WriteMessage(bapData);
+                bWritten = qwSendData.WriteMessage(bapData);
             }
             catch (Exception)
             {
 
             }
+            // A message the queue did not take throws, so SendDataToOMS stops there and its
+            // caller learns that the hold was not sent.
+            if (!bWritten)
+                throw new Exception("Deposit hold message not written to queue " + strQueuePath);
         }
 
     }

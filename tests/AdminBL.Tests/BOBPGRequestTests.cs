@@ -37,8 +37,8 @@ namespace AdminBL.Tests
             Assert.Equal((3, 1250.50m, 4000m, true, "BPRB1"),
                 (Convert.ToInt32(drRow["nRequestType"]), (decimal)drRow["nBlockedAmt"], (decimal)drRow["nAvailBalance"], Convert.ToBoolean(drRow["bResponseRecd"]), (string)drRow["sBatchId"]));
 
-            // An unknown request type: the row is written, nothing is queued.
-            objRequest.SendDataToBOBAndUpdatedinDB("BOB", "BPRTXN03", "BPRU1", "BPRG", 4, "BPRACC1", 10, 0, false, "P", "bpr", "BPRB1");
+            // An unknown request type: the row is written, nothing is queued, and the call fails.
+            Assert.ThrowsAny<Exception>(() => objRequest.SendDataToBOBAndUpdatedinDB("BOB", "BPRTXN03", "BPRU1", "BPRG", 4, "BPRACC1", 10, 0, false, "P", "bpr", "BPRB1"));
             Assert.Equal(1L, Convert.ToInt64(TestDb.Scalar(strPG, "SELECT COUNT(*) FROM tbl_PGBOBRequestResponse WHERE sTxnRefNo = 'BPRTXN03'")));
             Assert.Null(Receive(strPath, true, 0.5));
         }

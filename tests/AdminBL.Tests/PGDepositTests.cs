@@ -56,5 +56,14 @@ namespace AdminBL.Tests
                  Text(arrIntegrated, 120, 20), Text(arrIntegrated, 140, 10)));
             Assert.Null(Receive(strPath, false, 0.5));
         }
+
+        [Fact]
+        public void SendDataToOMS_QueueRefusesTheMessage_Throws()
+        {
+            // The broker takes no queue name longer than 255 bytes.
+            PGDeposit objDeposit = new PGDeposit(@"localhost\private$\" + new string('q', 300), 13000);
+            objDeposit.Add(Deposit(1, "10.0.0.7"));
+            Assert.ThrowsAny<Exception>(() => objDeposit.SendDataToOMS());
+        }
     }
 }

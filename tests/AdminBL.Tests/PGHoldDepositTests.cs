@@ -38,8 +38,9 @@ namespace AdminBL.Tests
                  BitConverter.ToInt32(arrCollateral, 126), BitConverter.ToInt32(arrCollateral, 130), Text(arrCollateral, 138, 50),
                  Text(arrCollateral, 188, 128), Text(arrCollateral, 316, 10)));
 
-            // Another message code has no layout: nothing is queued.
-            Assert.Null(SendOne(13001, "10.0.0.5"));
+            // Another message code has no layout: nothing is queued, and the send fails.
+            Assert.ThrowsAny<Exception>(() => SendOne(13001, "10.0.0.5"));
+            Assert.Null(Receive(strPath, true, 0.5));
         }
     }
 }
