@@ -33,9 +33,9 @@ namespace LORVETRO.AdminBL
                     // Redis implementation
                     if (ConfigManager.USER_DATA_IN_REDIS_FLAG == "ON")
                     {
-                        var sRedisURL = ConfigManager.CACHE_SERVICE_URL + "UserTemplateDetails/" + sUserId + "/" + sFEType;
+                        var sRedisURL = ConfigManager.CACHE_SERVICE_URL + "UserTemplateDetails/" + Uri.EscapeDataString(sUserId) + "/" + Uri.EscapeDataString(sFEType);
                         if (sLastUpdateTime != null)
-                            sRedisURL = sRedisURL + "?lastUpdateTime=" + sLastUpdateTime;
+                            sRedisURL = sRedisURL + "?lastUpdateTime=" + Uri.EscapeDataString(sLastUpdateTime);
                         CancellationToken cancellationToken = default(CancellationToken);
                         Task<NodeResponse> nodeResponse = RestClientHelper.CacheServiceGetAsync(sRedisURL, cancellationToken);
                         // A null response is treated the same as an unsuccessful one.
