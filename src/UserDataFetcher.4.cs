@@ -55,7 +55,7 @@ namespace LORVETRO.AdminBL
                 DataRow dataRow = null;
                 dataRow = dataTable.NewRow();
                 // Null members become empty strings so that the string columns never receive null
-                // from the request.
+                // from the request; a missing POA flag leaves the integer column null.
                 dataRow["sUserId"] = (request.UserID != null) ? request.UserID : string.Empty;
                 dataRow["sGroupId"] = (request.GroupId != null) ? request.GroupId : string.Empty;
                 dataRow["sDealerCode"] = (request.DealerCode != null) ? request.DealerCode : string.Empty;
@@ -87,7 +87,7 @@ namespace LORVETRO.AdminBL
                 dataRow["nProcessed"] = 0;
                 dataRow["nPasswordSendMode"] = 0;
                 dataRow["sTransactionId"] = sTransactionId;
-                dataRow["nPOA"] = (request.POAFlag != null) ? request.POAFlag : string.Empty;
+                dataRow["nPOA"] = (request.POAFlag != null) ? request.POAFlag : DBNull.Value;
                 dataRow["sState"] = (request.sState != null) ? request.sState : string.Empty;
                 dataTable.Rows.Add(dataRow);
                 // After AcceptChanges the row's state is Unchanged rather than Added. Code that
