@@ -41,7 +41,7 @@ namespace LORVETRO.AdminBL
             }
             else
             {
-                if (dsData.Tables.Count > 0)
+                if (dsData.Tables.Count > 0 && dsData.Tables[0].Rows.Count > 0)
                 {
                     objResponse.ResponseStatus = true;
                     // The first row of table 0 holds the connection details. The password is
@@ -307,6 +307,7 @@ namespace LORVETRO.AdminBL
                 {
                     objResponse.ResponseStatus = false;
                     ErrorLog.WriteLog("MigrateODINUsers.cs", "Migrate", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    return objResponse;
                 }
                 finally
                 {
@@ -499,6 +500,7 @@ namespace LORVETRO.AdminBL
                 {
                     objResponse.ResponseStatus = false;
                     ErrorLog.WriteLog("MigrateODINUsers.cs", "MigrateSelected", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    return objResponse;
                 }
                 finally
                 {
@@ -763,8 +765,7 @@ namespace LORVETRO.AdminBL
 
 
 
-                // Success is set even if reading from the front-office database failed and was
-                // only logged.
+                // Reached only when the front-office read succeeded; a failed read returned above.
                 objResponse.ResponseStatus = true;
 
             }

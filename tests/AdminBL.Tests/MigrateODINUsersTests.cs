@@ -13,11 +13,11 @@ namespace AdminBL.Tests
     {
         private static readonly string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
 
-        // A manager whose database is the stand-in odin, logged in as odinmgr.
-        private static void AddManager(string strIP)
+        // A manager whose database is the stand-in odin (or the one named), logged in as odinmgr.
+        private static void AddManager(string strIP, string strDBName = "odin")
         {
             TestDb.Execute(strConn, "INSERT INTO tbl_WAOdinManagerSettings (sManagerIP, sStatus, sDBIP, sDBName, sDBLoginId, sDBPassword, sMode) " +
-                "VALUES (@p0, 'Y', '127.0.0.1', 'odin', 'odinmgr', 'fkIoInc2ZsA=', 'ACTIVE')", strIP);
+                "VALUES (@p0, 'Y', '127.0.0.1', @p1, 'odinmgr', 'fkIoInc2ZsA=', 'ACTIVE')", strIP, strDBName);
         }
 
         private static GenericResponse MigrateList(string strList, string strIP, string strCategory, char chrOverwriteIP, string strBy, string strTxn, char chrSingle = 'N')
@@ -42,6 +42,18 @@ namespace AdminBL.Tests
             GenericResponse second = MigrateODINUsers.Migrate(strConn, "10.13.0.1", "901", 'N', 'N', 'Y', 'Y', 'N', "LMIG1", "LTXN2");
             Assert.True(second.ResponseStatus);
             Assert.Equal(0, Convert.ToInt32(second.ResponseDataset.Tables[1].Rows[0]["nCount"]));
+        }
+
+        [Fact]
+        public void Migrate_ManagerWithoutSettingsOrDatabase_ReportsFailure()
+        {
+            // 10.13.0.6 has no settings row; 10.13.0.7's database does not exist.
+            AddManager("10.13.0.7", "odin_gone");
+            foreach (string strIP in new[] { "10.13.0.6", "10.13.0.7" })
+            {
+                Assert.False(MigrateODINUsers.Migrate(strConn, strIP, "906", 'N', 'N', 'Y', 'N', 'N', "LMIG5", "LTXN9").ResponseStatus);
+                Assert.False(MigrateODINUsers.MigrateSelected(strConn, strIP, 'N', "LMIG5", "906", "LTXN9").ResponseStatus);
+            }
         }
 
         [Fact]
