@@ -76,8 +76,8 @@ namespace LORVETRO.AdminBL
 
                     foreach (string strFname in arrFiles)
                     {
-                        FileStream objFilestrm = new FileStream(strFname, FileMode.Open, FileAccess.Read, FileShare.Read);
-                        StreamReader objReader = new StreamReader(objFilestrm);
+                        using FileStream objFilestrm = new FileStream(strFname, FileMode.Open, FileAccess.Read, FileShare.Read);
+                        using StreamReader objReader = new StreamReader(objFilestrm);
                         // Each file gets its own table, counts and report.
                         DataTable strHeading = new DataTable("Details");
                         nTotalRecCount = 0;
@@ -114,9 +114,8 @@ namespace LORVETRO.AdminBL
 
                                     DataRow row = strHeading.NewRow();
 
-                                    // A row with more fields than header columns throws on row[i],
-                                    // which aborts the whole run.
-                                    for (int i = 0; i < strArray.Length; i++)
+                                    // Fields beyond the header's columns are dropped.
+                                    for (int i = 0; i < strArray.Length && i < strHeading.Columns.Count; i++)
                                     {
                                         row[i] = strArray[i].Trim();
                                     }
@@ -160,11 +159,13 @@ namespace LORVETRO.AdminBL
                         {
                             ErrorLog.WriteLog("ScheduleImportExtendedRetailUser.cs", "Import Transacton",
                                               GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                            // The whole file counts as failed; it goes to Failed with no report.
+                            responseObj = new GenericResponse();
+                            responseObj.ResponseStatus = false;
+                            nFailedRecCount = nTotalRecCount;
                         }
 
-                        // If SaveUploadedData threw, responseObj may have no dataset and this line
-                        // throws into the outer catch, leaving the file unmoved and no mail sent.
-                        if (responseObj.ResponseDataset.Tables[0] != null && responseObj.ResponseDataset.Tables[0].Rows.Count > 0)
+                        if (responseObj.ResponseDataset != null && responseObj.ResponseDataset.Tables[0] != null && responseObj.ResponseDataset.Tables[0].Rows.Count > 0)
                         {
                             bfileflag = true;
                             strerror = responseObj.ResponseDataset.Tables[0];

@@ -128,6 +128,23 @@ namespace AdminBL.Tests
         }
 
         [Fact]
+        public void ImportTransaction_RowWithTrailingCommaAndResubmittedReport_BothFilesArchived()
+        {
+            Branch("SIB5");
+            string strRoot = NewRoot();
+            Directory.CreateDirectory(strRoot);
+            // An error report sent back as it was mailed: its Reason column makes the save throw.
+            File.WriteAllLines(Path.Combine(strRoot, "ExtendedRetailUserUploadR.csv"), new[] { Header + ",Reason", "SIU15,Fifteen,t15@adminbl.test,,SIPNN1234N,SIB5,100,Branch SIB5 does not exist" });
+            bool bRunSucces = false;
+            Run(strRoot, ref bRunSucces, Header, "SIU14,Fourteen,t14@adminbl.test,,SIPMM1234M,SIB5,100,");
+            Assert.True(bRunSucces);
+            Assert.Empty(Directory.GetFiles(strRoot, "*.csv"));
+            Assert.Single(Directory.GetFiles(Path.Combine(strRoot, "Success"), "*.csv", SearchOption.AllDirectories));
+            Assert.Single(Directory.GetFiles(Path.Combine(strRoot, "Failed"), "ExtendedRetailUserUploadR_*.csv", SearchOption.AllDirectories));
+            Assert.Equal(1L, TestDb.Scalar(strConn, "SELECT COUNT(*) FROM tbl_WAUserMaster WHERE sUserId = 'SIU14'"));
+        }
+
+        [Fact]
         public void ImportTransaction_NoFile_LeavesRunUnsuccessful()
         {
             bool bRunSucces = false;
