@@ -69,6 +69,7 @@ namespace LORVETRO.AdminBL
                 Mobile = Convert.ToBoolean(dsDetails.Tables[0].Rows[0][C_S_MobileCol]);
                 Mail = Convert.ToBoolean(dsDetails.Tables[0].Rows[0][C_S_MailCol]);
                 GroupSnyc = Convert.ToBoolean(dsDetails.Tables[0].Rows[0][C_S_GroupSnycCol]);
+                ManagerIPList = dsDetails.Tables[1].AsEnumerable().Select(x => x.Field<String>(C_S_ManagerIPCol)).ToList();
                 // The list is created empty before filling, so when table 2 has no rows
                 // CategoryIdToString returns an empty string rather than failing.
                 CategoryIdList = new List<int>();

@@ -19,6 +19,7 @@ namespace AdminBL.Tests
             Assert.True(template.OverwriteManagerIP && template.SendPassword && template.PAN && template.Mail && template.MigrateMapping);
             Assert.False(template.OverwriteMemberId || template.Mobile || template.GroupSnyc);
             Assert.Equal("5,7", template.CategoryIdToString());
+            Assert.Equal(new[] { "10.13.3.1", "10.13.3.2" }, template.ManagerIPList);
 
             MigrationTemplate other = new MigrationTemplate(details.ResponseDataset, "10.13.3.9");
             Assert.Equal(0, other.TemplateId);
