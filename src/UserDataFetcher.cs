@@ -42,10 +42,9 @@ namespace LORVETRO.AdminBL
                     // step of this one sync.
                     String sTransactionId = "CHIEF_" + DateTime.Now.ToString("ddMMyyyyHHmmssffffff");
                     POAFlag = (request.POAFlag != null ? request.POAFlag : string.Empty);
-                    // POAFlag and sState are static members, so they hold values from the previous
-                    // request when this request leaves them out.
-                    if (request.sState != null)
-                        sState = (request.sState != null ? request.sState : string.Empty);
+                    // POAFlag and sState are static members; each request sets both, empty when it
+                    // leaves them out.
+                    sState = (request.sState != null ? request.sState : string.Empty);
 
                     MigrationTemplate objMigrateUserDataTemplate = null;
                     if (ValidateUserDataRequest(sManagerIP, out objMigrateUserDataTemplate) && objMigrateUserDataTemplate != null)
