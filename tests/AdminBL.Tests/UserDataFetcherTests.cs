@@ -175,18 +175,19 @@ namespace AdminBL.Tests
         }
 
         [Fact]
-        public void SyncUserData_RefusesAnUnknownManager_AndARequestItCannotStage()
+        public void SyncUserData_RefusesAnUnknownManager_AndMigratesAUserWithoutPOAFlag()
         {
             JObject unknown = UserRequest("UDF905B", "x");
             unknown["ManagerIP"] = "10.14.9.9";
             Assert.Equal("Manager IP:10.14.9.9 does not exist in General Config Template", (string)objWeb.Post("SyncUserData", unknown)["Messages"][0]);
+            Assert.Null(User("sUserId", "UDF905B"));
 
             JObject noPOA = UserRequest("UDF905B", "x");
             noPOA.Remove("POAFlag");
-            JObject invalid = objWeb.Post("SyncUserData", noPOA);
-            Assert.False((bool)invalid["ResponseStatus"]);
-            Assert.Equal("Request Structure is Invalid", (string)invalid["Messages"][0]);
-            Assert.Null(User("sUserId", "UDF905B"));
+            JObject synced = objWeb.Post("SyncUserData", noPOA);
+            Assert.True((bool)synced["ResponseStatus"], synced.ToString());
+            Assert.Equal("10.14.0.2", User("sManagerIP", "UDF905B"));
+            Assert.Null(User("nPOA", "UDF905B"));
 
             Assert.Equal("Invalid Json Request SyncUserData", (string)objWeb.Post("SyncUserData", null)["Messages"][0]);
         }
@@ -266,6 +267,16 @@ namespace AdminBL.Tests
 
             JObject none = objWeb.Post("UserTemplateDetails", new { UserId = "UDFU9", FEType = "1" });
             Assert.Equal("Data not return from stp: stp_WAGetTemplateIdByDealerId.", (string)none["Messages"][0]);
+        }
+
+        [Fact]
+        public void UserTemplateDetails_UserIdWithASlash_IsFoundInTheCacheService()
+        {
+            Assert.True(RestClientHelper.Post<NodeResponse>(ConfigManager.CACHE_SERVICE_URL + "saveUserData",
+                new JObject { ["key"] = "UDF/U3", ["value"] = "{\"UserId\":\"UDF/U3\",\"sTemplateId\":\"UDF1\"}" }, false).isSuccess);
+            JObject cached = objWeb.Post("UserTemplateDetails", new { UserId = "UDF/U3", FEType = "1" });
+            Assert.True((bool)cached["ResponseStatus"], cached.ToString());
+            Assert.Equal("UDF1", (string)cached["ResponseObject"]["TemplateId"]);
         }
 
         [Fact]
