@@ -187,7 +187,7 @@ namespace AdminBL.Tests
             JObject synced = objWeb.Post("SyncUserData", noPOA);
             Assert.True((bool)synced["ResponseStatus"], synced.ToString());
             Assert.Equal("10.14.0.2", User("sManagerIP", "UDF905B"));
-            Assert.Null(User("nPOA", "UDF905B"));
+            Assert.Equal(DBNull.Value, User("nPOA", "UDF905B"));
 
             Assert.Equal("Invalid Json Request SyncUserData", (string)objWeb.Post("SyncUserData", null)["Messages"][0]);
         }
