@@ -31,7 +31,7 @@ namespace LORVETRO.AdminBL
                     string sMgrInstanceId = Convert.ToString(request.MgrInstanceId != null ? request.MgrInstanceId : string.Empty);
                     // Returning data from redis
                     if (ConfigManager.USER_DATA_IN_REDIS_FLAG == "ON") { 
-                        string sRedisURL = ConfigManager.CACHE_SERVICE_URL + "TemplateDetailsByMgrInstanceId/" + sMgrInstanceId;
+                        string sRedisURL = ConfigManager.CACHE_SERVICE_URL + "TemplateDetailsByMgrInstanceId/" + Uri.EscapeDataString(sMgrInstanceId);
                         // A successful cache-service reply is returned as is, without consulting
                         // the local cache.
                         NodeResponse objNodeResponse = await RestClientHelper.CacheServiceGetAsync(sRedisURL);
@@ -133,7 +133,12 @@ namespace LORVETRO.AdminBL
                 if (bSingleUserMigratioRequest)
                     MigrationTemplateDetails.Mobile = false;
                 else
+                {
                     objMigrateUsers = MigrateODINUsers.MigrateSelected(GenericConfigManager.WEBADMIN_CONN_STRING, sManagerIP, 'Y', "CHIEF", sCategoryIdlst, sTransactionId, 'N');
+                    // A manager whose users could not be read fails the request, through the catch below.
+                    if (!objMigrateUsers.ResponseStatus)
+                        throw new Exception("MigrateSelected failed for manager " + sManagerIP);
+                }
                 // Runs for both manager-wide and single-user requests; the last flag tells the
                 // procedure which mode applies, and the ManagerShiftSendPassword flag is sent as
                 // 'Y' only when OverwriteManagerIP is also set.

@@ -49,10 +49,18 @@ namespace AdminBL.Tests
         {
             // 10.13.0.6 has no settings row; 10.13.0.7's database does not exist.
             AddManager("10.13.0.7", "odin_gone");
-            foreach (string strIP in new[] { "10.13.0.6", "10.13.0.7" })
+            try
             {
-                Assert.False(MigrateODINUsers.Migrate(strConn, strIP, "906", 'N', 'N', 'Y', 'N', 'N', "LMIG5", "LTXN9").ResponseStatus);
-                Assert.False(MigrateODINUsers.MigrateSelected(strConn, strIP, 'N', "LMIG5", "906", "LTXN9").ResponseStatus);
+                foreach (string strIP in new[] { "10.13.0.6", "10.13.0.7" })
+                {
+                    Assert.False(MigrateODINUsers.Migrate(strConn, strIP, "906", 'N', 'N', 'Y', 'N', 'N', "LMIG5", "LTXN9").ResponseStatus);
+                    Assert.False(MigrateODINUsers.MigrateSelected(strConn, strIP, 'N', "LMIG5", "906", "LTXN9").ResponseStatus);
+                }
+            }
+            finally
+            {
+                // Other jobs read every active manager's database.
+                TestDb.Execute(strConn, "DELETE FROM tbl_WAOdinManagerSettings WHERE sManagerIP = @p0", "10.13.0.7");
             }
         }
 
