@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using LORVETRO.GenericBL;
 using System.Text;
+using System.Security;
 
 namespace LORVETRO.AdminBL
 {
@@ -153,10 +154,9 @@ namespace LORVETRO.AdminBL
             Database wa = DatabaseFactory.CreateDatabase(this.WADBConn, true);
             StringBuilder strLinkTemplates = new StringBuilder();
 
-            // Only "&" is escaped in the child elements. The header attributes (name, modified-by)
-            // are inserted as given, so a quote or "<" in them yields XML the procedure cannot
-            // parse.
-            strLinkTemplates.Append("<DynamicLinks LTId=\"" + LinkTemplateId + "\" LTN=\"" + LinkTemplateName + "\" ST=\"1\" ACTION=\"" + Action.ToString() + "\" MODBY=\"" + ModifiedBy + "\">");
+            // The user's text (name, modified-by and the link fields below) is XML-escaped, so a
+            // quote, "&" or angle bracket in it stays text.
+            strLinkTemplates.Append("<DynamicLinks LTId=\"" + LinkTemplateId + "\" LTN=\"" + SecurityElement.Escape(LinkTemplateName) + "\" ST=\"1\" ACTION=\"" + Action.ToString() + "\" MODBY=\"" + SecurityElement.Escape(ModifiedBy) + "\">");
             // LinkTemplates must be non-null. An empty list still sends the header element with no
             // Template children.
             foreach (LinkTemplate template in LinkTemplates)
@@ -164,15 +164,15 @@ namespace LORVETRO.AdminBL
                 strLinkTemplates.Append("<Template>");
                 strLinkTemplates.Append("<FET>" + template.FrontEndType + "</FET>");
                 strLinkTemplates.Append("<LT>" + template.LinkType + "</LT>");
-                // Each string field must be non-null, because Replace is called on it directly.
-                strLinkTemplates.Append("<LDN>" + template.LinkDisplayName.Replace("&", "&amp;") + "</LDN>");
-                strLinkTemplates.Append("<URL>" + template.LinkURL.Replace("&", "&amp;") + "</URL>");
+                // A null string field is sent as an empty element.
+                strLinkTemplates.Append("<LDN>" + SecurityElement.Escape(template.LinkDisplayName) + "</LDN>");
+                strLinkTemplates.Append("<URL>" + SecurityElement.Escape(template.LinkURL) + "</URL>");
                 strLinkTemplates.Append("<MC1>" + template.MenuLevel1 + "</MC1>");
                 strLinkTemplates.Append("<MC2>" + template.MenuLevel2 + "</MC2>");
                 strLinkTemplates.Append("<MC3>" + template.MenuLevel3 + "</MC3>");
-                strLinkTemplates.Append("<MIP>" + template.MenuIconPath.Replace("&", "&amp;") + "</MIP>");
-                strLinkTemplates.Append("<TTH>" + template.ToolTipHeader.Replace("&", "&amp;") + "</TTH>");
-                strLinkTemplates.Append("<TTT>" + template.ToolTipText.Replace("&", "&amp;") + "</TTT>");
+                strLinkTemplates.Append("<MIP>" + SecurityElement.Escape(template.MenuIconPath) + "</MIP>");
+                strLinkTemplates.Append("<TTH>" + SecurityElement.Escape(template.ToolTipHeader) + "</TTH>");
+                strLinkTemplates.Append("<TTT>" + SecurityElement.Escape(template.ToolTipText) + "</TTT>");
                 strLinkTemplates.Append("</Template>");
             }
 

@@ -101,14 +101,14 @@ BEGIN
 END //
 
 -- p_sXML: <DynamicLinks LTId LTN ST ACTION MODBY><Template><FET/><LT/><LDN/><URL/><MC1/><MC2/><MC3/>
--- <MIP/><TTH/><TTT/></Template>...</DynamicLinks>, '&' written '&amp;'. ACTION 'A' adds a template, 'E' replaces the
+-- <MIP/><TTH/><TTT/></Template>...</DynamicLinks>, its text XML-escaped. ACTION 'A' adds a template, 'E' replaces the
 -- links of template LTId, 'D' deletes it. Returns (flag 1 done / 0 not, message code).
 CREATE PROCEDURE stp_WASaveDynamicLinksTemplate(IN p_sXML MEDIUMTEXT)
 proc: BEGIN
   DECLARE v_nId INT DEFAULT CAST(NULLIF(ExtractValue(p_sXML, '/DynamicLinks/@LTId'), '') AS INT);
-  DECLARE v_sName VARCHAR(100) DEFAULT TRIM(ExtractValue(p_sXML, '/DynamicLinks/@LTN'));
+  DECLARE v_sName VARCHAR(100) DEFAULT TRIM(fn_WAXmlDecode(ExtractValue(p_sXML, '/DynamicLinks/@LTN')));
   DECLARE v_sAction VARCHAR(5) DEFAULT ExtractValue(p_sXML, '/DynamicLinks/@ACTION');
-  DECLARE v_sModBy VARCHAR(50) DEFAULT ExtractValue(p_sXML, '/DynamicLinks/@MODBY');
+  DECLARE v_sModBy VARCHAR(50) DEFAULT fn_WAXmlDecode(ExtractValue(p_sXML, '/DynamicLinks/@MODBY'));
   DECLARE i INT DEFAULT 1;
   DECLARE n INT DEFAULT CAST(ExtractValue(p_sXML, 'count(/DynamicLinks/Template)') AS INT);
   DECLARE v_sPath VARCHAR(50);
@@ -138,10 +138,10 @@ proc: BEGIN
     INSERT INTO tbl_WADynamicLinks (nLinkTemplateId, nFrontEndType, nLinkType, sLinkDisplayName, sLinkURL,
       nMenuLevel1, nMenuLevel2, nMenuLevel3, sMenuIconPath, sToolTipHeader, sToolTipText)
     VALUES (v_nId, CAST(ExtractValue(p_sXML, CONCAT(v_sPath, 'FET')) AS INT), CAST(ExtractValue(p_sXML, CONCAT(v_sPath, 'LT')) AS INT),
-      REPLACE(ExtractValue(p_sXML, CONCAT(v_sPath, 'LDN')), '&amp;', '&'), REPLACE(ExtractValue(p_sXML, CONCAT(v_sPath, 'URL')), '&amp;', '&'),
+      fn_WAXmlDecode(ExtractValue(p_sXML, CONCAT(v_sPath, 'LDN'))), fn_WAXmlDecode(ExtractValue(p_sXML, CONCAT(v_sPath, 'URL'))),
       CAST(ExtractValue(p_sXML, CONCAT(v_sPath, 'MC1')) AS INT), CAST(ExtractValue(p_sXML, CONCAT(v_sPath, 'MC2')) AS INT),
-      CAST(ExtractValue(p_sXML, CONCAT(v_sPath, 'MC3')) AS INT), REPLACE(ExtractValue(p_sXML, CONCAT(v_sPath, 'MIP')), '&amp;', '&'),
-      REPLACE(ExtractValue(p_sXML, CONCAT(v_sPath, 'TTH')), '&amp;', '&'), REPLACE(ExtractValue(p_sXML, CONCAT(v_sPath, 'TTT')), '&amp;', '&'));
+      CAST(ExtractValue(p_sXML, CONCAT(v_sPath, 'MC3')) AS INT), fn_WAXmlDecode(ExtractValue(p_sXML, CONCAT(v_sPath, 'MIP'))),
+      fn_WAXmlDecode(ExtractValue(p_sXML, CONCAT(v_sPath, 'TTH'))), fn_WAXmlDecode(ExtractValue(p_sXML, CONCAT(v_sPath, 'TTT'))));
     SET i = i + 1;
   END WHILE;
   SELECT 1 AS nFlag, 'WA3' AS sMsgCode;

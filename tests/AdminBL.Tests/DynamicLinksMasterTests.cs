@@ -53,5 +53,17 @@ namespace AdminBL.Tests
             Assert.Equal("Record deleted successfully", deleted.Messages[0]);
             Assert.False(Template(nId, "DLT Links", 'E', "x").SaveDynamicLinksTemplate().ResponseStatus);
         }
+
+        [Fact]
+        public void SaveDynamicLinksTemplate_KeepsQuotesAndAngleBrackets()
+        {
+            DynamicLinksMaster links = Template(0, "DLT \"Top\" Links", 'A', "https://127.0.0.1/top");
+            links.LinkTemplates[0].LinkDisplayName = "Price < 100";
+            Assert.True(links.SaveDynamicLinksTemplate().ResponseStatus);
+            DataTable templates = new DynamicLinksMaster(strConn).GetDynamicLinkTemplates().ResponseDataset.Tables[0];
+            int nId = System.Convert.ToInt32(templates.Rows.Cast<DataRow>().Single(r => (string)r["sLinkTemplateName"] == "DLT \"Top\" Links")["nLinkTemplateId"]);
+            DataTable saved = new DynamicLinksMaster(strConn) { LinkTemplateId = nId }.GetDynamicLinkTemplates().ResponseDataset.Tables[1];
+            Assert.Equal("Price < 100", saved.Rows[0]["sLinkDisplayName"]);
+        }
     }
 }
