@@ -7,13 +7,14 @@ using System.Xml.Serialization;
 namespace LORVETRO.AdminBL
 {
     /// <summary>
-    /// Menu and role lookups. The client and group ids are static, so they are shared by every
-    /// caller in the process, not held per user.
+    /// Menu and role lookups. The client and group ids are static but held per thread, so a
+    /// request's GetRole reads the ids that request set, not another user's.
     /// </summary>
     public class AdminMenu
     {
-        private static string strClientId = string.Empty;
-        private static string strGroupId = string.Empty;
+        [System.ThreadStatic] private static string strClientId = string.Empty;
+        [System.ThreadStatic] private static string strGroupId = string.Empty;
+        private static readonly object objProductsLock = new object();
 
         public AdminMenu()
         {
@@ -25,7 +26,7 @@ namespace LORVETRO.AdminBL
         {
             get
             {
-                return strClientId;
+                return strClientId ?? string.Empty;
             }
             set
             {
@@ -37,7 +38,7 @@ namespace LORVETRO.AdminBL
         {
             get
             {
-                return strGroupId;
+                return strGroupId ?? string.Empty;
             }
             set
             {
@@ -51,8 +52,10 @@ namespace LORVETRO.AdminBL
             Database objDB = DatabaseFactory.CreateDatabase(strDBConnection, true);
             LORVETRO.GenericBL.GenericResponse objResponse = new LORVETRO.GenericBL.GenericResponse();
 
-            //To display RMS TIP(Exchange Tip)
-            LORVETRO.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING += ",20,21";
+            //To display RMS TIP(Exchange Tip), added once to the shared list
+            lock (objProductsLock)
+                if (!("," + LORVETRO.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING + ",").Contains(",20,21,"))
+                    LORVETRO.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING += ",20,21";
 
             // The comma is passed as the separator the procedure uses to split the product list.
             objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_WAGetAdminMenus", LORVETRO.GenericBL.GenericConfigManager.PRODUCTS_ALLOWED_STRING, ",");
@@ -77,12 +80,12 @@ namespace LORVETRO.AdminBL
 
             LORVETRO.GenericBL.GenericResponse objResponse = new LORVETRO.GenericBL.GenericResponse();
 
-            // An empty group id is turned into null before the call. The stored static value stays
-            // null afterwards.
-            if (strGroupId == "")
-                strGroupId = null;
+            // An empty group id is passed as null. The stored value is left as it was set.
+            string strGroup = strGroupId;
+            if (strGroup == "")
+                strGroup = null;
 
-            objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_WAGetRole", strClientId, strGroupId);
+            objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_WAGetRole", strClientId, strGroup);
 
             // The Messages list is not created in this method, unlike the other lookups here.
             if (objResponse.ResponseDataset == null)

@@ -16,6 +16,7 @@ namespace AdminBL.Tests
             // App.config allows product 1.
             GenericResponse response = AdminMenu.GetAdminMenuFromDB(strConn);
             Assert.True(response.ResponseStatus);
+            AdminMenu.GetAdminMenuFromDB(strConn);
             Assert.Equal("1,20,21", GenericConfigManager.PRODUCTS_ALLOWED_STRING);
             int[] products = response.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(r => System.Convert.ToInt32(r["nProductId"])).Distinct().ToArray();
             Assert.Equal(new[] { 1, 20, 21 }, products);
@@ -32,7 +33,12 @@ namespace AdminBL.Tests
             TestDb.Execute(strConn, "INSERT INTO tbl_WAAdminUsers (sUserId, sGroupId, nRoleId) VALUES (@p0, 'AMG', 4)", "AM_USER");
             AdminMenu.ClientId = "AM_USER";
             AdminMenu.GroupId = "";
+            // Another request, on its own thread, sets its ids meanwhile.
+            System.Threading.Thread other = new System.Threading.Thread(() => AdminMenu.ClientId = "AM_OTHER");
+            other.Start();
+            other.Join();
             Assert.Equal(4, System.Convert.ToInt32(AdminMenu.GetRole(strConn).ResponseDataset.Tables[0].Rows[0]["nRoleId"]));
+            Assert.Equal("", AdminMenu.GroupId);
             AdminMenu.GroupId = "OTHER";
             Assert.Empty(AdminMenu.GetRole(strConn).ResponseDataset.Tables[0].Rows);
         }
