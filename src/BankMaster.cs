@@ -86,20 +86,18 @@ namespace LORVETRO.AdminBL
                 }
                 else if (iResult == 2)
                 {
-                    // Codes 2, 3 and 4 are duplicate conflicts, yet ResponseStatus is still true.
-                    // Callers must check ResponseCode or the message to tell them apart from
-                    // success.
-                    objResponse.ResponseStatus = true;
+                    // Codes 2, 3 and 4 are duplicate conflicts: nothing was saved.
+                    objResponse.ResponseStatus = false;
                     objResponse.Messages.Add("Bank Id already exists.");
                 }
                 else if (iResult == 3)
                 {
-                    objResponse.ResponseStatus = true;
+                    objResponse.ResponseStatus = false;
                     objResponse.Messages.Add("Mapping code already exist for another bank");
                 }
                 else if (iResult == 4)
                 {
-                    objResponse.ResponseStatus = true;
+                    objResponse.ResponseStatus = false;
                     objResponse.Messages.Add("ASBA code for NSE or BSE already exist for another bank");
                 }
                 else
@@ -400,7 +398,7 @@ namespace LORVETRO.AdminBL
 
         /// <summary>
         /// Adds or updates a city-to-bank mapping according to strMode. Codes: 1 added, 2 updated,
-        /// 3 not found (status still true). Any other code means the mapping already exists.
+        /// 3 not found (status false). Any other code means the mapping already exists.
         /// </summary>
         public static GenericResponse ASBAWAGetLocationBankUpdate(string strMode,string strBankId, string strCityId, string strStatus,string struserid, string strConn)
         {
@@ -427,7 +425,7 @@ namespace LORVETRO.AdminBL
                 }
                 else if (iResult == 3)
                 {
-                    objResponse.ResponseStatus = true;
+                    objResponse.ResponseStatus = false;
                     objResponse.Messages.Add("No such mapping exists");
                 }
                 else 

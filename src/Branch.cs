@@ -202,8 +202,7 @@ namespace LORVETRO.AdminBL
 
 
         /// <summary>
-        /// Saves one branch. Code 1 is saved and 2 means the id already exists, yet status is still
-        /// true for code 2.
+        /// Saves one branch. Code 1 is saved and 2 means the id already exists (status false).
         /// </summary>
         public static GenericResponse SubmitBranchDetails(string strBranchId, string strBranchName,string strGroupAdminId,
                                                           bool bStatus, string strMode, string strBranchAddress, string strBranchCity, 
@@ -233,7 +232,7 @@ namespace LORVETRO.AdminBL
                 }
                 else if (iResult == 2)
                 {
-                    objResponse.ResponseStatus = true;
+                    objResponse.ResponseStatus = false;
                     objResponse.Messages.Add("Branch Id already exists.");
                 }
                 else

@@ -42,9 +42,14 @@ namespace AdminBL.Tests
             Save("BMT02", "MAP-BMT02", "NSE-BMT02");
             GenericResponse duplicateId = Save("BMT02", "MAP-OTHER", "");
             Assert.Equal(2, duplicateId.ResponseCode);
+            Assert.False(duplicateId.ResponseStatus);
             Assert.Equal("Bank Id already exists.", duplicateId.Messages[0]);
-            Assert.Equal(3, Save("BMT03", "MAP-BMT02", "").ResponseCode);
-            Assert.Equal(4, Save("BMT03", "MAP-BMT03", "NSE-BMT02").ResponseCode);
+            GenericResponse duplicateMapping = Save("BMT03", "MAP-BMT02", "");
+            Assert.Equal(3, duplicateMapping.ResponseCode);
+            Assert.False(duplicateMapping.ResponseStatus);
+            GenericResponse duplicateAsba = Save("BMT03", "MAP-BMT03", "NSE-BMT02");
+            Assert.Equal(4, duplicateAsba.ResponseCode);
+            Assert.False(duplicateAsba.ResponseStatus);
         }
 
         [Fact]
@@ -87,7 +92,9 @@ namespace AdminBL.Tests
             Assert.False(again.ResponseStatus);
             Assert.Equal("Mapping already exists", again.Messages[0]);
             Assert.Equal(2, BankMaster.ASBAWAGetLocationBankUpdate("E", "BMT06", "MUM", "I", "admin", strConn).ResponseCode);
-            Assert.Equal(3, BankMaster.ASBAWAGetLocationBankUpdate("E", "BMT06", "DEL", "I", "admin", strConn).ResponseCode);
+            GenericResponse missing = BankMaster.ASBAWAGetLocationBankUpdate("E", "BMT06", "DEL", "I", "admin", strConn);
+            Assert.Equal(3, missing.ResponseCode);
+            Assert.False(missing.ResponseStatus);
 
             DataTable mapping = (DataTable)BankMaster.ASBAWAGetLocationBankMapping("BMT06", "", "I", strConn).ResponseObject;
             Assert.Equal("Mumbai", mapping.Rows[0]["sCityName"]);

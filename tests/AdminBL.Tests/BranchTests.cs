@@ -35,6 +35,7 @@ namespace AdminBL.Tests
 
             GenericResponse duplicate = Save("BRT01", "A");
             Assert.Equal(2, duplicate.ResponseCode);
+            Assert.False(duplicate.ResponseStatus);
             Assert.Equal("Branch Id already exists.", duplicate.Messages[0]);
 
             Assert.Equal(1, Save("BRT01", "E", false, "Renamed Branch").ResponseCode);
