@@ -158,7 +158,7 @@ namespace LORVETRO.AdminBL
                 else
                 {
                     p_Response.ResponseStatus = false;
-                    p_Response.Messages.Add(MsgManager.GetMsgCodeValue("MF43"));
+                    p_Response.Messages.Add(MsgManager.GetMsgCodeValue("WA4"));
                 }
             }
 

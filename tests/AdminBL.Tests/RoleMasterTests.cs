@@ -36,7 +36,9 @@ namespace AdminBL.Tests
             Assert.True(new RoleMaster(strConn).GetRoleMasterDetails(loaded.RoleId, "RMT Dealer Role Two", 1).ResponseStatus);
 
             loaded.RoleId = 99999;
-            Assert.False(loaded.InsertUpdateRoleMaster("E").ResponseStatus);
+            GenericResponse missing = loaded.InsertUpdateRoleMaster("E");
+            Assert.False(missing.ResponseStatus);
+            Assert.Equal("Error while saving the record", missing.Messages[0]);
             Assert.False(new RoleMaster(strConn).GetRoleMasterDetails(99999, "", 1).ResponseStatus);
         }
     }
