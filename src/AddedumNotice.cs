@@ -93,8 +93,9 @@ namespace LORVETRO.AdminBL
         }
         #endregion
         /// <summary>
-        /// Uses the same procedure as the save, but passes empty strings for the description,
-        /// title, dates and author, so only the mode, id and status take effect.
+        /// Uses the same procedure as the save, with all thirteen values, but passes empty values for
+        /// the description, title, dates, author and display options, so only the mode, id and
+        /// status take effect.
         /// </summary>
         public LORVETRO.GenericBL.GenericResponse GetNoticeMaster()
 		{
@@ -104,7 +105,7 @@ namespace LORVETRO.AdminBL
 
 			Database objDB = DatabaseFactory.CreateDatabase(LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
-			objresponse.ResponseDataset=objDB.ExecuteDataSet("stp_NoticeMaster",_strMode,"","","","","",_intNoticeID,_strStatus);
+			objresponse.ResponseDataset=objDB.ExecuteDataSet("stp_NoticeMaster",_strMode,"","","","","",_intNoticeID,_strStatus,0,0,"","",0);
 			objresponse.Messages = new List<string>();
 
 			// A null dataset is treated as failure. An empty dataset still counts as success.
