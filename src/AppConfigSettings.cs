@@ -179,9 +179,9 @@ namespace LORVETRO.AdminBL
             string strOutput = string.Empty;
             // Ampersands are escaped so the text parses as XML. Text that already contains escaped
             // entities gets escaped a second time, for example "&amp;" becomes "&amp;amp;". The
-            // escaped text is written back to the field.
-            _strXmlData = _strXmlData.Replace("&", "&amp;");
-            strOutput = (string)objDB.ExecuteScalar("stp_UpdateApplicationConfig", _strXmlData, iProductId);
+            // field keeps the text as set, so a second save escapes it only once.
+            string strXml = _strXmlData.Replace("&", "&amp;");
+            strOutput = (string)objDB.ExecuteScalar("stp_UpdateApplicationConfig", strXml, iProductId);
             // A null scalar means success. Any string returned by the procedure means failure.
             if (strOutput == null)
             {
@@ -211,9 +211,9 @@ namespace LORVETRO.AdminBL
             {
                 strOutput = (string)objDB.ExecuteScalar("stp_InsertReserveBlockLogAudit", strAbsoluteReserveAmount, strPercentReserveAmount, strModifiedBy);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                ErrorLog.WriteLog("AppConfigSettings.cs", "InsertReserveBlockLogAudit", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             // If the call throws, the output stays an empty string, which is not null, so the
             // result is reported as failure with code 1.
@@ -241,12 +241,12 @@ namespace LORVETRO.AdminBL
             objResponse.Messages = new System.Collections.Generic.List<string>();
             string strOutput = string.Empty;
 
-            // The same escaping as the application config save is applied and stored back to the
-            // field.
-            _strXmlData = _strXmlData.Replace("&", "&amp;");
+            // The same escaping as the application config save is applied; the field keeps the
+            // text as set.
+            string strXml = _strXmlData.Replace("&", "&amp;");
             // The admin user's id is recorded with the change, so the user object passed in must
             // not be null.
-            strOutput = (string)objDB.ExecuteScalar("stp_UpdateSMSServiceConfig", _strXmlData, objUser.UserId);
+            strOutput = (string)objDB.ExecuteScalar("stp_UpdateSMSServiceConfig", strXml, objUser.UserId);
             if (strOutput == null)
             {
                 objResponse.ResponseStatus = true;

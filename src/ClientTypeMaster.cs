@@ -198,7 +198,8 @@ namespace LORVETRO.AdminBL
 				string strClientTypeCode = string.Empty;
 
 				// File.CreateText overwrites any existing file at this path.
-				StreamWriter myFile = File.CreateText(strFilePath);
+				// The writer is disposed when this block is left, also on an exception.
+				using StreamWriter myFile = File.CreateText(strFilePath);
 				// The header names the three columns in the order each row is written. Values are
 				// written as they are, without quoting.
 				myFile.WriteLine ("GroupId" + strFieldSeparater+"ClientId" + strFieldSeparater +"ClientType");

@@ -38,9 +38,9 @@ namespace LORVETRO.AdminBL
 
 
             var db = DatabaseFactory.CreateDatabase(strWAConnString, true);
-            spOutput = (string)db.ExecuteScalar("stp_AddUpdateWADPPledgeBrokerConfig",
+            spOutput = Convert.ToString(db.ExecuteScalar("stp_AddUpdateWADPPledgeBrokerConfig",
                     new object[]{BrokerName, BrokerId, Depository, DPId, ClientId, APIurl, Successurl, Failureurl, 
-                             Reconciliationurl, Cmbpid, PrefExch,TradingId, TradingIdBSE, TradingIdMSE, Active});
+                             Reconciliationurl, Cmbpid, PrefExch,TradingId, TradingIdBSE, TradingIdMSE, Active}));
             if (spOutput == "0")
             {
                 objGenResp.ResponseStatus = true;

@@ -129,8 +129,8 @@ namespace LORVETRO.AdminBL
         }
 
         /// <summary>
-        /// Returns the decrypted default password. An empty result is returned as it is, and a null
-        /// result throws NullReferenceException at the Trim.
+        /// Returns the decrypted default password. An empty or null result (no default password) is
+        /// returned as it is.
         /// </summary>
         public string GetDefaultPassword()
         {
@@ -140,7 +140,7 @@ namespace LORVETRO.AdminBL
 
             string sPassword = (string)dbTest.ExecuteScalar("stp_GetDefaultPassword");
 
-            if (sPassword != "")
+            if (!string.IsNullOrEmpty(sPassword))
                 objGenResp.ResponseStatus = true;
             else
             {
