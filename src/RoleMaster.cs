@@ -136,7 +136,7 @@ namespace LORVETRO.AdminBL
             if (strMode == "A")
             {
                 // Here add mode treats 0 as success, not a positive id, and any value other than 0
-                // or -1 leaves status false with no message.
+                // or -1 leaves the response as it starts, true, with no message.
                 if (Convert.ToInt32(intReturnVal) == 0)
                 {
                     p_Response.ResponseStatus = true;
