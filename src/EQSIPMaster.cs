@@ -799,25 +799,23 @@ namespace LORVETRO.AdminBL
             {
                 // CheckConstraints makes the server enforce constraints on the staging table
                 // during the copy, so a bad row fails the whole WriteToServer call.
-                using (SqlBulkCopy sbc = new SqlBulkCopy(strWAConnection, SqlBulkCopyOptions.CheckConstraints))
-                {
-                    //define the destination table
-                    sbc.DestinationTableName = "dbo.tbl_WAEQSIPBulkScrips";
+                SqlBulkCopy sbc = new SqlBulkCopy(strWAConnection, SqlBulkCopyOptions.CheckConstraints);
+                //define the destination table
+                sbc.DestinationTableName = "dbo.tbl_WAEQSIPBulkScrips";
 
-                    //Mapping
-                    sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 0));
-                    // Maps by ordinal. Only the first three columns of dtAssignedScrips are copied,
-                    // and they must follow the staging table's column order.
-                    sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 1));
-                    sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 2));
+                //Mapping
+                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 0));
+                // Maps by ordinal. Only the first three columns of dtAssignedScrips are copied,
+                // and they must follow the staging table's column order.
+                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 1));
+                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 2));
 
-                    // A timeout of 0 means no time limit, so a large scrip list cannot time out
-                    // halfway. Rows are sent in batches of 5000.
-                    sbc.BulkCopyTimeout = 0;
-                    sbc.BatchSize = 5000;
-                    sbc.WriteToServer(dtAssignedScrips);
-                    sbc.Close();
-                }
+                // A timeout of 0 means no time limit, so a large scrip list cannot time out
+                // halfway. Rows are sent in batches of 5000.
+                sbc.BulkCopyTimeout = 0;
+                sbc.BatchSize = 5000;
+                try { sbc.WriteToServer(dtAssignedScrips); }
+                finally { sbc.Close(); }
 
                 GenericResponse gr = new GenericResponse();
                 string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
@@ -1275,28 +1273,26 @@ namespace LORVETRO.AdminBL
                         // skipped, and from 10 onward the columns shift down into the destination.
                         // A change to the column order of the scrip master result will silently
                         // misalign this copy.
-                        using (SqlBulkCopy sbc = new SqlBulkCopy(GenericConfigManager.WEBADMIN_CONN_STRING, SqlBulkCopyOptions.CheckConstraints))
-                        {
-                            sbc.DestinationTableName = "dbo.tbl_WAEQSIPBulkScripsOM";
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 0));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 1));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 2));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(3, 3));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 4));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(5, 5));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(6, 6));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(7, 7));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(8, 8));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(10, 9));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(11, 10));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(12, 11));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(13, 12));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(15, 13));
-                            sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(16, 14));
-                            sbc.BulkCopyTimeout = 0; sbc.BatchSize = 5000;
-                            sbc.WriteToServer(tblScripMaster);
-                            sbc.Close();
-                        }
+                        SqlBulkCopy sbc = new SqlBulkCopy(GenericConfigManager.WEBADMIN_CONN_STRING, SqlBulkCopyOptions.CheckConstraints);
+                        sbc.DestinationTableName = "dbo.tbl_WAEQSIPBulkScripsOM";
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 0));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 1));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 2));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(3, 3));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 4));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(5, 5));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(6, 6));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(7, 7));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(8, 8));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(10, 9));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(11, 10));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(12, 11));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(13, 12));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(15, 13));
+                        sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(16, 14));
+                        sbc.BulkCopyTimeout = 0; sbc.BatchSize = 5000;
+                        try { sbc.WriteToServer(tblScripMaster); }
+                        finally { sbc.Close(); }
 
                         if (tblScripMaster.Rows.Count > 0)
                         {
