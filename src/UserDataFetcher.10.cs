@@ -1,6 +1,0 @@
-namespace LORVETRO.AdminBL
-{
-    public partial class UserDataFetcher
-    {
-    }
-}
