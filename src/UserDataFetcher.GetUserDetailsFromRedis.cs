@@ -9,7 +9,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using _GenericConfigManager = LORVETRO.GenericBL.GenericConfigManager;
 namespace LORVETRO.AdminBL
 {
     public partial class UserDataFetcher
@@ -29,7 +28,7 @@ namespace LORVETRO.AdminBL
             {
                 // The request is logged before the null check, so a null request is logged too.
                 if (ConfigManager.NETNETADMIN_REST_API_LOGGING == "ON")
-                    ErrorLog.WriteLog("UserDataFetcher.cs", "GetUserDetailsFromRedis", _GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, "Requested Json:" + Convert.ToString(request) + "\n");
+                    ErrorLog.WriteLog("UserDataFetcher.cs", "GetUserDetailsFromRedis", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, "Requested Json:" + Convert.ToString(request) + "\n");
 
                 if (request != null)
                 {
@@ -80,7 +79,7 @@ namespace LORVETRO.AdminBL
             {
                 objResponse.ResponseStatus = false;
                 objResponse.Messages.Add("Error Occured While Processing Your Request");
-                ErrorLog.WriteLog("UserDataFetcher.cs", "GetUserDetailsFromRedis", _GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                ErrorLog.WriteLog("UserDataFetcher.cs", "GetUserDetailsFromRedis", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
 
             return objResponse;
