@@ -4,7 +4,6 @@ using NetNetSL;
 using System;
 using System.Data;
 using System.Runtime.Remoting.Messaging;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace LORVETRO.AdminBL
@@ -36,10 +35,8 @@ namespace LORVETRO.AdminBL
                         var sRedisURL = ConfigManager.CACHE_SERVICE_URL + "UserTemplateDetails/" + Uri.EscapeDataString(sUserId) + "/" + Uri.EscapeDataString(sFEType);
                         if (sLastUpdateTime != null)
                             sRedisURL = sRedisURL + "?lastUpdateTime=" + Uri.EscapeDataString(sLastUpdateTime);
-                        CancellationToken cancellationToken = default(CancellationToken);
-                        Task<NodeResponse> nodeResponse = RestClientHelper.CacheServiceGetAsync(sRedisURL, cancellationToken);
                         // A null response is treated the same as an unsuccessful one.
-                        NodeResponse objNodeResponse = await nodeResponse;
+                        NodeResponse objNodeResponse = await RestClientHelper.CacheServiceGetAsync(sRedisURL);
                         if (objNodeResponse != null && objNodeResponse.isSuccess)
                         {
                             objResponse.ResponseStatus = true;
