@@ -1,6 +1,5 @@
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
-using LORVETRO.UserBL.Redis;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json.Linq;
 using System;
@@ -52,7 +51,6 @@ namespace LORVETRO.AdminBL
 
                         if (iRetvalue > 0)
                         {
-                            string sHashKey = CommonMethod.GetHashKey("UserMigration");
                             string sRedisURL = ConfigManager.CACHE_SERVICE_URL + "updateUserAdditionalData";
 
                             JObject objUserJData = new JObject();

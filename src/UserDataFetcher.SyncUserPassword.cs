@@ -35,7 +35,6 @@ namespace LORVETRO.AdminBL
 
                         if (iRetvalue > 0)
                         {
-                            string sHashKey = UserBL.Redis.CommonMethod.GetHashKey("UserMigration");
                             string sRedisURL = ConfigManager.CACHE_SERVICE_URL + "updateUserPasswordData";
                             JObject objUserJData = new JObject();
                             objUserJData.Add("UserId", sUserId);
