@@ -50,7 +50,7 @@ namespace LORVETRO.AdminBL
                 dataTable.Columns.Add(new DataColumn("sState", typeof(string)));
                 // A packed empty string is the blank for every byte[] column. The same array
                 // instance is stored in each blank cell.
-                Byte[] bodhinPwd = GenericMethods.Compress(string.Empty);
+                Byte[] byteBlank = GenericMethods.Compress(string.Empty);
 
                 DataRow dataRow = null;
                 dataRow = dataTable.NewRow();
@@ -63,7 +63,7 @@ namespace LORVETRO.AdminBL
                 dataRow["sODINCategoryId"] = (request.Category != null) ? request.Category : string.Empty;
                 // A password that is null, empty or only whitespace gets the packed blank instead
                 // of being converted.
-                dataRow["sODINPassword"] = (!string.IsNullOrWhiteSpace(sPassword)) ? GenericMethods.ConvertODINPwdToBytes(sPassword) : bodhinPwd;
+                dataRow["sODINPassword"] = (!string.IsNullOrWhiteSpace(sPassword)) ? GenericMethods.ConvertODINPwdToBytes(sPassword) : byteBlank;
                 dataRow["sStatus"] = (request.Status != null) ? request.Status : string.Empty;
                 dataRow["sName"] = (request.UserName != null) ? request.UserName : string.Empty;
                 dataRow["sAddress1"] = (request.Address1 != null) ? request.Address1 : string.Empty;
@@ -73,10 +73,10 @@ namespace LORVETRO.AdminBL
                 dataRow["sPin"] = (request.Pin != null) ? request.Pin : string.Empty;
                 // Convert.ToString turns the dynamic value into a string before it is packed, so
                 // non-string phone values are accepted.
-                dataRow["sTelephoneNo"] = (request.TelephoneNo != null) ? GenericMethods.Compress(Convert.ToString(request.TelephoneNo)) : bodhinPwd;
+                dataRow["sTelephoneNo"] = (request.TelephoneNo != null) ? GenericMethods.Compress(Convert.ToString(request.TelephoneNo)) : byteBlank;
                 // The mobile column always gets the packed blank, whatever the request holds.
-                dataRow["sMobile"] = bodhinPwd;
-                dataRow["sEmail"] = (request.Email != null) ? GenericMethods.Compress(Convert.ToString(request.Email)) : bodhinPwd;
+                dataRow["sMobile"] = byteBlank;
+                dataRow["sEmail"] = (request.Email != null) ? GenericMethods.Compress(Convert.ToString(request.Email)) : byteBlank;
                 dataRow["sPanCard"] = (request.PAN != null) ? request.PAN : string.Empty;
                 dataRow["sDOB"] = string.Empty;
                 dataRow["sFaxNo"] = (request.FaxNo != null) ? request.FaxNo : string.Empty;
