@@ -738,7 +738,7 @@ namespace LORVETRO.AdminBL
                     {
                         if (dsData.Tables[3].Rows.Count > 0)
                         {
-                            DataTable dtMegaPostdesphere = dsData.Tables[3];
+                            DataTable dtDealerMappingDetails = dsData.Tables[3];
                             finalBulkcopy = new SqlBulkCopy(strAdminDBConn);
 
                             finalBulkcopy.DestinationTableName = "dbo.tbl_WABulkODINUsersDealerMappingDetails";
@@ -756,7 +756,7 @@ namespace LORVETRO.AdminBL
 
                             finalBulkcopy.BulkCopyTimeout = 0;
                             finalBulkcopy.BatchSize = 5000;
-                            finalBulkcopy.WriteToServer(dtMegaPostdesphere);
+                            finalBulkcopy.WriteToServer(dtDealerMappingDetails);
                             finalBulkcopy.Close();
                             finalBulkcopy = null;
                         }
