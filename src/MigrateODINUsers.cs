@@ -517,22 +517,22 @@ namespace LORVETRO.AdminBL
                 {
                     DataTable dtMigrate = dsData.Tables[0];
                     bool isPasswordNotEncrypted = false;
-                    // Despite its name, this holds the number of rows, not columns.
-                    int? iColumnCount = dtMigrate?.Rows?.Count;
+                    // The number of rows in the users' table.
+                    int? iRowCount = dtMigrate?.Rows?.Count;
 
                     // The form of the contact data is decided by the first row's value at ordinal
                     // 25. If it is non-empty, the contact columns are treated as already in byte
                     // form and are converted in place. If it is empty, they are rebuilt below as
                     // compressed byte columns.
-                    if (dtMigrate != null && iColumnCount > 0 && !string.IsNullOrEmpty(Convert.ToString(dtMigrate.Rows[0][25])))
-                        if (iColumnCount > 1)
+                    if (dtMigrate != null && iRowCount > 0 && !string.IsNullOrEmpty(Convert.ToString(dtMigrate.Rows[0][25])))
+                        if (iRowCount > 1)
                         {
                             if(dtMigrate.Rows[1][25] != null) isPasswordNotEncrypted = true;
                         }
                         else isPasswordNotEncrypted = true;
 
                    
-                    if (iColumnCount > 0 & !isPasswordNotEncrypted)
+                    if (iRowCount > 0 & !isPasswordNotEncrypted)
                     {
                         // Remove then re-add changes the column type to byte[]. A column's type
                         // cannot be changed once the table holds rows.
@@ -568,7 +568,7 @@ namespace LORVETRO.AdminBL
                     }
 
 
-                    if (iColumnCount > 0 & isPasswordNotEncrypted)
+                    if (iRowCount > 0 & isPasswordNotEncrypted)
                     {
 
                         foreach (DataRow dr in dtMigrate.Rows)
