@@ -238,7 +238,7 @@ namespace LORVETRO.AdminBL
         {
             Database dbAdmin = DatabaseFactory.CreateDatabase(strAdminDBConn, true);
 
-            int nResult = dbAdmin.ExecuteNonQuery("stp_WADeleteMigratedAllODINUsers", strEnteredBy);
+            dbAdmin.ExecuteNonQuery("stp_WADeleteMigratedAllODINUsers", strEnteredBy);
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace LORVETRO.AdminBL
         {
             Database dbAdmin = DatabaseFactory.CreateDatabase(strAdminDBConn, true);
 
-            int nResult = dbAdmin.ExecuteNonQuery("stp_WATruncateBulkMigratedUserData");
+            dbAdmin.ExecuteNonQuery("stp_WATruncateBulkMigratedUserData");
         }
 
         /// <summary>
@@ -829,7 +829,7 @@ namespace LORVETRO.AdminBL
 
             // Any earlier selection for this user is always cleared first, even when the list
             // turns out to be empty and nothing else runs.
-            int nResultX = dbAdmin.ExecuteNonQuery("stp_WADeleteMigrateSelectedUserList", strEnteredBy);
+            dbAdmin.ExecuteNonQuery("stp_WADeleteMigrateSelectedUserList", strEnteredBy);
             if (strUserList.Trim() != "")
             {
                 char chrAllFlag = 'N';
