@@ -963,7 +963,7 @@ namespace LORVETRO.AdminBL
                                     objResponse.ResponseStatus = true;
                                     // For a batch request the transaction id is returned, so the
                                     // caller can fetch the migrated rows later.
-                                    objResponse.ResponseObject = (object)strTransactionId;
+                                    objResponse.ResponseObject = strTransactionId;
                                 }
                                 else
                                     objResponse.ResponseStatus = false;
