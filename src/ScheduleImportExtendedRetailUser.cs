@@ -34,14 +34,11 @@ namespace LORVETRO.AdminBL
                 {
                     string strFileName = string.Empty;
                     string strRootFolder = string.Empty;
-                    string strFilePath = string.Empty;
                     int nTotalRecCount = 0;
                     int nFailedRecCount = 0;
                     int nSuccessRecCount = 0;
-                    bool bfileflag = false;
                     string strErrorFileName = string.Empty;
                     string strErrorFilePath = string.Empty;
-                    string strImageContentID = string.Empty;
                     string strClientLogoPath = AdminConfigManager.WA_SENDMAIL_CLIENTLOGO_PATH;
 
                     try
@@ -167,7 +164,6 @@ namespace LORVETRO.AdminBL
 
                         if (responseObj.ResponseDataset != null && responseObj.ResponseDataset.Tables[0] != null && responseObj.ResponseDataset.Tables[0].Rows.Count > 0)
                         {
-                            bfileflag = true;
                             strerror = responseObj.ResponseDataset.Tables[0];
                             // Every row in the returned error table counts as a failed record.
                             nFailedRecCount = Convert.ToInt32(strerror.Rows.Count.ToString());
