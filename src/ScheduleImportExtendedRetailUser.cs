@@ -166,7 +166,7 @@ namespace LORVETRO.AdminBL
                         {
                             strerror = responseObj.ResponseDataset.Tables[0];
                             // Every row in the returned error table counts as a failed record.
-                            nFailedRecCount = Convert.ToInt32(strerror.Rows.Count.ToString());
+                            nFailedRecCount = strerror.Rows.Count;
 
                             string strFilesavepath = "";
 
