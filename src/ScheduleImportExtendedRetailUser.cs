@@ -61,7 +61,7 @@ namespace LORVETRO.AdminBL
                                           GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                     }
 
-                    DataTable strerror = new DataTable();
+                    DataTable dtErrors = new DataTable();
                     // Each file is archived under its own name followed by the run's hour, minute
                     // and second without padding.
                     strFileName = DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString() + ".csv";
@@ -76,7 +76,7 @@ namespace LORVETRO.AdminBL
                         using FileStream objFilestrm = new FileStream(strFname, FileMode.Open, FileAccess.Read, FileShare.Read);
                         using StreamReader objReader = new StreamReader(objFilestrm);
                         // Each file gets its own table, counts and report.
-                        DataTable strHeading = new DataTable("Details");
+                        DataTable dtDetails = new DataTable("Details");
                         nTotalRecCount = 0;
                         nFailedRecCount = 0;
                         strErrorFilePath = string.Empty;
@@ -95,7 +95,7 @@ namespace LORVETRO.AdminBL
 
                                     for (int i = 0; i < strArray.Length; i++)
                                     {
-                                        strHeading.Columns.Add(new DataColumn(strArray[i], typeof(string)));
+                                        dtDetails.Columns.Add(new DataColumn(strArray[i], typeof(string)));
                                     }
                                 }
                                 bColHeadRow = false;
@@ -109,15 +109,15 @@ namespace LORVETRO.AdminBL
                                     if (Convert.ToString(',').Trim() == Convert.ToString(',')) strArray = GenericMethods.SplitCsv(line);
                                     else strArray = line.Split(Convert.ToString(',').Trim().ToCharArray());
 
-                                    DataRow row = strHeading.NewRow();
+                                    DataRow row = dtDetails.NewRow();
 
                                     // Fields beyond the header's columns are dropped.
-                                    for (int i = 0; i < strArray.Length && i < strHeading.Columns.Count; i++)
+                                    for (int i = 0; i < strArray.Length && i < dtDetails.Columns.Count; i++)
                                     {
                                         row[i] = strArray[i].Trim();
                                     }
 
-                                    strHeading.Rows.Add(row);
+                                    dtDetails.Rows.Add(row);
                                     nTotalRecCount++;
                                 }
                             }
@@ -150,7 +150,7 @@ namespace LORVETRO.AdminBL
                         try
                         {
                             User u = new User();
-                            responseObj = u.SaveUploadedData("1", strHeading, aUserObj, dtMismatch, "100", true, true, chSendPwdForNewUsers);
+                            responseObj = u.SaveUploadedData("1", dtDetails, aUserObj, dtMismatch, "100", true, true, chSendPwdForNewUsers);
                         }
                         catch (Exception ex)
                         {
@@ -164,9 +164,9 @@ namespace LORVETRO.AdminBL
 
                         if (responseObj.ResponseDataset != null && responseObj.ResponseDataset.Tables[0] != null && responseObj.ResponseDataset.Tables[0].Rows.Count > 0)
                         {
-                            strerror = responseObj.ResponseDataset.Tables[0];
+                            dtErrors = responseObj.ResponseDataset.Tables[0];
                             // Every row in the returned error table counts as a failed record.
-                            nFailedRecCount = strerror.Rows.Count;
+                            nFailedRecCount = dtErrors.Rows.Count;
 
                             string strFilesavepath = "";
 
@@ -188,28 +188,28 @@ namespace LORVETRO.AdminBL
 
                             if (!Directory.Exists(strFilesavepath)) Directory.CreateDirectory(strFilesavepath);
 
-                            DataView dataView = strerror.DefaultView;
+                            DataView dataView = dtErrors.DefaultView;
                             // Sorting needs a ClientId column in the error table or it throws.
                             dataView.Sort = "ClientId";
-                            strerror = dataView.ToTable();
+                            dtErrors = dataView.ToTable();
 
                             StreamWriter SWriter = System.IO.File.CreateText(strErrorFilePath);
 
-                            string[] strwArray = new string[strerror.Columns.Count];
+                            string[] strwArray = new string[dtErrors.Columns.Count];
 
-                            for (int i = 0; i < strerror.Columns.Count; i++)
+                            for (int i = 0; i < dtErrors.Columns.Count; i++)
                             {
-                                strwArray[i] = strerror.Columns[i].ColumnName;
+                                strwArray[i] = dtErrors.Columns[i].ColumnName;
                                 strwArray[i] = GenericMethods.GetWriteableValue(strwArray[i]);
                             }
                             SWriter.WriteLine(String.Join(",", strwArray));
 
-                            for (int i = 0; i < strerror.Rows.Count; i++)
+                            for (int i = 0; i < dtErrors.Rows.Count; i++)
                             {
-                                string[] swArray = new string[strerror.Columns.Count];
-                                for (int j = 0; j < strerror.Columns.Count; j++)
+                                string[] swArray = new string[dtErrors.Columns.Count];
+                                for (int j = 0; j < dtErrors.Columns.Count; j++)
                                 {
-                                    object myVal = strerror.Rows[i][j];
+                                    object myVal = dtErrors.Rows[i][j];
 
                                     swArray[j] = GenericMethods.GetWriteableValue(myVal);
                                 }
