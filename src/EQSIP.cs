@@ -257,7 +257,7 @@ namespace LORVETRO.AdminBL
                             // A fund hold is flagged only for buy orders (TransactionType 1) whose
                             // installment date is today by the system clock. Orders carried over
                             // from earlier dates are not held.
-                            if (!Convert.IsDBNull(drSIP["dtInstallmentDate"]) && Convert.ToDateTime(drSIP["dtInstallmentDate"]).ToString("dd-MM-yyyy") == DateTime.Now.ToString("dd-MM-yyyy") && Scrip.TransactionType == 1 )
+                            if (!Convert.IsDBNull(drSIP["dtInstallmentDate"]) && Convert.ToDateTime(drSIP["dtInstallmentDate"]).ToString("dd-MM-yyyy") == DateTime.Now.ToString("dd-MM-yyyy") && Scrip.TransactionType == (int)TransactionType.BUY )
                             {
                                 Scrip.AutoFundHoldFlag = true;
                                 Scrip.BankAccountNo = Convert.ToString(drSIP["sAccountNo"]);
@@ -1417,11 +1417,11 @@ namespace LORVETRO.AdminBL
                         {
                             // Market ids 1, 8 and 512 map to NSE, BSE and MSE. Any other id leaves
                             // the cell empty.
-                            if (scrip.MarketId == 1)
+                            if (scrip.MarketId == (int)Market.NSE)
                                 dr[strPropertyName] = "NSE";
-                            else if (scrip.MarketId == 8)
+                            else if (scrip.MarketId == (int)Market.BSE)
                                 dr[strPropertyName] = "BSE";
-                            else if (scrip.MarketId == 512)
+                            else if (scrip.MarketId == (int)Market.MSE)
                                 dr[strPropertyName] = "MSE";
                         }
                         else if (strPropertyName.Equals("ProductType", StringComparison.InvariantCultureIgnoreCase))
@@ -1441,11 +1441,11 @@ namespace LORVETRO.AdminBL
                         }
                         else if (strPropertyName.Equals("Validity", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            if (scrip.MarketId == 1)
+                            if (scrip.MarketId == (int)Market.NSE)
                                 dr[strPropertyName] = "DAY";
-                            else if (scrip.MarketId == 8)
+                            else if (scrip.MarketId == (int)Market.BSE)
                                 dr[strPropertyName] = "EOTODY";
-                            else if (scrip.MarketId == 512)
+                            else if (scrip.MarketId == (int)Market.MSE)
                                 dr[strPropertyName] = "DAY";
                         }
                         else if (strPropertyName.Equals("COL", StringComparison.InvariantCultureIgnoreCase))
@@ -2249,7 +2249,7 @@ namespace LORVETRO.AdminBL
                                 // OMS orders always go with product type 2, whatever sProductType
                                 // says.
                                 objDepositStrut.ProductType = 2;
-                                if (filteredSIPListForExport[i].TransactionType == 1)
+                                if (filteredSIPListForExport[i].TransactionType == (int)TransactionType.BUY)
                                 {
                                     objDepositStrut.OrderType = "1";
                                     objDepositStrut.BuySell = "1";
