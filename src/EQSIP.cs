@@ -30,12 +30,12 @@ namespace LORVETRO.AdminBL
 
         private static Dictionary<string, bool> FrequenciesAllowed = null;
 
-        private static int nSchedulerId = 1;
-        private static int nExportMode = 2;
-        private static int nFileType = 1;
+        private static int nSchedulerId = (int)SchedulerMode.Auto;
+        private static int nExportMode = (int)ExportMode.AUTO;
+        private static int nFileType = (int)CSVStructureType.Common;
         private static int nBufferValue = 2;
-        private static int nOrderPriceType = 2;
-        private static int nHolidayExport = 0;
+        private static int nOrderPriceType = (int)OrderPriceType.LTP;
+        private static int nHolidayExport = (int)NonBusinessDayExport.NO;
 
         private static string sFolderName = string.Empty;
         private static string sFromDate = string.Empty;
@@ -98,7 +98,7 @@ namespace LORVETRO.AdminBL
         }
 
         #region GetEqSIPOrders
-        public static List<EQSIPFundHoldScrip> GetEqSIPOrders(int nSchedulerId, int nExportMode, int nFileType, int nBufferValue, int nOrderPriceType, string sFolderName, Dictionary<string, bool> FrequenciesAllowed, string strFromDate = "", string strToDate = "", int nHolidayExport = 1, string sProductType = "", bool IsOnlyExportMode = false, string strEQSIPBatchId = "", bool bErrorLogging = false)
+        public static List<EQSIPFundHoldScrip> GetEqSIPOrders(int nSchedulerId, int nExportMode, int nFileType, int nBufferValue, int nOrderPriceType, string sFolderName, Dictionary<string, bool> FrequenciesAllowed, string strFromDate = "", string strToDate = "", int nHolidayExport = (int)NonBusinessDayExport.YES, string sProductType = "", bool IsOnlyExportMode = false, string strEQSIPBatchId = "", bool bErrorLogging = false)
         {
             DataSet dsSIP = null;
             // SIPList is class-level state and is replaced on every call, including the
@@ -1150,7 +1150,7 @@ namespace LORVETRO.AdminBL
                 {
                     ErrorLog.WriteLog("EQSIP.cs", "CreateBulkOrderFile", "INFO : Only Export Mode is enabled");
                     GetEqSIPOrders(EQSIP.nSchedulerId, EQSIP.nExportMode, EQSIP.nFileType, nBufferValue, EQSIP.nOrderPriceType, EQSIP.sFolderName, FrequenciesAllowed: FrequenciesAllowed, strFromDate: sFromDate
-                                    , strToDate: sToDate, nHolidayExport: 1, sProductType: sProductType, IsOnlyExportMode: true, bErrorLogging: false);
+                                    , strToDate: sToDate, nHolidayExport: (int)NonBusinessDayExport.YES, sProductType: sProductType, IsOnlyExportMode: true, bErrorLogging: false);
                 }
             }
             catch (Exception ex)
@@ -1669,9 +1669,9 @@ namespace LORVETRO.AdminBL
                     }
                     if (!IsOnlyExportMode)
                     {
-                        // nExportMode is fixed at 2 here, whatever mode the run uses. The file and
+                        // nExportMode is fixed at AUTO here, whatever mode the run uses. The file and
                         // MSMQ paths differ only in the flags they pass.
-                        UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId,SIPList, nExportMode: 2);
+                        UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId,SIPList, nExportMode: (int)ExportMode.AUTO);
                     }
                     ErrorLog.WriteLog("EQSIP.cs", "ExportManagerWise", "Auto Fund Hold License - "+ bMELVAZOAutoFundHoldAllowed.ToString());
                     if (bMELVAZOAutoFundHoldAllowed && !IsOnlyExportMode)
@@ -1709,7 +1709,7 @@ namespace LORVETRO.AdminBL
                 // last character of the row, appends a three-digit checksum, then re-appends a
                 // comma. For example, "AB," becomes "AB" plus the sum 65+66=131, giving "AB131,".
                 // The last character is removed without checking what it is.
-                if (bReturnSameString == 2)
+                if (bReturnSameString == (int)CSVStructureType.Exchange_Specific)
                 {
                     strRetValue = strOrderInString;
                 }
@@ -1787,7 +1787,7 @@ namespace LORVETRO.AdminBL
         /// <param name="SIPList">List of EQSIP orders</param>
         /// <param name="bServiceStatus">Service Is running or not in case of MSMQ based scheduling</param>
         /// <param name="nExportMode">Export mode</param>
-        private static void UpdateOrdersAddInstallmentsMaintainLogs(int nSchedulerId, List<EQSIPScrip> SIPList, bool bServiceStatus = false, int nExportMode = 2)
+        private static void UpdateOrdersAddInstallmentsMaintainLogs(int nSchedulerId, List<EQSIPScrip> SIPList, bool bServiceStatus = false, int nExportMode = (int)ExportMode.AUTO)
         {
             try
             {
@@ -2322,7 +2322,7 @@ namespace LORVETRO.AdminBL
                         // Only managers whose orders were queued are updated, with mode 3 and the
                         // service-running flag.
                         if (bServiceStatus)
-                            UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId, filteredSIPListForExport, bServiceStatus, nExportMode: 3);
+                            UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId, filteredSIPListForExport, bServiceStatus, nExportMode: (int)ExportMode.MSMQ);
 
                         if (bMELVAZOAutoFundHoldAllowed && !IsOnlyExportMode && bServiceStatus)
                         {
