@@ -2223,7 +2223,7 @@ namespace LORVETRO.AdminBL
                 DataTable dtFileExport = new DataTable();
                 EQSIPOrder objEQSIPOrder = null;
                 // Each message batch is created for the configured queue path with code 13020.
-                objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, Int16.Parse("13020"));
+                objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, (Int16)EQSIPMessageCode.EQSIP_ORDER);
                 EQSIPtagDepositStruct objDepositStrut = new EQSIPtagDepositStruct();
                 int strnewcount = 0;
                 if (dtOdinMgrSettings.Rows.Count > 0)
@@ -2311,7 +2311,7 @@ namespace LORVETRO.AdminBL
                                     objEQSIPOrder = null;
                                     // A fresh sender is created after each send, so the next batch
                                     // starts empty.
-                                    objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, Int16.Parse("13020"));
+                                    objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, (Int16)EQSIPMessageCode.EQSIP_ORDER);
 
                                 }
                             }
