@@ -1927,15 +1927,14 @@ namespace LORVETRO.AdminBL
                 dtInstallmentDate = DateTime.Parse(InstallmentDate);
                 if(!String.IsNullOrEmpty(ActualInstallmentDate))
                     dtReferenceDate = DateTime.Parse(ActualInstallmentDate);
-                string strFrequency = Convert.ToString(FrequencyTypeId);
-                if (strFrequency == "1") // DAILY
+                if (FrequencyTypeId == (int)Frequency.Daily) // DAILY
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
                         dtNextInstallmentDate = dtInstallmentDate.AddDays(1);
                     else
                         dtNextInstallmentDate = GetNextBusinessDateFromThisDate(dtInstallmentDate.AddDays(1), dtHolidayMaster);
                 }
-                else if (strFrequency == "2") // WEEKLY
+                else if (FrequencyTypeId == (int)Frequency.Weekly) // WEEKLY
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
                         dtNextInstallmentDate = dtInstallmentDate.AddDays(7);
@@ -1944,7 +1943,7 @@ namespace LORVETRO.AdminBL
                         dtNextInstallmentDate = GetNextBusinessDateFromProcedure(dtInstallmentDate,FrequencyTypeId,nDayId,nSpecificDate,nMonthlyOpt);
                     }
                 }
-                else if (strFrequency == "3") // FORTNIGHT
+                else if (FrequencyTypeId == (int)Frequency.Fortnightly) // FORTNIGHT
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
                         dtNextInstallmentDate = dtInstallmentDate.AddDays(14);
