@@ -1627,14 +1627,11 @@ namespace LORVETRO.AdminBL
             {
                 string strExcelName = strFilePath;
                 List<string> strnewcontent = new List<string>();
-                DataTable dtExport = null;
                 // Only orders that passed validation are written, matched on SIPId. Failed orders
                 // still reach the database update below.
                 var rows = dt.AsEnumerable().Where(row => SIPList.Where(allsip => !allsip.IsValidationFailed).Select(sip => sip.SIPId).ToList<string>().Contains(row["SIPId"] as string));
                 if (rows.Any())
                 {
-                    dtExport = rows.CopyToDataTable();
-                    string[] columnNames = dtExport.Columns.Cast<DataColumn>().Select(column => column.ColumnName).ToArray();
                     var newLinesExport = rows.Select(row => AddCheckSum(string.Join(strSeparator, row.ItemArray), nFileType));
                     strnewcontent.AddRange(newLinesExport);
                 }
@@ -1920,7 +1917,6 @@ namespace LORVETRO.AdminBL
             try
             {
                 DateTime dtSystemDate = Convert.ToDateTime(DateTime.Now.ToString("dd MMM yyyy"));
-                string strCurrentDayOfWeek = dtSystemDate.DayOfWeek.ToString();
                 dtNextInstallmentDate = dtSystemDate;
                 // InstallmentDate must hold a parsable date. A rejected order with no date throws
                 // here, and today is returned.
@@ -2219,7 +2215,6 @@ namespace LORVETRO.AdminBL
             {
                 ErrorLog.WriteLog("EQSIP.cs", "SendOrdersToOMS", "START");
                 List<EQSIPScrip> filteredSIPListForExport = null;
-                DataTable dtFileExport = new DataTable();
                 EQSIPOrder objEQSIPOrder = null;
                 // Each message batch is created for the configured queue path with code 13020.
                 objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, (Int16)EQSIPMessageCode.EQSIP_ORDER);
@@ -2364,9 +2359,7 @@ namespace LORVETRO.AdminBL
             try
             {
                 ServiceController[] services = ServiceController.GetServices(".");
-                var processCurrent = System.Diagnostics.Process.GetCurrentProcess();
                 System.Diagnostics.Process[] serviceExe = System.Diagnostics.Process.GetProcessesByName("NetNetServiceExe");
-                System.Diagnostics.Process[] pProcess = System.Diagnostics.Process.GetProcesses();
                 for (int i = 0; i < services.Length; i++)
                 {
                     // Either a running service named NetNetService or any running NetNetServiceExe
