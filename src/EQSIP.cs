@@ -2239,7 +2239,7 @@ namespace LORVETRO.AdminBL
                                     continue;
                                 #region Order Details
                                 objDepositStrut.ManagerId = Convert.ToString(drEqSIP["sMappedManagerIP"]).Trim();
-                                objDepositStrut.MarketSegmentId = (int)filteredSIPListForExport[i].MarketId;
+                                objDepositStrut.MarketSegmentId = filteredSIPListForExport[i].MarketId;
                                 // OMS orders always go with product type 2, whatever sProductType
                                 // says.
                                 objDepositStrut.ProductType = 2;

@@ -515,16 +515,16 @@ namespace LORVETRO.AdminBL
             // Total length is header plus records. For 3 records that is 201 * 3 + 78 = 681. The
             // length is later stored as Int16, so above 162 records (201 * 163 + 78 = 32841)
             // Convert.ToInt16 throws OverflowException.
-            Int32 nMsgLength = nRecordLength * Convert.ToInt16(nRecordCount.ToString()) + nHeaderLength;
+            Int32 nMsgLength = nRecordLength * Convert.ToInt16(nRecordCount) + nHeaderLength;
             #region headerbytegeneration
             // Encoding.ASCII.GetBytes throws on a null string, so ManagerId must be set. It
             // occupies bytes 0 to 49.
             bytesManagerId = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.ManagerId);
             // BitConverter writes in the machine's byte order, little-endian on the usual x86/x64
             // hosts. This applies to every numeric field here.
-            bytesSequence = BitConverter.GetBytes(Convert.ToInt64(tim.ToString()));
+            bytesSequence = BitConverter.GetBytes(tim);
             bytesMessageCode = BitConverter.GetBytes(shortMessageCode);
-            bytesMessageRecordCount = BitConverter.GetBytes(Convert.ToInt16(nRecordCount.ToString()));
+            bytesMessageRecordCount = BitConverter.GetBytes(Convert.ToInt16(nRecordCount));
             bytestrev = BitConverter.GetBytes(Convert.ToInt32(0));
             // Encoding an empty string yields no bytes, so the response queue slots stay zero.
             bytesResponseQueue = System.Text.Encoding.ASCII.GetBytes(string.Empty);
@@ -574,15 +574,15 @@ namespace LORVETRO.AdminBL
             byte[] bytesUserRemark, bytesParticipantCode, bytesClientId, bytesGroupId;
             byte[] bytesTransactionId, bytescAccountCode, bytesErrorCode, bytesReserved;
             #region bytesconversion
-            bytesMarketSegmentId = BitConverter.GetBytes(Convert.ToInt32(pdepositstruct.MarketSegmentId));
+            bytesMarketSegmentId = BitConverter.GetBytes(pdepositstruct.MarketSegmentId);
             bytesSymbol = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.Symbol);
             bytesSeries = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.Series);
-            bytesProductType = BitConverter.GetBytes(Convert.ToInt32(pdepositstruct.ProductType));
+            bytesProductType = BitConverter.GetBytes(pdepositstruct.ProductType);
             // BuySell, OrderType and Validity are numeric strings parsed to Int16. A null string
             // gives 0, and non-numeric text throws FormatException.
             bytesBuySell = BitConverter.GetBytes(Convert.ToInt16(pdepositstruct.BuySell));
             bytesOrderType = BitConverter.GetBytes(Convert.ToInt16(pdepositstruct.OrderType));
-            bytesTotalQuantity = BitConverter.GetBytes(Convert.ToInt64(pdepositstruct.TotalQuantity.ToString()));
+            bytesTotalQuantity = BitConverter.GetBytes(Convert.ToInt64(pdepositstruct.TotalQuantity));
             // Convert.ToInt64 on a decimal rounds to the nearest integer with ties to even, so
             // 10.5 becomes 10 and 11.5 becomes 12. Any fractional price is lost.
             bytesPrice = BitConverter.GetBytes(Convert.ToInt64(pdepositstruct.Price));
