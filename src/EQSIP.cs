@@ -19,7 +19,7 @@ namespace LORVETRO.AdminBL
 
         private static EQSIPScrip Scrip = null;
 
-        private static Database dtEqSIP;
+        private static Database dbEqSIP;
         private static DataTable dtOdinMgrSettings = null;
         private static List<EQSIPScrip> SIPList = null;
 
@@ -126,7 +126,7 @@ namespace LORVETRO.AdminBL
 
             try
             {
-                dtEqSIP = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+                dbEqSIP = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
                 if (!IsOnlyExportMode)
                 {
                     // The fund-hold result list is reset only for a normal run. The export-only
@@ -134,10 +134,10 @@ namespace LORVETRO.AdminBL
                     lstSIPFundHoldScrip = new List<EQSIPFundHoldScrip>();
                     // The last argument selects the query: 1 loads due installments for pricing,
                     // and 2 loads orders already priced and stored, for export only.
-                    dsSIP = dtEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 1);
+                    dsSIP = dbEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 1);
                 }
                 else if (IsOnlyExportMode)
-                    dsSIP = dtEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 2);
+                    dsSIP = dbEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 2);
 
                 // An expired frequency is only logged here. The orders of that frequency are
                 // rejected one by one further down.
@@ -1844,7 +1844,7 @@ namespace LORVETRO.AdminBL
 
                 // The procedure must return an int scalar. A null or other type makes the cast
                 // throw, and the batch update is only logged.
-                int nRowsEffected = (int)(dtEqSIP.ExecuteScalar("stp_WAEQSIPUpdateOrdersAddInstallmentsMaintainLogs", new object[] { x.ToString() }));
+                int nRowsEffected = (int)(dbEqSIP.ExecuteScalar("stp_WAEQSIPUpdateOrdersAddInstallmentsMaintainLogs", new object[] { x.ToString() }));
                 ErrorLog.WriteLog("EQSIP.cs", "UpdateOrdersAddInstallmentsMaintainLogs", "INFO : Records updated in database : " + nRowsEffected);
             }
             catch (Exception ex)
@@ -2120,14 +2120,14 @@ namespace LORVETRO.AdminBL
         /// <returns></returns>
         public static DateTime GetNextBusinessDateFromThisDate(DateTime dtBusinessDate, DataTable dtHolidayMaster)
         {
-            int nMonth = 0;
+            int nDays = 0;
             bool bHoliday = true;//if bNextDay returns true that means in the calculated Future date there is a holiday
             DateTime dtHolidayDate = Convert.ToDateTime(DateTime.Now.ToString("dd MMM yyyy"));
             // The first date checked is dtBusinessDate itself. The loop walks forward and returns
             // the first non-holiday, so a working day is returned unchanged.
-            while (bHoliday && nMonth++ > -1)
+            while (bHoliday && nDays++ > -1)
             {
-                bHoliday = EQSIP.GetHolidaysStatus((dtHolidayDate = dtBusinessDate.AddDays(nMonth - 1)), dtHolidayMaster);
+                bHoliday = EQSIP.GetHolidaysStatus((dtHolidayDate = dtBusinessDate.AddDays(nDays - 1)), dtHolidayMaster);
             }
             return dtHolidayDate;
         }
@@ -2219,7 +2219,7 @@ namespace LORVETRO.AdminBL
                 // Each message batch is created for the configured queue path with code 13020.
                 objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, (Int16)EQSIPMessageCode.EQSIP_ORDER);
                 EQSIPtagDepositStruct objDepositStrut = new EQSIPtagDepositStruct();
-                int strnewcount = 0;
+                int nBatchCount = 0;
                 if (dtOdinMgrSettings.Rows.Count > 0)
                 {
                     foreach (DataRow drEqSIP in dtOdinMgrSettings.Rows)
@@ -2289,11 +2289,11 @@ namespace LORVETRO.AdminBL
                                 // The same deposit struct is filled and added for every order.
                                 // Whether Add copies it depends on EQSIPOrder.
                                 objEQSIPOrder.Add(objDepositStrut);
-                                strnewcount++;
+                                nBatchCount++;
                                 // Orders are sent in batches of ten, and the last valid order of
                                 // each manager flushes any partial batch. The counter carries over
                                 // between managers.
-                                if (((strnewcount == 10) || (i == nLastValidIndex)) && bServiceStatus)
+                                if (((nBatchCount == 10) || (i == nLastValidIndex)) && bServiceStatus)
                                 {
                                     // A batch the queue did not take is rejected, so its orders
                                     // stay due and the update step records why.
@@ -2301,7 +2301,7 @@ namespace LORVETRO.AdminBL
                                         foreach (EQSIPScrip sip in filteredSIPListForExport.GetRange(nBatchStart, i + 1 - nBatchStart).Where(x => !x.IsValidationFailed))
                                             RejectOrder(sip, "EQSIPOMS", "Order not queued to the OMS", "SendOrdersToOMS");
                                     nBatchStart = i + 1;
-                                    strnewcount = 0;
+                                    nBatchCount = 0;
                                     objEQSIPOrder = null;
                                     // A fresh sender is created after each send, so the next batch
                                     // starts empty.

@@ -502,7 +502,7 @@ namespace LORVETRO.AdminBL
         /// Lays out the header. Unwritten bytes stay zero because the array is freshly allocated,
         /// so short strings are padded with zeros on the right.
         /// </summary>
-        private byte[] GenerateBytes(EQSIPtagMultiorderstruct pdepositstruct)
+        private byte[] GenerateBytes(EQSIPtagMultiorderstruct pMultiorderstruct)
         {
             byte[] bytesMessageLength, bytesSequence, bytesResponseQueue, bytesMessageCode, bytesMessageRecordCount, bytestrev, bytesManagerId, bytesMultiorderFiller, bytesRMSResponseQueue;
             // The sequence is whole seconds elapsed since 1 January 1980 on the local clock,
@@ -519,7 +519,7 @@ namespace LORVETRO.AdminBL
             #region headerbytegeneration
             // Encoding.ASCII.GetBytes throws on a null string, so ManagerId must be set. It
             // occupies bytes 0 to 49.
-            bytesManagerId = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.ManagerId);
+            bytesManagerId = System.Text.Encoding.ASCII.GetBytes(pMultiorderstruct.ManagerId);
             // BitConverter writes in the machine's byte order, little-endian on the usual x86/x64
             // hosts. This applies to every numeric field here.
             bytesSequence = BitConverter.GetBytes(tim);
