@@ -912,7 +912,7 @@ namespace LORVETRO.AdminBL
                                                                                         + " DBMarketSegmentId " + Convert.ToInt32(drDetails["nMarketSegmentId"]) + " ScripMarketSegmentId " + scrip.MarketId
                                                                                         + " IsPriceUpdated: "  + scrip.IsPriceUpdated.ToString());
                                     // IsPriceUpdated stops a scrip from being priced twice. The
-                                    // retry loop relies on line 398/470/539/622 having reset it to
+                                    // retry loop relies on each EQSIPMKT rejection having reset it to
                                     // false for orders that still need a price.
                                     if (Convert.ToString(drDetails["nToken"]) == Convert.ToString(scrip.Token) && Convert.ToInt32(drDetails["nMarketSegmentId"]) == scrip.MarketId && !scrip.IsPriceUpdated)
                                     {
@@ -1579,7 +1579,7 @@ namespace LORVETRO.AdminBL
                                     if (nExportMode == (int)ExportMode.EXPORT_EXCEL)
                                         strBulkOrderFileName += "_MSE";
                                     // For MSE the configured path is read in every mode. In Excel
-                                    // mode it is then replaced at line 1411.
+                                    // mode it is then replaced by the Import folder below.
                                     if (!string.IsNullOrWhiteSpace(Convert.ToString(drEqSIP["sEQSIPMSEFilePath"])))
                                     {
                                         strFilePath = Convert.ToString(drEqSIP["sEQSIPMSEFilePath"]);
