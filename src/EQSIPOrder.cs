@@ -534,7 +534,6 @@ namespace LORVETRO.AdminBL
             #endregion
             byte[] bapData = null;
             bapData = new Byte[nMsgLength];
-            int nOffSet = 0;
             // Header offsets: manager id 0, sequence 50, response queue 54, message code 57,
             // filler 59, RMS response queue 61, message length 70, a zero Int32 at 72, record
             // count 76. Total 78 bytes.
@@ -556,8 +555,7 @@ namespace LORVETRO.AdminBL
                 depositstruct = (EQSIPtagDepositStruct)slData.GetByIndex(i);
                 byte[] bytes_data = GenerateBytes(depositstruct);
                 Buffer.BlockCopy(bytes_data, 0, bapData, nHeaderLength, bytes_data.Length);
-                nOffSet = nRecordLength;   // record length 
-                nHeaderLength = nHeaderLength + nOffSet;
+                nHeaderLength = nHeaderLength + nRecordLength;
             }
             return bapData;
         }
