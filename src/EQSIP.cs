@@ -19,7 +19,7 @@ namespace LORVETRO.AdminBL
 
         private static EQSIPScrip Scrip = null;
 
-        private static Database dtEqSIP;
+        private static Database dbEqSIP;
         private static DataTable dtOdinMgrSettings = null;
         private static List<EQSIPScrip> SIPList = null;
 
@@ -30,12 +30,12 @@ namespace LORVETRO.AdminBL
 
         private static Dictionary<string, bool> FrequenciesAllowed = null;
 
-        private static int nSchedulerId = 1;
-        private static int nExportMode = 2;
-        private static int nFileType = 1;
+        private static int nSchedulerId = (int)SchedulerMode.Auto;
+        private static int nExportMode = (int)ExportMode.AUTO;
+        private static int nFileType = (int)CSVStructureType.Common;
         private static int nBufferValue = 2;
-        private static int nOrderPriceType = 2;
-        private static int nHolidayExport = 0;
+        private static int nOrderPriceType = (int)OrderPriceType.LTP;
+        private static int nHolidayExport = (int)NonBusinessDayExport.NO;
 
         private static string sFolderName = string.Empty;
         private static string sFromDate = string.Empty;
@@ -98,7 +98,7 @@ namespace LORVETRO.AdminBL
         }
 
         #region GetEqSIPOrders
-        public static List<EQSIPFundHoldScrip> GetEqSIPOrders(int nSchedulerId, int nExportMode, int nFileType, int nBufferValue, int nOrderPriceType, string sFolderName, Dictionary<string, bool> FrequenciesAllowed, string strFromDate = "", string strToDate = "", int nHolidayExport = 1, string sProductType = "", bool IsOnlyExportMode = false, string strEQSIPBatchId = "", bool bErrorLogging = false)
+        public static List<EQSIPFundHoldScrip> GetEqSIPOrders(int nSchedulerId, int nExportMode, int nFileType, int nBufferValue, int nOrderPriceType, string sFolderName, Dictionary<string, bool> FrequenciesAllowed, string strFromDate = "", string strToDate = "", int nHolidayExport = (int)NonBusinessDayExport.YES, string sProductType = "", bool IsOnlyExportMode = false, string strEQSIPBatchId = "", bool bErrorLogging = false)
         {
             DataSet dsSIP = null;
             // SIPList is class-level state and is replaced on every call, including the
@@ -126,7 +126,7 @@ namespace LORVETRO.AdminBL
 
             try
             {
-                dtEqSIP = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+                dbEqSIP = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
                 if (!IsOnlyExportMode)
                 {
                     // The fund-hold result list is reset only for a normal run. The export-only
@@ -134,10 +134,10 @@ namespace LORVETRO.AdminBL
                     lstSIPFundHoldScrip = new List<EQSIPFundHoldScrip>();
                     // The last argument selects the query: 1 loads due installments for pricing,
                     // and 2 loads orders already priced and stored, for export only.
-                    dsSIP = dtEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 1);
+                    dsSIP = dbEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 1);
                 }
                 else if (IsOnlyExportMode)
-                    dsSIP = dtEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 2);
+                    dsSIP = dbEqSIP.ExecuteDataSet("stp_WAEQSIPGetOrderDetails", strFromDate, strToDate, nSchedulerId, 2);
 
                 // An expired frequency is only logged here. The orders of that frequency are
                 // rejected one by one further down.
@@ -257,7 +257,7 @@ namespace LORVETRO.AdminBL
                             // A fund hold is flagged only for buy orders (TransactionType 1) whose
                             // installment date is today by the system clock. Orders carried over
                             // from earlier dates are not held.
-                            if (!Convert.IsDBNull(drSIP["dtInstallmentDate"]) && Convert.ToDateTime(drSIP["dtInstallmentDate"]).ToString("dd-MM-yyyy") == DateTime.Now.ToString("dd-MM-yyyy") && Scrip.TransactionType == 1 )
+                            if (!Convert.IsDBNull(drSIP["dtInstallmentDate"]) && Convert.ToDateTime(drSIP["dtInstallmentDate"]).ToString("dd-MM-yyyy") == DateTime.Now.ToString("dd-MM-yyyy") && Scrip.TransactionType == (int)TransactionType.BUY )
                             {
                                 Scrip.AutoFundHoldFlag = true;
                                 Scrip.BankAccountNo = Convert.ToString(drSIP["sAccountNo"]);
@@ -912,7 +912,7 @@ namespace LORVETRO.AdminBL
                                                                                         + " DBMarketSegmentId " + Convert.ToInt32(drDetails["nMarketSegmentId"]) + " ScripMarketSegmentId " + scrip.MarketId
                                                                                         + " IsPriceUpdated: "  + scrip.IsPriceUpdated.ToString());
                                     // IsPriceUpdated stops a scrip from being priced twice. The
-                                    // retry loop relies on line 398/470/539/622 having reset it to
+                                    // retry loop relies on each EQSIPMKT rejection having reset it to
                                     // false for orders that still need a price.
                                     if (Convert.ToString(drDetails["nToken"]) == Convert.ToString(scrip.Token) && Convert.ToInt32(drDetails["nMarketSegmentId"]) == scrip.MarketId && !scrip.IsPriceUpdated)
                                     {
@@ -1150,7 +1150,7 @@ namespace LORVETRO.AdminBL
                 {
                     ErrorLog.WriteLog("EQSIP.cs", "CreateBulkOrderFile", "INFO : Only Export Mode is enabled");
                     GetEqSIPOrders(EQSIP.nSchedulerId, EQSIP.nExportMode, EQSIP.nFileType, nBufferValue, EQSIP.nOrderPriceType, EQSIP.sFolderName, FrequenciesAllowed: FrequenciesAllowed, strFromDate: sFromDate
-                                    , strToDate: sToDate, nHolidayExport: 1, sProductType: sProductType, IsOnlyExportMode: true, bErrorLogging: false);
+                                    , strToDate: sToDate, nHolidayExport: (int)NonBusinessDayExport.YES, sProductType: sProductType, IsOnlyExportMode: true, bErrorLogging: false);
                 }
             }
             catch (Exception ex)
@@ -1417,11 +1417,11 @@ namespace LORVETRO.AdminBL
                         {
                             // Market ids 1, 8 and 512 map to NSE, BSE and MSE. Any other id leaves
                             // the cell empty.
-                            if (scrip.MarketId == 1)
+                            if (scrip.MarketId == (int)Market.NSE)
                                 dr[strPropertyName] = "NSE";
-                            else if (scrip.MarketId == 8)
+                            else if (scrip.MarketId == (int)Market.BSE)
                                 dr[strPropertyName] = "BSE";
-                            else if (scrip.MarketId == 512)
+                            else if (scrip.MarketId == (int)Market.MSE)
                                 dr[strPropertyName] = "MSE";
                         }
                         else if (strPropertyName.Equals("ProductType", StringComparison.InvariantCultureIgnoreCase))
@@ -1441,11 +1441,11 @@ namespace LORVETRO.AdminBL
                         }
                         else if (strPropertyName.Equals("Validity", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            if (scrip.MarketId == 1)
+                            if (scrip.MarketId == (int)Market.NSE)
                                 dr[strPropertyName] = "DAY";
-                            else if (scrip.MarketId == 8)
+                            else if (scrip.MarketId == (int)Market.BSE)
                                 dr[strPropertyName] = "EOTODY";
-                            else if (scrip.MarketId == 512)
+                            else if (scrip.MarketId == (int)Market.MSE)
                                 dr[strPropertyName] = "DAY";
                         }
                         else if (strPropertyName.Equals("COL", StringComparison.InvariantCultureIgnoreCase))
@@ -1579,7 +1579,7 @@ namespace LORVETRO.AdminBL
                                     if (nExportMode == (int)ExportMode.EXPORT_EXCEL)
                                         strBulkOrderFileName += "_MSE";
                                     // For MSE the configured path is read in every mode. In Excel
-                                    // mode it is then replaced at line 1411.
+                                    // mode it is then replaced by the Import folder below.
                                     if (!string.IsNullOrWhiteSpace(Convert.ToString(drEqSIP["sEQSIPMSEFilePath"])))
                                     {
                                         strFilePath = Convert.ToString(drEqSIP["sEQSIPMSEFilePath"]);
@@ -1627,14 +1627,11 @@ namespace LORVETRO.AdminBL
             {
                 string strExcelName = strFilePath;
                 List<string> strnewcontent = new List<string>();
-                DataTable dtExport = null;
                 // Only orders that passed validation are written, matched on SIPId. Failed orders
                 // still reach the database update below.
                 var rows = dt.AsEnumerable().Where(row => SIPList.Where(allsip => !allsip.IsValidationFailed).Select(sip => sip.SIPId).ToList<string>().Contains(row["SIPId"] as string));
                 if (rows.Any())
                 {
-                    dtExport = rows.CopyToDataTable();
-                    string[] columnNames = dtExport.Columns.Cast<DataColumn>().Select(column => column.ColumnName).ToArray();
                     var newLinesExport = rows.Select(row => AddCheckSum(string.Join(strSeparator, row.ItemArray), nFileType));
                     strnewcontent.AddRange(newLinesExport);
                 }
@@ -1669,9 +1666,9 @@ namespace LORVETRO.AdminBL
                     }
                     if (!IsOnlyExportMode)
                     {
-                        // nExportMode is fixed at 2 here, whatever mode the run uses. The file and
+                        // nExportMode is fixed at AUTO here, whatever mode the run uses. The file and
                         // MSMQ paths differ only in the flags they pass.
-                        UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId,SIPList, nExportMode: 2);
+                        UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId,SIPList, nExportMode: (int)ExportMode.AUTO);
                     }
                     ErrorLog.WriteLog("EQSIP.cs", "ExportManagerWise", "Auto Fund Hold License - "+ bMELVAZOAutoFundHoldAllowed.ToString());
                     if (bMELVAZOAutoFundHoldAllowed && !IsOnlyExportMode)
@@ -1709,7 +1706,7 @@ namespace LORVETRO.AdminBL
                 // last character of the row, appends a three-digit checksum, then re-appends a
                 // comma. For example, "AB," becomes "AB" plus the sum 65+66=131, giving "AB131,".
                 // The last character is removed without checking what it is.
-                if (bReturnSameString == 2)
+                if (bReturnSameString == (int)CSVStructureType.Exchange_Specific)
                 {
                     strRetValue = strOrderInString;
                 }
@@ -1787,7 +1784,7 @@ namespace LORVETRO.AdminBL
         /// <param name="SIPList">List of EQSIP orders</param>
         /// <param name="bServiceStatus">Service Is running or not in case of MSMQ based scheduling</param>
         /// <param name="nExportMode">Export mode</param>
-        private static void UpdateOrdersAddInstallmentsMaintainLogs(int nSchedulerId, List<EQSIPScrip> SIPList, bool bServiceStatus = false, int nExportMode = 2)
+        private static void UpdateOrdersAddInstallmentsMaintainLogs(int nSchedulerId, List<EQSIPScrip> SIPList, bool bServiceStatus = false, int nExportMode = (int)ExportMode.AUTO)
         {
             try
             {
@@ -1847,7 +1844,7 @@ namespace LORVETRO.AdminBL
 
                 // The procedure must return an int scalar. A null or other type makes the cast
                 // throw, and the batch update is only logged.
-                int nRowsEffected = (int)(dtEqSIP.ExecuteScalar("stp_WAEQSIPUpdateOrdersAddInstallmentsMaintainLogs", new object[] { x.ToString() }));
+                int nRowsEffected = (int)(dbEqSIP.ExecuteScalar("stp_WAEQSIPUpdateOrdersAddInstallmentsMaintainLogs", new object[] { x.ToString() }));
                 ErrorLog.WriteLog("EQSIP.cs", "UpdateOrdersAddInstallmentsMaintainLogs", "INFO : Records updated in database : " + nRowsEffected);
             }
             catch (Exception ex)
@@ -1920,22 +1917,20 @@ namespace LORVETRO.AdminBL
             try
             {
                 DateTime dtSystemDate = Convert.ToDateTime(DateTime.Now.ToString("dd MMM yyyy"));
-                string strCurrentDayOfWeek = dtSystemDate.DayOfWeek.ToString();
                 dtNextInstallmentDate = dtSystemDate;
                 // InstallmentDate must hold a parsable date. A rejected order with no date throws
                 // here, and today is returned.
                 dtInstallmentDate = DateTime.Parse(InstallmentDate);
                 if(!String.IsNullOrEmpty(ActualInstallmentDate))
                     dtReferenceDate = DateTime.Parse(ActualInstallmentDate);
-                string strFrequency = Convert.ToString(FrequencyTypeId);
-                if (strFrequency == "1") // DAILY
+                if (FrequencyTypeId == (int)Frequency.Daily) // DAILY
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
                         dtNextInstallmentDate = dtInstallmentDate.AddDays(1);
                     else
                         dtNextInstallmentDate = GetNextBusinessDateFromThisDate(dtInstallmentDate.AddDays(1), dtHolidayMaster);
                 }
-                else if (strFrequency == "2") // WEEKLY
+                else if (FrequencyTypeId == (int)Frequency.Weekly) // WEEKLY
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
                         dtNextInstallmentDate = dtInstallmentDate.AddDays(7);
@@ -1944,7 +1939,7 @@ namespace LORVETRO.AdminBL
                         dtNextInstallmentDate = GetNextBusinessDateFromProcedure(dtInstallmentDate,FrequencyTypeId,nDayId,nSpecificDate,nMonthlyOpt);
                     }
                 }
-                else if (strFrequency == "3") // FORTNIGHT
+                else if (FrequencyTypeId == (int)Frequency.Fortnightly) // FORTNIGHT
                 {
                     if (nHolidayExport == (int)NonBusinessDayExport.YES)
                         dtNextInstallmentDate = dtInstallmentDate.AddDays(14);
@@ -2125,14 +2120,14 @@ namespace LORVETRO.AdminBL
         /// <returns></returns>
         public static DateTime GetNextBusinessDateFromThisDate(DateTime dtBusinessDate, DataTable dtHolidayMaster)
         {
-            int nMonth = 0;
+            int nDays = 0;
             bool bHoliday = true;//if bNextDay returns true that means in the calculated Future date there is a holiday
             DateTime dtHolidayDate = Convert.ToDateTime(DateTime.Now.ToString("dd MMM yyyy"));
             // The first date checked is dtBusinessDate itself. The loop walks forward and returns
             // the first non-holiday, so a working day is returned unchanged.
-            while (bHoliday && nMonth++ > -1)
+            while (bHoliday && nDays++ > -1)
             {
-                bHoliday = EQSIP.GetHolidaysStatus((dtHolidayDate = dtBusinessDate.AddDays(nMonth - 1)), dtHolidayMaster);
+                bHoliday = EQSIP.GetHolidaysStatus((dtHolidayDate = dtBusinessDate.AddDays(nDays - 1)), dtHolidayMaster);
             }
             return dtHolidayDate;
         }
@@ -2220,12 +2215,11 @@ namespace LORVETRO.AdminBL
             {
                 ErrorLog.WriteLog("EQSIP.cs", "SendOrdersToOMS", "START");
                 List<EQSIPScrip> filteredSIPListForExport = null;
-                DataTable dtFileExport = new DataTable();
                 EQSIPOrder objEQSIPOrder = null;
                 // Each message batch is created for the configured queue path with code 13020.
-                objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, Int16.Parse("13020"));
+                objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, (Int16)EQSIPMessageCode.EQSIP_ORDER);
                 EQSIPtagDepositStruct objDepositStrut = new EQSIPtagDepositStruct();
-                int strnewcount = 0;
+                int nBatchCount = 0;
                 if (dtOdinMgrSettings.Rows.Count > 0)
                 {
                     foreach (DataRow drEqSIP in dtOdinMgrSettings.Rows)
@@ -2245,11 +2239,11 @@ namespace LORVETRO.AdminBL
                                     continue;
                                 #region Order Details
                                 objDepositStrut.ManagerId = Convert.ToString(drEqSIP["sMappedManagerIP"]).Trim();
-                                objDepositStrut.MarketSegmentId = (int)filteredSIPListForExport[i].MarketId;
+                                objDepositStrut.MarketSegmentId = filteredSIPListForExport[i].MarketId;
                                 // OMS orders always go with product type 2, whatever sProductType
                                 // says.
                                 objDepositStrut.ProductType = 2;
-                                if (filteredSIPListForExport[i].TransactionType == 1)
+                                if (filteredSIPListForExport[i].TransactionType == (int)TransactionType.BUY)
                                 {
                                     objDepositStrut.OrderType = "1";
                                     objDepositStrut.BuySell = "1";
@@ -2295,11 +2289,11 @@ namespace LORVETRO.AdminBL
                                 // The same deposit struct is filled and added for every order.
                                 // Whether Add copies it depends on EQSIPOrder.
                                 objEQSIPOrder.Add(objDepositStrut);
-                                strnewcount++;
+                                nBatchCount++;
                                 // Orders are sent in batches of ten, and the last valid order of
                                 // each manager flushes any partial batch. The counter carries over
                                 // between managers.
-                                if (((strnewcount == 10) || (i == nLastValidIndex)) && bServiceStatus)
+                                if (((nBatchCount == 10) || (i == nLastValidIndex)) && bServiceStatus)
                                 {
                                     // A batch the queue did not take is rejected, so its orders
                                     // stay due and the update step records why.
@@ -2307,11 +2301,11 @@ namespace LORVETRO.AdminBL
                                         foreach (EQSIPScrip sip in filteredSIPListForExport.GetRange(nBatchStart, i + 1 - nBatchStart).Where(x => !x.IsValidationFailed))
                                             RejectOrder(sip, "EQSIPOMS", "Order not queued to the OMS", "SendOrdersToOMS");
                                     nBatchStart = i + 1;
-                                    strnewcount = 0;
+                                    nBatchCount = 0;
                                     objEQSIPOrder = null;
                                     // A fresh sender is created after each send, so the next batch
                                     // starts empty.
-                                    objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, Int16.Parse("13020"));
+                                    objEQSIPOrder = new EQSIPOrder(PGConfigManager.PG_MSMQ_PATH, (Int16)EQSIPMessageCode.EQSIP_ORDER);
 
                                 }
                             }
@@ -2322,7 +2316,7 @@ namespace LORVETRO.AdminBL
                         // Only managers whose orders were queued are updated, with mode 3 and the
                         // service-running flag.
                         if (bServiceStatus)
-                            UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId, filteredSIPListForExport, bServiceStatus, nExportMode: 3);
+                            UpdateOrdersAddInstallmentsMaintainLogs(nSchedulerId, filteredSIPListForExport, bServiceStatus, nExportMode: (int)ExportMode.MSMQ);
 
                         if (bMELVAZOAutoFundHoldAllowed && !IsOnlyExportMode && bServiceStatus)
                         {
@@ -2365,9 +2359,7 @@ namespace LORVETRO.AdminBL
             try
             {
                 ServiceController[] services = ServiceController.GetServices(".");
-                var processCurrent = System.Diagnostics.Process.GetCurrentProcess();
                 System.Diagnostics.Process[] serviceExe = System.Diagnostics.Process.GetProcessesByName("NetNetServiceExe");
-                System.Diagnostics.Process[] pProcess = System.Diagnostics.Process.GetProcesses();
                 for (int i = 0; i < services.Length; i++)
                 {
                     // Either a running service named NetNetService or any running NetNetServiceExe
