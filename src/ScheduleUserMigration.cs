@@ -74,13 +74,13 @@ namespace LORVETRO.AdminBL
             // fields and an empty Messages list.
             if (strMode == "A")
             {
-                if (Convert.ToInt32(nResponse) == 0)
+                if (nResponse == 0)
                 {
                     GenericResponse.ResponseStatus = true;
                     GenericResponse.ResponseCode = 0;
                     GenericResponse.ResponseString = MsgManager.GetMsgCodeValue("WA3");
                 }
-                else if (Convert.ToInt32(nResponse) == 2)
+                else if (nResponse == 2)
                 {
                     GenericResponse.ResponseStatus = false;
                     GenericResponse.ResponseCode = 2;
@@ -88,13 +88,13 @@ namespace LORVETRO.AdminBL
                     // otherwise it throws. That character replaces every '*' in the WA356 text.
                     GenericResponse.ResponseString = MsgManager.GetMsgCodeValue("WA356").Replace(('*'), Convert.ToChar(ds.Tables[0].Rows[0][1].ToString()));
                 }
-                else if (Convert.ToInt32(nResponse) == 3)
+                else if (nResponse == 3)
                 {
                     GenericResponse.ResponseStatus = false;
                     GenericResponse.ResponseCode = 3;
                     GenericResponse.ResponseString = MsgManager.GetMsgCodeValue("WA353");
                 }
-                else if (Convert.ToInt32(nResponse) == 1)
+                else if (nResponse == 1)
                 {
                     GenericResponse.ResponseStatus = false;
                     GenericResponse.ResponseCode = 1;
@@ -103,19 +103,19 @@ namespace LORVETRO.AdminBL
             }
             else if (strMode == "E")
             {
-                if (Convert.ToInt32(nResponse) == 0)
+                if (nResponse == 0)
                 {
                     GenericResponse.ResponseStatus = true;
                     GenericResponse.ResponseCode = 0;
                     GenericResponse.ResponseString = MsgManager.GetMsgCodeValue("WA3");
                 }
-                else if (Convert.ToInt32(nResponse) == 1)
+                else if (nResponse == 1)
                 {
                     GenericResponse.ResponseStatus = false;
                     GenericResponse.ResponseCode = 1;
                     GenericResponse.ResponseString = MsgManager.GetMsgCodeValue("WA4");
                 }
-                else if (Convert.ToInt32(nResponse) == 2)
+                else if (nResponse == 2)
                 {
                     GenericResponse.ResponseStatus = false;
                     GenericResponse.ResponseCode = 2;
