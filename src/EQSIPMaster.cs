@@ -1427,13 +1427,13 @@ namespace LORVETRO.AdminBL
             switch (strMarketSegmentId)
             {
                 case "NSEEQ":
-                    nReturn = 1;
+                    nReturn = (int)Market.NSE;
                     break;
                 case "BSEEQ":
-                    nReturn = 8;
+                    nReturn = (int)Market.BSE;
                     break;
                 case "MSEEQ":
-                    nReturn = 512;
+                    nReturn = (int)Market.MSE;
                     break;
                 default:
                     break;
