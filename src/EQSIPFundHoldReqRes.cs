@@ -116,11 +116,11 @@ namespace LORVETRO.AdminBL
                                                 // outer handler and stops the whole loop.
                                                 if (dictManagervMapping[EQSIPScrip.ManagerIP][1] == "ON")
                                                 {
-                                                    // With price type 1 the order is valued at the
+                                                    // With price type MKT the order is valued at the
                                                     // market price, not the stored order price. The zero
                                                     // check below then applies to whichever price was
                                                     // chosen.
-                                                    if (intOrderPriceType == 1)
+                                                    if (intOrderPriceType == (int)OrderPriceType.MKT)
                                                         EQSIPScrip.OrderPrice = EQSIPScrip.MarketPrice;
 
                                                     if (EQSIPScrip.Quantity == 0 || EQSIPScrip.OrderPrice == 0)
