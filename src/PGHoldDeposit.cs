@@ -118,7 +118,7 @@ namespace LORVETRO.AdminBL
             byte[] bapData = null;
             // Any other message code leaves bapData null, which the queue does not take, so
             // WriteToQueue throws.
-            if (this.shortMessageCode.ToString() == "13000")
+            if (this.shortMessageCode == (short)PGMessageCodeHold.PAYMENT_UPDATE)
             {
                 bapData = new byte[150];
                 Buffer.BlockCopy(bapMessageSource, 0, bapData, 0, bapMessageSource.Length);
