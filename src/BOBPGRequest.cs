@@ -27,7 +27,6 @@ namespace LORVETRO.AdminBL
     /// </summary>
     public class BOBPGRequest
     {
-        private string strQueuePath;
         private OrdrEQueuewriter qwSendData;
 
         public BOBPGRequest()
@@ -43,10 +42,6 @@ namespace LORVETRO.AdminBL
         /// </summary>
         private byte[] GenerateBytes(tagBOBPGStruct pBOBPGStruct)
         {
-            // This elapsed-seconds value is computed but not written into the record.
-            TimeSpan span = DateTime.Now.Subtract(new DateTime(1980, 1, 1));
-            long ll = (long)span.TotalSeconds;
-
             byte[] arrmessagecode = Encoding.ASCII.GetBytes(pBOBPGStruct.MessageCode);
             byte[] arrUserId = Encoding.ASCII.GetBytes(pBOBPGStruct.UserId);
             byte[] arrGroupId = Encoding.ASCII.GetBytes(pBOBPGStruct.GroupId.Trim());

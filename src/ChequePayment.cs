@@ -247,8 +247,6 @@ namespace LORVETRO.AdminBL
             // the cheque record. The PG steps run in one transaction. For ODIN users the first two
             // steps also run in a second transaction on the ODIN database.
             string strSQLQuery="";
-            int result = 0;
-            string strError="";
             #endregion 
 
 			#region --Working Objects
@@ -599,7 +597,6 @@ namespace LORVETRO.AdminBL
 			Database dbWA  = DatabaseFactory.CreateDatabase(strODINConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
-			string sMessage = String.Empty;
 
 			ResponseObj.ResponseCode = dbWA.ExecuteNonQuery("stp_PGInsertFundAllocationRequest",               
 				_nProductCode,

@@ -631,9 +631,7 @@ namespace LORVETRO.AdminBL
                             if (queryResult1.Any())
                                 intFailureRowCount = queryResult1.Count();
 
-                            DataRow drr = dtRecordsCount.NewRow();
                             dtRecordsCount.Rows.Add(strSuccessDesc, intSuccessRowCount);
-                            drr = dtRecordsCount.NewRow();
                             dtRecordsCount.Rows.Add(strFailureDesc, intFailureRowCount);
 
                             #endregion
@@ -884,7 +882,6 @@ namespace LORVETRO.AdminBL
             for (int iRowCnt = 0; iRowCnt < dtRecordsCount.Rows.Count; iRowCnt++)
             {
                 strbReqUserTable.Append("<tr>");
-                var values = new string[dtRecordsCount.Columns.Count];
                 for (int iColCnt = 0; iColCnt < dtRecordsCount.Columns.Count; iColCnt++)
                 {
                     strbReqUserTable.Append("<td class='tddata' align='center'>" + dtRecordsCount.Rows[iRowCnt][iColCnt] + "</td>");

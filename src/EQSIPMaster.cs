@@ -1216,7 +1216,7 @@ namespace LORVETRO.AdminBL
                 string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
                 Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
 
-                int nResult = dbWeb.ExecuteNonQuery("stp_WAEQSIPMessageLog", strSIPList);
+                dbWeb.ExecuteNonQuery("stp_WAEQSIPMessageLog", strSIPList);
             }
             catch (Exception Ex)
             {
