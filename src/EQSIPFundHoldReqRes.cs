@@ -137,7 +137,7 @@ namespace LORVETRO.AdminBL
                                                     // example, price 2550 and quantity 4 give 10200 /
                                                     // 100 = 102.00. Later steps multiply by 100 again to
                                                     // get back to those units.
-                                                    double dblAmount = Convert.ToDouble(Convert.ToDouble(EQSIPScrip.OrderPrice) * Convert.ToDouble(EQSIPScrip.Quantity)) / 100;
+                                                    double dblAmount = Convert.ToDouble(EQSIPScrip.OrderPrice) * Convert.ToDouble(EQSIPScrip.Quantity) / 100;
 
                                                     // Only periodicity rows whose sVersionNumber equals
                                                     // the manager version are used. If none match (the

@@ -770,18 +770,17 @@ namespace LORVETRO.AdminBL
         }
 
         /// <summary>
-        /// Exchange and Category are already ints, so the Convert calls leave their values
-        /// unchanged. Returns only the first result table. Exceptions are not caught.
+        /// Returns only the first result table. Exceptions are not caught.
         /// </summary>
         public static DataTable GetScrips(EQSIPMaster ObjEQSIPMaster)
         {
             string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
             Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
             DataSet ds = dbWeb.ExecuteDataSet("stp_WAEQSIPGetScripsForAssign"
-                                                            , Convert.ToInt32(ObjEQSIPMaster.Exchange)
+                                                            , ObjEQSIPMaster.Exchange
                                                             , ObjEQSIPMaster.Symbol
                                                             , ObjEQSIPMaster.Series
-                                                            , Convert.ToInt32(ObjEQSIPMaster.Category));
+                                                            , ObjEQSIPMaster.Category);
             return ds.Tables[0];
 
         }

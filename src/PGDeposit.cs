@@ -91,7 +91,7 @@ namespace LORVETRO.AdminBL
             long lngCurPureTime = (long)ts.TotalSeconds;
 
             aByteUserId = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.ManagerId);
-            aByteLastActTime = BitConverter.GetBytes(Convert.ToInt64(lngCurPureTime.ToString()));
+            aByteLastActTime = BitConverter.GetBytes(lngCurPureTime);
             aByteOpCode = BitConverter.GetBytes(shortMessageCode);
             aByteDealingAcc = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.DealerId);
             aByteGroupId = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.GroupId.Trim());
@@ -100,7 +100,7 @@ namespace LORVETRO.AdminBL
             aByteCashColl = BitConverter.GetBytes(Convert.ToInt32(pdepositstruct.CashCollateral));
             // 10X-plus versions get an 8-byte periodicity. Others get 4 bytes.
             if (GenericConfigManager.MANAGER_VERSION_10XPLUS_LIST.ContainsKey(pdepositstruct.ManagerVersion))
-                aBytePeriodicity = BitConverter.GetBytes(Convert.ToInt64(pdepositstruct.Periodicity));
+                aBytePeriodicity = BitConverter.GetBytes(pdepositstruct.Periodicity);
             else
                 aBytePeriodicity = BitConverter.GetBytes(Convert.ToInt32(pdepositstruct.Periodicity));
             aByteTxnId = System.Text.Encoding.ASCII.GetBytes(pdepositstruct.TransactionId);

@@ -86,7 +86,7 @@ namespace LORVETRO.AdminBL
             long longTimeStamp = (long)ts.TotalSeconds;            
             ////////---- Message header---------
             byte[] bapMessageSource = Encoding.ASCII.GetBytes(pdepositstruct.ManagerId);
-            byte[] bapTimeStamp = BitConverter.GetBytes(Convert.ToInt64(longTimeStamp.ToString()));
+            byte[] bapTimeStamp = BitConverter.GetBytes(longTimeStamp);
             byte[] bapMessageCode = BitConverter.GetBytes(this.shortMessageCode);
 
             ////////---- DepositStruct-------------
@@ -101,7 +101,7 @@ namespace LORVETRO.AdminBL
             // The 8-byte field fills offsets 112 to 119 in the 13000 layout and 130 to 137 in
             // 13015.
             if (GenericBL.GenericConfigManager.MANAGER_VERSION_10XPLUS_LIST.ContainsKey(pdepositstruct.ManagerVersion))
-                bapPeriodicity = BitConverter.GetBytes(Convert.ToInt64(pdepositstruct.Periodicity));
+                bapPeriodicity = BitConverter.GetBytes(pdepositstruct.Periodicity);
             else
                 bapPeriodicity = BitConverter.GetBytes(Convert.ToInt32(pdepositstruct.Periodicity));
             /////////////////////////////////// Manager Version Validation ///////////////////////////

@@ -249,8 +249,7 @@ namespace LORVETRO.AdminBL
             try
             {
                 Database dbWebAdmin = DatabaseFactory.CreateDatabase(webAdminConString, true);
-                object iResult = dbWebAdmin.ExecuteNonQuery("stp_SaveDefaultPeriodicitySequence", selectedMgrVer, this.strConcatAssignedPeriodicities);
-                iStatus =  System.Convert.ToInt32(iResult);
+                iStatus = dbWebAdmin.ExecuteNonQuery("stp_SaveDefaultPeriodicitySequence", selectedMgrVer, this.strConcatAssignedPeriodicities);
             }
             catch (Exception ex)
             {
