@@ -201,12 +201,12 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertCheckPaymentDetails1()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA = DatabaseFactory.CreateDatabase(strPGConn, true);
+			Database dbPG = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
 				string res = string.Empty;
-				res = (string)dbWA.ExecuteScalar("stp_InsertCheckPaymentDetails",
+				res = (string)dbPG.ExecuteScalar("stp_InsertCheckPaymentDetails",
 					_nProductCode,
 					_sUserId,
 					_sTxnRefNo,
@@ -412,11 +412,11 @@ namespace LORVETRO.AdminBL
 		public GenericResponse GetClientUserDetails()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
+			Database dbPG  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
-			ResponseObj.ResponseDataset = dbWA.ExecuteDataSet("stp_GetUserDetails", _sUserId);
+			ResponseObj.ResponseDataset = dbPG.ExecuteDataSet("stp_GetUserDetails", _sUserId);
 			
 			if(ResponseObj.ResponseDataset == null)
 			{
@@ -437,13 +437,13 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertFundWithdrawlRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
+			Database dbPG  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
 			// ExecuteNonQuery returns the number of rows affected. Only a positive count counts as
 			// success, so a procedure that reports -1 or 0 rows is treated as failed (WA47).
-			ResponseObj.ResponseCode = dbWA.ExecuteNonQuery("stp_PGInsertFundWithdrawalRequest",               
+			ResponseObj.ResponseCode = dbPG.ExecuteNonQuery("stp_PGInsertFundWithdrawalRequest",               
 				_nFromProductCode,
 					_nToProductCode,
 					_sUserId,
@@ -473,13 +473,13 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertFundAllocationRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
+			Database dbPG  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
 			// Unlike the combined insert, the transaction flag here comes from sTransactionFlag
 			// and is not the literal 'PG'.
-			ResponseObj.ResponseCode = dbWA.ExecuteNonQuery("stp_PGInsertFundAllocationRequest",               
+			ResponseObj.ResponseCode = dbPG.ExecuteNonQuery("stp_PGInsertFundAllocationRequest",               
 				_nProductCode,
 				_sUserId,
 				_dChequeAmt,
@@ -560,11 +560,11 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertODINFundWithdrawlRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strODINConn, true);
+			Database dbODIN  = DatabaseFactory.CreateDatabase(strODINConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
-			ResponseObj.ResponseCode = dbWA.ExecuteNonQuery("stp_PGInsertFundWithdrawalRequest",               
+			ResponseObj.ResponseCode = dbODIN.ExecuteNonQuery("stp_PGInsertFundWithdrawalRequest",               
 				_nFromProductCode,
 				_nToProductCode,
 				_sUserId,
@@ -594,11 +594,11 @@ namespace LORVETRO.AdminBL
 		public GenericResponse InsertODINFundAllocationRequest()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strODINConn, true);
+			Database dbODIN  = DatabaseFactory.CreateDatabase(strODINConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 
-			ResponseObj.ResponseCode = dbWA.ExecuteNonQuery("stp_PGInsertFundAllocationRequest",               
+			ResponseObj.ResponseCode = dbODIN.ExecuteNonQuery("stp_PGInsertFundAllocationRequest",               
 				_nProductCode,
 				_sUserId,
 				_dChequeAmt,
@@ -629,13 +629,13 @@ namespace LORVETRO.AdminBL
 		public GenericResponse GenerateChequePaymentReport()
 		{
 			GenericResponse ResponseObj = new GenericResponse();
-			Database dbWA  = DatabaseFactory.CreateDatabase(strPGConn, true);
+			Database dbPG  = DatabaseFactory.CreateDatabase(strPGConn, true);
 
 			ResponseObj.Messages = new System.Collections.Generic.List<string>();						
 			
 			// The report is filtered by user, option, date range and group. The dates are passed
 			// as strings, unchanged.
-			ResponseObj.ResponseDataset = dbWA.ExecuteDataSet("stp_PGGetChequePaymentReport",  _sUserId, _sOption, _dtFromDate, _dtToDate, _sGroupId);
+			ResponseObj.ResponseDataset = dbPG.ExecuteDataSet("stp_PGGetChequePaymentReport",  _sUserId, _sOption, _dtFromDate, _dtToDate, _sGroupId);
 			
 			if(ResponseObj.ResponseDataset == null)
 			{
