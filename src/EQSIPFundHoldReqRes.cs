@@ -116,11 +116,11 @@ namespace LORVETRO.AdminBL
                                                 // outer handler and stops the whole loop.
                                                 if (dictManagervMapping[EQSIPScrip.ManagerIP][1] == "ON")
                                                 {
-                                                    // With price type 1 the order is valued at the
+                                                    // With price type MKT the order is valued at the
                                                     // market price, not the stored order price. The zero
                                                     // check below then applies to whichever price was
                                                     // chosen.
-                                                    if (intOrderPriceType == 1)
+                                                    if (intOrderPriceType == (int)OrderPriceType.MKT)
                                                         EQSIPScrip.OrderPrice = EQSIPScrip.MarketPrice;
 
                                                     if (EQSIPScrip.Quantity == 0 || EQSIPScrip.OrderPrice == 0)
@@ -137,7 +137,7 @@ namespace LORVETRO.AdminBL
                                                     // example, price 2550 and quantity 4 give 10200 /
                                                     // 100 = 102.00. Later steps multiply by 100 again to
                                                     // get back to those units.
-                                                    double dblAmount = Convert.ToDouble(Convert.ToDouble(EQSIPScrip.OrderPrice) * Convert.ToDouble(EQSIPScrip.Quantity)) / 100;
+                                                    double dblAmount = Convert.ToDouble(EQSIPScrip.OrderPrice) * Convert.ToDouble(EQSIPScrip.Quantity) / 100;
 
                                                     // Only periodicity rows whose sVersionNumber equals
                                                     // the manager version are used. If none match (the
@@ -631,9 +631,7 @@ namespace LORVETRO.AdminBL
                             if (queryResult1.Any())
                                 intFailureRowCount = queryResult1.Count();
 
-                            DataRow drr = dtRecordsCount.NewRow();
                             dtRecordsCount.Rows.Add(strSuccessDesc, intSuccessRowCount);
-                            drr = dtRecordsCount.NewRow();
                             dtRecordsCount.Rows.Add(strFailureDesc, intFailureRowCount);
 
                             #endregion
@@ -884,7 +882,6 @@ namespace LORVETRO.AdminBL
             for (int iRowCnt = 0; iRowCnt < dtRecordsCount.Rows.Count; iRowCnt++)
             {
                 strbReqUserTable.Append("<tr>");
-                var values = new string[dtRecordsCount.Columns.Count];
                 for (int iColCnt = 0; iColCnt < dtRecordsCount.Columns.Count; iColCnt++)
                 {
                     strbReqUserTable.Append("<td class='tddata' align='center'>" + dtRecordsCount.Rows[iRowCnt][iColCnt] + "</td>");

@@ -770,18 +770,17 @@ namespace LORVETRO.AdminBL
         }
 
         /// <summary>
-        /// Exchange and Category are already ints, so the Convert calls leave their values
-        /// unchanged. Returns only the first result table. Exceptions are not caught.
+        /// Returns only the first result table. Exceptions are not caught.
         /// </summary>
         public static DataTable GetScrips(EQSIPMaster ObjEQSIPMaster)
         {
             string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
             Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
             DataSet ds = dbWeb.ExecuteDataSet("stp_WAEQSIPGetScripsForAssign"
-                                                            , Convert.ToInt32(ObjEQSIPMaster.Exchange)
+                                                            , ObjEQSIPMaster.Exchange
                                                             , ObjEQSIPMaster.Symbol
                                                             , ObjEQSIPMaster.Series
-                                                            , Convert.ToInt32(ObjEQSIPMaster.Category));
+                                                            , ObjEQSIPMaster.Category);
             return ds.Tables[0];
 
         }
@@ -1216,7 +1215,7 @@ namespace LORVETRO.AdminBL
                 string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
                 Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
 
-                int nResult = dbWeb.ExecuteNonQuery("stp_WAEQSIPMessageLog", strSIPList);
+                dbWeb.ExecuteNonQuery("stp_WAEQSIPMessageLog", strSIPList);
             }
             catch (Exception Ex)
             {
@@ -1427,13 +1426,13 @@ namespace LORVETRO.AdminBL
             switch (strMarketSegmentId)
             {
                 case "NSEEQ":
-                    nReturn = 1;
+                    nReturn = (int)Market.NSE;
                     break;
                 case "BSEEQ":
-                    nReturn = 8;
+                    nReturn = (int)Market.BSE;
                     break;
                 case "MSEEQ":
-                    nReturn = 512;
+                    nReturn = (int)Market.MSE;
                     break;
                 default:
                     break;
