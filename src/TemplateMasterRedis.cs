@@ -242,25 +242,25 @@ namespace LORVETRO.AdminBL
                         LORVETRO.GenericBL.RedisSITemplateDiet objTemplateDIET = LORVETRO.GenericBL.RedisSITemplateDiet.FillFromDataRow(dsTemplate.Tables[0].Rows[0], objSITemplate.ManagerVersion);
                         // Every variant starts as a clone of the same row, so setting the paths on
                         // one variant leaves the others and the base "DIET" entry unchanged.
-                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateTWS_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
-                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateCNT_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
-                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateRibbon_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
-                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateDIET_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
                         LORVETRO.GenericBL.RedisSITemplateDiet objTemplateTWS = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
                         LORVETRO.GenericBL.RedisSITemplateDiet objTemplateCNT = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
                         LORVETRO.GenericBL.RedisSITemplateDiet objTemplateRibbon = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
+                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateDIET_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
+                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateTWS_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
+                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateCNT_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
+                        LORVETRO.GenericBL.RedisSITemplateDiet objTemplateRibbon_DL = (LORVETRO.GenericBL.RedisSITemplateDiet)objTemplateDIET.Clone();
 
                         objTemplateDIET_DL.sPathDotTxt = dsTemplate.Tables[1].Rows[0]["sPathDotTxtDIET"].ToString();
                         objTemplateDIET_DL.sPathDotTxt1 = dsTemplate.Tables[1].Rows[0]["sPathDotTxt1DIET"].ToString();
 
-                        objTemplateTWS.sPathDotTxt = dsTemplate.Tables[1].Rows[0]["sPathDotTxtTWS"].ToString();
-                        objTemplateTWS.sPathDotTxt1 = dsTemplate.Tables[1].Rows[0]["sPathDotTxt1TWS"].ToString();
+                        objTemplateTWS_DL.sPathDotTxt = dsTemplate.Tables[1].Rows[0]["sPathDotTxtTWS"].ToString();
+                        objTemplateTWS_DL.sPathDotTxt1 = dsTemplate.Tables[1].Rows[0]["sPathDotTxt1TWS"].ToString();
 
-                        objTemplateRibbon.sPathDotTxt = dsTemplate.Tables[1].Rows[0]["sPathDotTxtRIBBONDIET"].ToString();
-                        objTemplateRibbon.sPathDotTxt1 = dsTemplate.Tables[1].Rows[0]["sPathDotTxt1RIBBONDIET"].ToString();
+                        objTemplateRibbon_DL.sPathDotTxt = dsTemplate.Tables[1].Rows[0]["sPathDotTxtRIBBONDIET"].ToString();
+                        objTemplateRibbon_DL.sPathDotTxt1 = dsTemplate.Tables[1].Rows[0]["sPathDotTxt1RIBBONDIET"].ToString();
 
-                        objTemplateCNT.sPathDotTxt = dsTemplate.Tables[1].Rows[0]["sPathDotTxtCNT"].ToString();
-                        objTemplateCNT.sPathDotTxt1 = dsTemplate.Tables[1].Rows[0]["sPathDotTxt1CNT"].ToString();
+                        objTemplateCNT_DL.sPathDotTxt = dsTemplate.Tables[1].Rows[0]["sPathDotTxtCNT"].ToString();
+                        objTemplateCNT_DL.sPathDotTxt1 = dsTemplate.Tables[1].Rows[0]["sPathDotTxt1CNT"].ToString();
 
                         Dictionary<string, string> dicTemplateMID = new Dictionary<string, string>();
 
@@ -295,13 +295,13 @@ namespace LORVETRO.AdminBL
                         dcTemplate.Add("TemplateId", sTemplateId);
                         dcTemplate.Add("IBT", objSITemplate);
                         dcTemplate.Add("DIET", objTemplateDIET);
-                        dcTemplate.Add("TWS", objTemplateTWS_DL);
-                        dcTemplate.Add("CNT", objTemplateCNT_DL);
-                        dcTemplate.Add("RIBBON", objTemplateRibbon_DL);
+                        dcTemplate.Add("TWS", objTemplateTWS);
+                        dcTemplate.Add("CNT", objTemplateCNT);
+                        dcTemplate.Add("RIBBON", objTemplateRibbon);
                         dcTemplate.Add("DIET" + DL, objTemplateDIET_DL);
-                        dcTemplate.Add("TWS" + DL, objTemplateTWS);
-                        dcTemplate.Add("CNT" + DL, objTemplateCNT);
-                        dcTemplate.Add("RIBBON" + DL, objTemplateRibbon);
+                        dcTemplate.Add("TWS" + DL, objTemplateTWS_DL);
+                        dcTemplate.Add("CNT" + DL, objTemplateCNT_DL);
+                        dcTemplate.Add("RIBBON" + DL, objTemplateRibbon_DL);
                         // Read by GetTemplateDetailsByIdFromLocalCache to choose between the plain
                         // and "_DL" variants.
                         dcTemplate.Add("DynamicLinkLastModified", objTemplateDIET.nLinkLastModifiedDate);
