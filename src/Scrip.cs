@@ -975,7 +975,7 @@ namespace LORVETRO.AdminBL
                         objScrip.ExpiryDate = string.Empty;
 
                     // For mapped segment 512 the expiry is always cleared, whatever the row holds.
-                    if (strMktSegId == 512.ToString())
+                    if (strMktSegId == ((int)Market.MSE).ToString())
                         objScrip.ExpiryDate = string.Empty;
                     
                     string sOptionType = ((DataRowView)(enumScripResult.Current)).Row["sOptionType"].ToString();
@@ -1068,7 +1068,7 @@ namespace LORVETRO.AdminBL
                     else if ((strTempInstrumentName == "COM") && (objScrip.MapMarketSegmentId != 257))
                         strTempInstrumentName = "SPOT";
 
-                    else if ((objScrip.MapMarketSegmentId == 512) || (objScrip.MapMarketSegmentId == 8192))
+                    else if ((objScrip.MapMarketSegmentId == (int)Market.MSE) || (objScrip.MapMarketSegmentId == 8192))
                         strTempInstrumentName = "EQUITIES";
                     objScrip.InstrumentName = strTempInstrumentName;
 
@@ -1110,7 +1110,7 @@ namespace LORVETRO.AdminBL
                         objScrip._SPOS = "0";
                     // For mapped segment 1 the SPOSTYPE value alone is enough to set SPOS to "12",
                     // overriding the "0" chosen above even when the SPOS column is not "12".
-                    if ((objScrip.MapMarketSegmentId == 1) && sTmpSPOSType == "12")
+                    if ((objScrip.MapMarketSegmentId == (int)Market.NSE) && sTmpSPOSType == "12")
                     {
                         objScrip._SPOS = "12"; 
                        
