@@ -174,7 +174,7 @@ namespace LORVETRO.AdminBL
                     // The symbol for an error row is taken from the first column by position, so
                     // the sheet must have Symbol first.
                     drow[CSVColSymbol] = dr[0];
-                    drow["ErrorMessage"] = strErrorReport.ToString();
+                    drow["ErrorMessage"] = strErrorReport;
                     dtUploadResult.Rows.Add(drow);
                 }
             }

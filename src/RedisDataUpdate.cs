@@ -208,7 +208,7 @@ namespace LORVETRO.AdminBL
             {
                 objResp.ResponseStatus = false;
                 // On an exception the response carries no message; the error goes only to the log.
-                ErrorLog.WriteLog("frmRedisDataUpdate.aspx.cs", "RedisUpdateUserData", "Method: " + sMethodName + "  ColProfId / UserId: " + sId + " Sync Failed with Exception: " + ex.Message.ToString());
+                ErrorLog.WriteLog("frmRedisDataUpdate.aspx.cs", "RedisUpdateUserData", "Method: " + sMethodName + "  ColProfId / UserId: " + sId + " Sync Failed with Exception: " + ex.Message);
             }
             return objResp;
         }

@@ -528,7 +528,7 @@ namespace LORVETRO.AdminBL
                 }
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)
@@ -606,7 +606,7 @@ namespace LORVETRO.AdminBL
 
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)
@@ -670,7 +670,7 @@ namespace LORVETRO.AdminBL
 
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)
@@ -737,7 +737,7 @@ namespace LORVETRO.AdminBL
 
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)

@@ -233,7 +233,7 @@ namespace LORVETRO.AdminBL
                     dr = dtDetails.Rows[i];
                     drObj = dtObj.NewRow();                    
                     drObj["nToken"] = dr["Scrip Code"];
-                    drObj["nMarketSegmentId"] = Convert.ToInt32(nMarketSegId);                    
+                    drObj["nMarketSegmentId"] = nMarketSegId;                    
                     drObj["sIndex"] = dr["sIndex"];
                     dtObj.Rows.Add(drObj);
                 }  
@@ -258,7 +258,7 @@ namespace LORVETRO.AdminBL
 
                 //Update Symbol & ISIN  corresponding to Scrip Codes and get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(nMarketSegId));        
+                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);        
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", nMarketSegId);
 
                 //Upload Constituents in FeedDataBase 
@@ -718,7 +718,7 @@ namespace LORVETRO.AdminBL
             catch (Exception ex)
             {
                 sStatus = "Fail";
-                strErrMsg = ex.Message.ToString();
+                strErrMsg = ex.Message;
             }
 
             // Runs after both the try and the catch, so each feed database gets a log row whether
