@@ -830,14 +830,14 @@ namespace LORVETRO.AdminBL
         /// Returns null on any failure, including a null scalar, since calling ToString on null
         /// throws.
         /// </summary>
-        internal static string GetISINCodeForToken(int strToken, int strMktSegId)
+        internal static string GetISINCodeForToken(int nToken, int nMktSegId)
         {
             try
             {
                 DataTable scripTable = new DataTable();
 
                 Database dbOdin = DatabaseFactory.CreateDatabase(GenericConfigManager.OCPROFILEDB_CONN_STRING, true);
-                return dbOdin.ExecuteScalar("stp_GetISINCodeForToken", strToken, strMktSegId).ToString();
+                return dbOdin.ExecuteScalar("stp_GetISINCodeForToken", nToken, nMktSegId).ToString();
             }
             catch (Exception)
             {
