@@ -45,8 +45,8 @@ namespace LORVETRO.AdminBL
                             objData.Add("nColumnProfileId", sId);
                             objData.Add("data", JToken.FromObject(obj));
                             GenericResponse objSCO = SyncColumnTemplatesData("WAColumnDetails", sId, objData, bWriteFailedReq);
-                            bool sRes = objSCO.ResponseStatus;
-                            if (!sRes) failed++;
+                            bool bSynced = objSCO.ResponseStatus;
+                            if (!bSynced) failed++;
                             else success++;
                         }
                     }
@@ -89,8 +89,8 @@ namespace LORVETRO.AdminBL
                 int success = 0, failed = 0;
                 foreach (DataRow dr in templateMaster.Rows)
                 {
-                    bool sRes = TemplateMasterRedis.SyncRedisTemplateMaster(dr["sTemplateId"].ToString());
-                    if (!sRes) failed++;
+                    bool bSynced = TemplateMasterRedis.SyncRedisTemplateMaster(dr["sTemplateId"].ToString());
+                    if (!bSynced) failed++;
                     else success++;
                 }
                 objResp.ResponseStatus = true;
@@ -130,8 +130,8 @@ namespace LORVETRO.AdminBL
                     foreach (var objT in obj)
                     {
                         GenericResponse objSCO = SyncColumnTemplatesData("WADefaultColumnTemplate", objT.nColumnProfileId.ToString(), JObject.FromObject(objT));
-                        bool sRes = objSCO.ResponseStatus;
-                        if (!sRes) failed++;
+                        bool bSynced = objSCO.ResponseStatus;
+                        if (!bSynced) failed++;
                         else success++;
                     }
                     objResp.ResponseStatus = true;
