@@ -160,7 +160,7 @@ namespace LORVETRO.AdminBL
                     Database objDataBaseScripDetails = DatabaseFactory.CreateDatabase(strOCConnString);
                     // The staging table is emptied before the copy, so rows from a previous
                     // profile cannot leak into this one.
-                    int iRes = objDataBaseScripDetails.ExecuteNonQuery("stp_TruncateBulkSystemProfile");
+                    objDataBaseScripDetails.ExecuteNonQuery("stp_TruncateBulkSystemProfile");
                     // The insert procedure below still runs even when there is nothing to copy.
                     if (table.Rows.Count > 0)
                     {

@@ -223,7 +223,7 @@ namespace LORVETRO.AdminBL
                 // The staging table is emptied first. Rows from an earlier upload would otherwise
                 // be merged into this profile. With an empty table, the procedure below still runs
                 // against an empty staging table.
-                int Result = oDB.ExecuteNonQuery("stp_TruncateBulkSystemProfile");
+                oDB.ExecuteNonQuery("stp_TruncateBulkSystemProfile");
 
                 if (dtTempScripDetails.Rows.Count > 0)
                 {
@@ -348,7 +348,7 @@ namespace LORVETRO.AdminBL
 
                 // The arguments are passed in the procedure's parameter order: entered by,
                 // template, server, database, status, message.
-                int response = oDB.ExecuteNonQuery("stp_InsertDefaultProfileScripsLog", strEnteredBy, strTemplateId, sServerIp, sDbName, sStatus, sErrMsg);
+                oDB.ExecuteNonQuery("stp_InsertDefaultProfileScripsLog", strEnteredBy, strTemplateId, sServerIp, sDbName, sStatus, sErrMsg);
 
             }
             catch (Exception ex)

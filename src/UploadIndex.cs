@@ -156,7 +156,7 @@ namespace LORVETRO.AdminBL
 
                 //Update scrip codes corresponding to ISIN code and  get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);                
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);                
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", nMarketSegId);
 
                 //Upload Constituents in FeedDataBase 
@@ -258,7 +258,7 @@ namespace LORVETRO.AdminBL
 
                 //Update Symbol & ISIN  corresponding to Scrip Codes and get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);        
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);        
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", nMarketSegId);
 
                 //Upload Constituents in FeedDataBase 
@@ -356,7 +356,7 @@ namespace LORVETRO.AdminBL
 
                 //Update Symbol & ISIN  corresponding to Scrip Codes and get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.MCX_FUTURES));                
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.MCX_FUTURES));                
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", Convert.ToInt32(UtilityCore.MarketSegments.MCX_FUTURES));
 
                 //Upload Constituents in FeedDataBase 
@@ -451,7 +451,7 @@ namespace LORVETRO.AdminBL
 
                 //Update Symbol & ISIN  corresponding to Scrip Codes and get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.NCDEX_FUTURES));
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.NCDEX_FUTURES));
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", Convert.ToInt32(UtilityCore.MarketSegments.NCDEX_FUTURES));
 
                 //Upload Constituents in FeedDataBase 
@@ -678,7 +678,7 @@ namespace LORVETRO.AdminBL
                 Database objODINFEEDDB = DatabaseFactory.CreateDatabase(strFeedCONString, true);
                 // The feed staging table is emptied even when there are no rows to copy, so a
                 // later update never sees rows from an earlier upload.
-                int nsTruncate = objODINFEEDDB.ExecuteNonQuery("stp_PHOENIXTruncateBulkConstituents");
+                objODINFEEDDB.ExecuteNonQuery("stp_PHOENIXTruncateBulkConstituents");
                 //------
                 if (dsObj.Tables[0].Rows.Count > 0)
                 {
@@ -737,7 +737,7 @@ namespace LORVETRO.AdminBL
             try
             {
                 Database objDatabase1 = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-                int nsLogUpload = objDatabase1.ExecuteNonQuery("stp_PHOENIXInsertUploadUtilityLog", strEnteredBy, strTemplateId, sServerIp, sDbName, sStatus, sErrMsg);
+                objDatabase1.ExecuteNonQuery("stp_PHOENIXInsertUploadUtilityLog", strEnteredBy, strTemplateId, sServerIp, sDbName, sStatus, sErrMsg);
             }
             catch (Exception ex)
             {
