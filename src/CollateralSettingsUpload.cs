@@ -260,7 +260,6 @@ namespace LORVETRO.AdminBL
         /// <returns></returns>
         private static string ValidateCollateralDetails(AdminUser objUser, DataRow drUploadDetails, DataTable dtUploadDtls)
         {
-            GenericResponse objRes = new GenericResponse();
             // The shared builder is reset for every row, so each row's report holds only that
             // row's errors.
             sbErrorReport = new StringBuilder(string.Empty);

@@ -588,13 +588,10 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static DataTable GetEQSIPLookupFromDb(string strOdinCon, Scrip srchDetails)
         {
-            Collection<Scrip> colScripLookup = null;
             DataTable dtScripResult = new DataTable();
 
             try
             {
-                colScripLookup = new Collection<Scrip>();
-
                 DataSet dsScripResult = null;
 
                 Database dbOdin = DatabaseFactory.CreateDatabase(strOdinCon, true);
@@ -834,8 +831,6 @@ namespace LORVETRO.AdminBL
         {
             try
             {
-                DataTable scripTable = new DataTable();
-
                 Database dbOdin = DatabaseFactory.CreateDatabase(GenericConfigManager.OCPROFILEDB_CONN_STRING, true);
                 return dbOdin.ExecuteScalar("stp_GetISINCodeForToken", nToken, nMktSegId).ToString();
             }
@@ -1377,12 +1372,8 @@ namespace LORVETRO.AdminBL
             DataSet dsScripResult = null;
             DataTable dtScripResult = null;
 
-            Collection<Scrip> colScripLookup = null;
-
             try
             {
-                colScripLookup = new Collection<Scrip>();
-
 
                 Database dbOdin = DatabaseFactory.CreateDatabase(strOdinCon, true);
 
@@ -1401,7 +1392,6 @@ namespace LORVETRO.AdminBL
                                             srchDetails.InstrumentName);
 
                 dtScripResult = dsScripResult.Tables[0];
-                DataView dvScrpResultTable = dtScripResult.DefaultView;
             }
             catch (Exception excp)
             {

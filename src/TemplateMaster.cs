@@ -470,7 +470,6 @@ namespace LORVETRO.AdminBL
        /// <returns></returns>
        public DataTable SaveChartDataConfig()
        {
-           GenericResponse objResp = new GenericResponse();
            Database dBase = DatabaseFactory.CreateDatabase(strConn);
 
            // Trading days and tick data days are converted to integers here. A null string becomes

@@ -110,7 +110,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
@@ -217,7 +216,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
@@ -318,7 +316,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
@@ -413,7 +410,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
