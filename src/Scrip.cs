@@ -854,27 +854,6 @@ namespace LORVETRO.AdminBL
                 string sExpiryDate = string.Empty;
                 string sStrikePrice = string.Empty;
                 string strSeries = string.Empty;
-                string strISINCode = string.Empty;
-                string strTempNoOfCoupons = string.Empty;
-
-                string strTempGlobalNormalFlag = string.Empty;
-
-                string strTempSPOSAcrossMarket = string.Empty;
-                string strTempSPOSFlag = string.Empty;
-
-                string strTempMarginTypeIndicator = string.Empty;
-                string strTempFrequency = string.Empty;
-                string strTempCouponRate = string.Empty;
-
-                string strTempActualFaceValue = string.Empty;
-                string strTempRedumption = string.Empty;
-                string strTempDaysInMonth = string.Empty;
-
-                string strTempMonthsInYear = string.Empty;
-                string strTempPeriod = string.Empty;
-                string strTempNoOfCouponsMSX = string.Empty;
-
-                string strTempRedumption_100 = string.Empty;
 
                 Collection<Scrip> colScripTemp = new Collection<Scrip>();
                 // The temporary strings are reset for every row so that values from one row do not
@@ -885,13 +864,8 @@ namespace LORVETRO.AdminBL
                     sExpiryDate = string.Empty;
                     sStrikePrice = string.Empty;
                     strSeries = string.Empty;
-                    strISINCode = string.Empty;
-                    strTempNoOfCoupons = string.Empty;
                     objScrip.Symbol = ((DataRowView)(enumScripResult.Current)).Row["sSymbol"].ToString().Trim();
                     strSeries = ((DataRowView)(enumScripResult.Current)).Row["sSeries"].ToString().Trim();
-
-                    if (((DataRowView)(enumScripResult.Current)).Row.Table.Columns.Contains("nMarginTypeIndicator"))
-                        strTempMarginTypeIndicator = ((DataRowView)(enumScripResult.Current)).Row["nMarginTypeIndicator"].ToString().Trim();
 
                     // Each MSXFIM entry is added only when the column exists. Convert.ToInt32
                     // throws on empty or non-integer text such as "7.5", and the outer catch then
