@@ -47,12 +47,12 @@ namespace LORVETRO.AdminBL
                             // a string with no separator throws here, and nothing in this method
                             // catches it.
                             string[] strOCDSNVar = (ScripMasterDetails.GetDSNVariables(strOCConnString)).Split(';');
-                            string strOCUserName = strOCDSNVar[0];
-                            string strOCPassword = strOCDSNVar[1];
+                            string strOCServerIP = strOCDSNVar[0];
+                            string strOCDBName = strOCDSNVar[1];
 
-                            // A profile is processed only when both credentials are present;
-                            // otherwise it is skipped without any record of the skip.
-                            if (!string.IsNullOrEmpty(strOCUserName) && !string.IsNullOrEmpty(strOCPassword))
+                            // A profile is processed only when both the server and the database name are
+                            // present; otherwise it is skipped without any record of the skip.
+                            if (!string.IsNullOrEmpty(strOCServerIP) && !string.IsNullOrEmpty(strOCDBName))
                             {
                                 // Overwritten on each iteration, so the response holds only the
                                 // last profile's result.
@@ -89,8 +89,8 @@ namespace LORVETRO.AdminBL
             try
             {
                 string[] strOCDSNVar = (ScripMasterDetails.GetDSNVariables(strOCConnString)).Split(';');
-                string strOCUserName = strOCDSNVar[0];
-                string strOCPassword = strOCDSNVar[1];
+                string strOCServerIP = strOCDSNVar[0];
+                string strOCDBName = strOCDSNVar[1];
                 Database objDataBaseScripDetails = DatabaseFactory.CreateDatabase(strOCConnString);
 
                 objResponse = ChangeExpiryForExpiredScrips(strOCConnString);
