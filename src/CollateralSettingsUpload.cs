@@ -174,7 +174,7 @@ namespace LORVETRO.AdminBL
                     // The symbol for an error row is taken from the first column by position, so
                     // the sheet must have Symbol first.
                     drow[CSVColSymbol] = dr[0];
-                    drow["ErrorMessage"] = strErrorReport.ToString();
+                    drow["ErrorMessage"] = strErrorReport;
                     dtUploadResult.Rows.Add(drow);
                 }
             }
@@ -260,7 +260,6 @@ namespace LORVETRO.AdminBL
         /// <returns></returns>
         private static string ValidateCollateralDetails(AdminUser objUser, DataRow drUploadDetails, DataTable dtUploadDtls)
         {
-            GenericResponse objRes = new GenericResponse();
             // The shared builder is reset for every row, so each row's report holds only that
             // row's errors.
             sbErrorReport = new StringBuilder(string.Empty);

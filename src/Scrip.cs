@@ -528,7 +528,7 @@ namespace LORVETRO.AdminBL
                 }
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)
@@ -588,13 +588,10 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static DataTable GetEQSIPLookupFromDb(string strOdinCon, Scrip srchDetails)
         {
-            Collection<Scrip> colScripLookup = null;
             DataTable dtScripResult = new DataTable();
 
             try
             {
-                colScripLookup = new Collection<Scrip>();
-
                 DataSet dsScripResult = null;
 
                 Database dbOdin = DatabaseFactory.CreateDatabase(strOdinCon, true);
@@ -606,7 +603,7 @@ namespace LORVETRO.AdminBL
 
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)
@@ -670,7 +667,7 @@ namespace LORVETRO.AdminBL
 
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)
@@ -737,7 +734,7 @@ namespace LORVETRO.AdminBL
 
                 if (string.IsNullOrEmpty(srchDetails.StrikePrice.Trim()))
                 {
-                    srchDetails.StrikePrice = "0".ToString();
+                    srchDetails.StrikePrice = "0";
                 }
 
                 if (srchDetails.TokenNo == -1)
@@ -830,14 +827,12 @@ namespace LORVETRO.AdminBL
         /// Returns null on any failure, including a null scalar, since calling ToString on null
         /// throws.
         /// </summary>
-        internal static string GetISINCodeForToken(int strToken, int strMktSegId)
+        internal static string GetISINCodeForToken(int nToken, int nMktSegId)
         {
             try
             {
-                DataTable scripTable = new DataTable();
-
                 Database dbOdin = DatabaseFactory.CreateDatabase(GenericConfigManager.OCPROFILEDB_CONN_STRING, true);
-                return dbOdin.ExecuteScalar("stp_GetISINCodeForToken", strToken, strMktSegId).ToString();
+                return dbOdin.ExecuteScalar("stp_GetISINCodeForToken", nToken, nMktSegId).ToString();
             }
             catch (Exception)
             {
@@ -859,27 +854,6 @@ namespace LORVETRO.AdminBL
                 string sExpiryDate = string.Empty;
                 string sStrikePrice = string.Empty;
                 string strSeries = string.Empty;
-                string strISINCode = string.Empty;
-                string strTempNoOfCoupons = string.Empty;
-
-                string strTempGlobalNormalFlag = string.Empty;
-
-                string strTempSPOSAcrossMarket = string.Empty;
-                string strTempSPOSFlag = string.Empty;
-
-                string strTempMarginTypeIndicator = string.Empty;
-                string strTempFrequency = string.Empty;
-                string strTempCouponRate = string.Empty;
-
-                string strTempActualFaceValue = string.Empty;
-                string strTempRedumption = string.Empty;
-                string strTempDaysInMonth = string.Empty;
-
-                string strTempMonthsInYear = string.Empty;
-                string strTempPeriod = string.Empty;
-                string strTempNoOfCouponsMSX = string.Empty;
-
-                string strTempRedumption_100 = string.Empty;
 
                 Collection<Scrip> colScripTemp = new Collection<Scrip>();
                 // The temporary strings are reset for every row so that values from one row do not
@@ -890,13 +864,8 @@ namespace LORVETRO.AdminBL
                     sExpiryDate = string.Empty;
                     sStrikePrice = string.Empty;
                     strSeries = string.Empty;
-                    strISINCode = string.Empty;
-                    strTempNoOfCoupons = string.Empty;
                     objScrip.Symbol = ((DataRowView)(enumScripResult.Current)).Row["sSymbol"].ToString().Trim();
                     strSeries = ((DataRowView)(enumScripResult.Current)).Row["sSeries"].ToString().Trim();
-
-                    if (((DataRowView)(enumScripResult.Current)).Row.Table.Columns.Contains("nMarginTypeIndicator"))
-                        strTempMarginTypeIndicator = ((DataRowView)(enumScripResult.Current)).Row["nMarginTypeIndicator"].ToString().Trim();
 
                     // Each MSXFIM entry is added only when the column exists. Convert.ToInt32
                     // throws on empty or non-integer text such as "7.5", and the outer catch then
@@ -975,7 +944,7 @@ namespace LORVETRO.AdminBL
                         objScrip.ExpiryDate = string.Empty;
 
                     // For mapped segment 512 the expiry is always cleared, whatever the row holds.
-                    if (strMktSegId == 512.ToString())
+                    if (strMktSegId == ((int)Market.MSE).ToString())
                         objScrip.ExpiryDate = string.Empty;
                     
                     string sOptionType = ((DataRowView)(enumScripResult.Current)).Row["sOptionType"].ToString();
@@ -1068,7 +1037,7 @@ namespace LORVETRO.AdminBL
                     else if ((strTempInstrumentName == "COM") && (objScrip.MapMarketSegmentId != 257))
                         strTempInstrumentName = "SPOT";
 
-                    else if ((objScrip.MapMarketSegmentId == 512) || (objScrip.MapMarketSegmentId == 8192))
+                    else if ((objScrip.MapMarketSegmentId == (int)Market.MSE) || (objScrip.MapMarketSegmentId == 8192))
                         strTempInstrumentName = "EQUITIES";
                     objScrip.InstrumentName = strTempInstrumentName;
 
@@ -1110,7 +1079,7 @@ namespace LORVETRO.AdminBL
                         objScrip._SPOS = "0";
                     // For mapped segment 1 the SPOSTYPE value alone is enough to set SPOS to "12",
                     // overriding the "0" chosen above even when the SPOS column is not "12".
-                    if ((objScrip.MapMarketSegmentId == 1) && sTmpSPOSType == "12")
+                    if ((objScrip.MapMarketSegmentId == (int)Market.NSE) && sTmpSPOSType == "12")
                     {
                         objScrip._SPOS = "12"; 
                        
@@ -1377,12 +1346,8 @@ namespace LORVETRO.AdminBL
             DataSet dsScripResult = null;
             DataTable dtScripResult = null;
 
-            Collection<Scrip> colScripLookup = null;
-
             try
             {
-                colScripLookup = new Collection<Scrip>();
-
 
                 Database dbOdin = DatabaseFactory.CreateDatabase(strOdinCon, true);
 
@@ -1401,7 +1366,6 @@ namespace LORVETRO.AdminBL
                                             srchDetails.InstrumentName);
 
                 dtScripResult = dsScripResult.Tables[0];
-                DataView dvScrpResultTable = dtScripResult.DefaultView;
             }
             catch (Exception excp)
             {

@@ -110,7 +110,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
@@ -156,7 +155,7 @@ namespace LORVETRO.AdminBL
 
                 //Update scrip codes corresponding to ISIN code and  get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);                
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);                
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", nMarketSegId);
 
                 //Upload Constituents in FeedDataBase 
@@ -217,7 +216,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
@@ -233,7 +231,7 @@ namespace LORVETRO.AdminBL
                     dr = dtDetails.Rows[i];
                     drObj = dtObj.NewRow();                    
                     drObj["nToken"] = dr["Scrip Code"];
-                    drObj["nMarketSegmentId"] = Convert.ToInt32(nMarketSegId);                    
+                    drObj["nMarketSegmentId"] = nMarketSegId;                    
                     drObj["sIndex"] = dr["sIndex"];
                     dtObj.Rows.Add(drObj);
                 }  
@@ -258,7 +256,7 @@ namespace LORVETRO.AdminBL
 
                 //Update Symbol & ISIN  corresponding to Scrip Codes and get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(nMarketSegId));        
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", nMarketSegId);        
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", nMarketSegId);
 
                 //Upload Constituents in FeedDataBase 
@@ -318,7 +316,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
@@ -356,7 +353,7 @@ namespace LORVETRO.AdminBL
 
                 //Update Symbol & ISIN  corresponding to Scrip Codes and get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.MCX_FUTURES));                
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.MCX_FUTURES));                
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", Convert.ToInt32(UtilityCore.MarketSegments.MCX_FUTURES));
 
                 //Upload Constituents in FeedDataBase 
@@ -413,7 +410,6 @@ namespace LORVETRO.AdminBL
                     objSqlBulkCopy = null;
                 }
 
-                DataSet dsObj = new DataSet();
                 DataTable dtObj = new DataTable();
                 DataRow drObj = null;
                 DataRow dr = null;
@@ -451,7 +447,7 @@ namespace LORVETRO.AdminBL
 
                 //Update Symbol & ISIN  corresponding to Scrip Codes and get IndexConstituentsDetails 
                 Database objDatabase = DatabaseFactory.CreateDatabase(strWAConnection, true);
-                DataSet dsTokenMapping = objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.NCDEX_FUTURES));
+                objDatabase.ExecuteDataSet("stp_PHOENIXTokenMapping", Convert.ToInt32(UtilityCore.MarketSegments.NCDEX_FUTURES));
                 DataSet dsDetails = objDatabase.ExecuteDataSet("stp_PHOENIXFillIndexConstituents", Convert.ToInt32(UtilityCore.MarketSegments.NCDEX_FUTURES));
 
                 //Upload Constituents in FeedDataBase 
@@ -678,7 +674,7 @@ namespace LORVETRO.AdminBL
                 Database objODINFEEDDB = DatabaseFactory.CreateDatabase(strFeedCONString, true);
                 // The feed staging table is emptied even when there are no rows to copy, so a
                 // later update never sees rows from an earlier upload.
-                int nsTruncate = objODINFEEDDB.ExecuteNonQuery("stp_PHOENIXTruncateBulkConstituents");
+                objODINFEEDDB.ExecuteNonQuery("stp_PHOENIXTruncateBulkConstituents");
                 //------
                 if (dsObj.Tables[0].Rows.Count > 0)
                 {
@@ -718,7 +714,7 @@ namespace LORVETRO.AdminBL
             catch (Exception ex)
             {
                 sStatus = "Fail";
-                strErrMsg = ex.Message.ToString();
+                strErrMsg = ex.Message;
             }
 
             // Runs after both the try and the catch, so each feed database gets a log row whether
@@ -737,7 +733,7 @@ namespace LORVETRO.AdminBL
             try
             {
                 Database objDatabase1 = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-                int nsLogUpload = objDatabase1.ExecuteNonQuery("stp_PHOENIXInsertUploadUtilityLog", strEnteredBy, strTemplateId, sServerIp, sDbName, sStatus, sErrMsg);
+                objDatabase1.ExecuteNonQuery("stp_PHOENIXInsertUploadUtilityLog", strEnteredBy, strTemplateId, sServerIp, sDbName, sStatus, sErrMsg);
             }
             catch (Exception ex)
             {
