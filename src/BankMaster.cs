@@ -287,7 +287,7 @@ namespace LORVETRO.AdminBL
 
             try
             {
-                objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_GetBankDetails", Convert.ToInt32(0));
+                objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_GetBankDetails", 0);
             }
             catch (Exception ex)
             {

@@ -269,7 +269,7 @@ namespace LORVETRO.AdminBL
              
             // A non-numeric strWAUserId throws, and there is no catch.
             objResponse.ResponseDataset = dbWebAdmin.ExecuteDataSet("stp_WAGetBranchDetails", strBranchId, strBranchNameLike, 
-                                                                    strGroupAdmin, iStatus, Convert.ToInt32(strWAUserId),Convert.ToInt32(nIsPhoenix));
+                                                                    strGroupAdmin, iStatus, Convert.ToInt32(strWAUserId),nIsPhoenix);
             if (objResponse.ResponseDataset != null)
                 objResponse.ResponseStatus = true;
             else

@@ -78,7 +78,7 @@ namespace LORVETRO.AdminBL
                     strConversionRate = null;
                 }
 
-                var dstCurrencyDetails = (DataSet)objDataBase.ExecuteDataSet("stp_WASaveCurrencyDetails", strCurrencyCode, strCurrencyName, strConversionRate,
+                var dstCurrencyDetails = objDataBase.ExecuteDataSet("stp_WASaveCurrencyDetails", strCurrencyCode, strCurrencyName, strConversionRate,
                     strStatus, strAsOnDate, strMode);
 
                 // The procedure's first cell is a status code: 1 saved, 2 duplicate code, 4

@@ -26,7 +26,7 @@ namespace LORVETRO.AdminBL
             // null ResponseObject.
             if (objGenericResponse.ResponseDataset.Tables[0].Rows.Count > 0)
             {
-                objGenericResponse.ResponseObject = (Object)(objGenericResponse.ResponseDataset);
+                objGenericResponse.ResponseObject = objGenericResponse.ResponseDataset;
                 objGenericResponse.ResponseStatus = true;
             }
             else
