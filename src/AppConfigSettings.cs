@@ -89,8 +89,6 @@ namespace LORVETRO.AdminBL
         public DataTable GetConfigDetailsNew(string strProduct)
         {
 
-            DataSet dsData = new DataSet();
-
             GenericResponse objResponse = new GenericResponse();
             Database objDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
             objResponse.ResponseDataset = objDB.ExecuteDataSet("stp_GetApplicationParamsNew", strProduct);
@@ -122,8 +120,6 @@ namespace LORVETRO.AdminBL
         /// <returns></returns>
         public DataTable GetSMSConfigDetails()
         {
-
-            DataSet dsData = new DataSet();
 
             GenericResponse objResponse = new GenericResponse();
             Database objDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);

@@ -239,7 +239,6 @@ namespace LORVETRO.AdminBL
         public GenericResponse ReplyMails()
         {
             GenericResponse objResponse = new GenericResponse();
-            string strRetVal = string.Empty;
             objResponse.Messages = new List<string>();
             if (dbWebAdmin == null)
                 dbWebAdmin = DatabaseFactory.CreateDatabase(strConnection);
