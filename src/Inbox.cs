@@ -25,8 +25,8 @@ namespace LORVETRO.AdminBL
         private string strRefNo;
         private DateTime dtSentDate;
         private string strContent;
-        private bool sReadStatus;
-        private bool sReplyStatus;
+        private bool bReadStatus;
+        private bool bReplyStatus;
         private string strConnection = string.Empty;
         /// <summary>
         /// Created lazily and then reused by GetAdminMailDetails and ReplyMails on this instance.
@@ -104,13 +104,13 @@ namespace LORVETRO.AdminBL
         }
         public bool ReadStatus
         {
-            get { return sReadStatus; }
-            set { sReadStatus = value; }
+            get { return bReadStatus; }
+            set { bReadStatus = value; }
         }
         public bool ReplyStatus
         {
-            get { return sReplyStatus; }
-            set { sReplyStatus = value; }
+            get { return bReplyStatus; }
+            set { bReplyStatus = value; }
         }
         public int TotalRowCount
         {
@@ -209,8 +209,8 @@ namespace LORVETRO.AdminBL
                     // than failing to convert.
                     if (Convert.ToString(dt.Rows[0]["dtSentDate"]) != "")
                         dtSentDate = Convert.ToDateTime(dt.Rows[0]["dtSentDate"]);
-                    sReadStatus = Convert.ToBoolean(dt.Rows[0]["nReadStatus"]);
-                    sReplyStatus = Convert.ToBoolean(dt.Rows[0]["nReplyStatus"]);
+                    bReadStatus = Convert.ToBoolean(dt.Rows[0]["nReadStatus"]);
+                    bReplyStatus = Convert.ToBoolean(dt.Rows[0]["nReplyStatus"]);
                     strContent = Convert.ToString(dt.Rows[0]["sContent"]);
                     strRefNo = Convert.ToString(dt.Rows[0]["sRefNo"]);
                     strSubCategory = Convert.ToString(dt.Rows[0]["nSubCategoryId"]);
