@@ -39,7 +39,7 @@ namespace LORVETRO.AdminBL
         private int nProductType;
         private int nFileExportMode;
         private int nFileType;
-        private DateTime strEQExportTime;
+        private DateTime dtEQExportTime;
         private DateTime strMFExportTime;
         private int nHolidayExport;
         private int nBufferTime;
@@ -75,7 +75,7 @@ namespace LORVETRO.AdminBL
         private string strToDate;
         private int nTransactionType;
         private string strAdjustmentFactor;
-        private string dtAffectedDate;
+        private string strAffectedDate;
         private double nOldSeries;
         private double nNewSeries;
         private int nCategory;
@@ -290,8 +290,8 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public DateTime EQExportTime
         {
-            get { return strEQExportTime; }
-            set { strEQExportTime = value; }
+            get { return dtEQExportTime; }
+            set { dtEQExportTime = value; }
         }
 
         public DateTime MFExportTime
@@ -466,8 +466,8 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public string EffectiveDate
         {
-            get { return dtAffectedDate; }
-            set { dtAffectedDate = value; }
+            get { return strAffectedDate; }
+            set { strAffectedDate = value; }
         }
         public Double OldSeries
         {
@@ -566,23 +566,23 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static GenericResponse SaveTransactionDetails(EQSIPMaster ObjEQSIPMaster)
         {
-            string nResult = string.Empty;
+            string strResult = string.Empty;
             GenericResponse gr = new GenericResponse();
 
             string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
             Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
-            nResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveTransactionDetails"
+            strResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveTransactionDetails"
                                             , ObjEQSIPMaster.TransactionTypesAllowed
                                             , ObjEQSIPMaster.InvestmentName
                                             , ObjEQSIPMaster.WithdrawalName);
             // These are two separate ifs, not else-if. The codes are mutually exclusive, so at
             // most one branch runs.
-            if (nResult == "0")
+            if (strResult == "0")
             {
                 gr.ResponseStatus = true;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA3"));
             }
-            if (nResult == "2")
+            if (strResult == "2")
             {
                 gr.ResponseStatus = false;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA23"));
@@ -598,12 +598,12 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static GenericResponse SaveFrequencyDetails(EQSIPMaster ObjEQSIPMaster)
         {
-            string nResult = string.Empty;
+            string strResult = string.Empty;
             GenericResponse gr = new GenericResponse();
 
             string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
             Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
-            nResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveFrequencyDetails"
+            strResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveFrequencyDetails"
                                                             , ObjEQSIPMaster.FrequencyAllowed
                                                             , ObjEQSIPMaster.DailyMin
                                                             , ObjEQSIPMaster.DailyMax
@@ -620,12 +620,12 @@ namespace LORVETRO.AdminBL
                                                             , ObjEQSIPMaster.IsAnyDate
                                                             , ObjEQSIPMaster.SpecificWeeksMonthly
                                                             , ObjEQSIPMaster.SpecificDaysMonthly);
-            if (nResult == "0")
+            if (strResult == "0")
             {
                 gr.ResponseStatus = true;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA3"));
             }
-            if (nResult == "2")
+            if (strResult == "2")
             {
                 gr.ResponseStatus = false;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA23"));
@@ -640,22 +640,22 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static GenericResponse SaveOrderPriceDetails(EQSIPMaster ObjEQSIPMaster)
         {
-            string nResult = string.Empty;
+            string strResult = string.Empty;
             GenericResponse gr = new GenericResponse();
 
             string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
             Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
-            nResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveOrderPriceDetails"
+            strResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveOrderPriceDetails"
                                                             , ObjEQSIPMaster.OrderPrice
                                                             , ObjEQSIPMaster.BufferValue
                                                             , ObjEQSIPMaster.ProductType
                                                             , ObjEQSIPMaster.EnteredBy);
-            if (nResult == "0")
+            if (strResult == "0")
             {
                 gr.ResponseStatus = true;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA3"));
             }
-            if (nResult == "2")
+            if (strResult == "2")
             {
                 gr.ResponseStatus = false;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA23"));
@@ -709,22 +709,22 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static GenericResponse SaveEQSIPGeneralSetting(EQSIPMaster ObjEQSIPMaster)
         {
-            string nResult = string.Empty;
+            string strResult = string.Empty;
             GenericResponse gr = new GenericResponse();
             string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
             Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
-            nResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveGeneralSettings"
+            strResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveGeneralSettings"
                                                             , ObjEQSIPMaster.MinValueBased
                                                             , ObjEQSIPMaster.MinBasketValue
                                                             , ObjEQSIPMaster.PriorNotificationDays
                                                             , ObjEQSIPMaster.SIPSWPHistory
                                                             , ObjEQSIPMaster.MaxScripAllowed);
-            if (nResult == "0")
+            if (strResult == "0")
             {
                 gr.ResponseStatus = true;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA3"));
             }
-            if (nResult == "2")
+            if (strResult == "2")
             {
                 gr.ResponseStatus = false;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA23"));
@@ -742,20 +742,20 @@ namespace LORVETRO.AdminBL
             GenericResponse gr = new GenericResponse();
             try
             {
-                string nResult = string.Empty;
+                string strResult = string.Empty;
                 string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
                 Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
-                nResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveMiscConfigSettings"
+                strResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSaveMiscConfigSettings"
                                                                 , objEQSIPMaster.AutoFundHoldAllowed
                                                                 , objEQSIPMaster.AutoFundHoldDefaultProduct
                                                                 , objEQSIPMaster.LogToEmailId
                                                                 , objEQSIPMaster.EnteredBy);
-                if (nResult == "0")
+                if (strResult == "0")
                 {
                     gr.ResponseStatus = true;
                     gr.Messages.Add(MsgManager.GetMsgCodeValue("WA3"));
                 }
-                else if (nResult == "2")
+                else if (strResult == "2")
                 {
                     gr.ResponseStatus = false;
                     gr.Messages.Add(MsgManager.GetMsgCodeValue("WA23"));
@@ -853,11 +853,11 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public static GenericResponse SaveManagerSettings(EQSIPMaster objEQSIP)
         {
-            string nResult = string.Empty;
+            string strResult = string.Empty;
             GenericResponse gr = new GenericResponse();
             string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
             Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
-            nResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSavePath"
+            strResult = (string)dbWeb.ExecuteScalar("stp_WAEQSIPSavePath"
                                                         , objEQSIP.ManagerIP
                                                         , objEQSIP.MappedManagerIP
                                                         , objEQSIP.EQSIPBSEFilePath
@@ -865,12 +865,12 @@ namespace LORVETRO.AdminBL
                                                         , objEQSIP.EQSIPMSMQPath
                                                         , objEQSIP.EQSIPCOMMONFilePath
                                                         , objEQSIP.EQSIPMCXSXFilePath);
-            if (nResult == "0")
+            if (strResult == "0")
             {
                 gr.ResponseStatus = true;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA3"));
             }
-            if (nResult == "2")
+            if (strResult == "2")
             {
                 gr.ResponseStatus = false;
                 gr.Messages.Add(MsgManager.GetMsgCodeValue("WA98"));
@@ -932,12 +932,12 @@ namespace LORVETRO.AdminBL
             GenericResponse gr = new GenericResponse();
             try
             {
-                string nResult = string.Empty;
+                string strResult = string.Empty;
                 string WAWriteConStr = GenericConfigManager.WEBADMIN_CONN_STRING;
                 Database dbWeb = DatabaseFactory.CreateDatabase(WAWriteConStr, true);
                 // Convert.ToString is used here so that a null or non-string scalar becomes a
                 // string instead of failing a cast.
-                nResult = Convert.ToString(dbWeb.ExecuteScalar("stp_WAEQSIPApplyCAA"
+                strResult = Convert.ToString(dbWeb.ExecuteScalar("stp_WAEQSIPApplyCAA"
                                                       , objEqsip.EffectiveDate
                                                       , objEqsip.OldSeries
                                                       , objEqsip.NewSeries
@@ -946,12 +946,12 @@ namespace LORVETRO.AdminBL
                                                       , ScripDetails[2]
                                                       , objEqsip.EnteredBy
                                                       , objEqsip.Flag));
-                if (nResult == "0")
+                if (strResult == "0")
                 {
                     gr.ResponseStatus = true;
                     gr.ResponseCode = 0;
                 }
-                else if (nResult == "1")
+                else if (strResult == "1")
                 {
                     // Code 1 means the same corporate action was already applied. The message asks
                     // the user to confirm a reapply; Flag is the value to send on that second
@@ -960,25 +960,25 @@ namespace LORVETRO.AdminBL
                     gr.Messages.Add("The Same Set of Corporate Action have already been applied do you want to Reapply");                    
                     gr.ResponseCode = 1;
                 }
-                else if (nResult == "2")
+                else if (strResult == "2")
                 {
                     gr.ResponseStatus = false;
                     gr.Messages.Add("Error Occurred in Applying Message");
                     gr.ResponseCode = 2;
                 }
-                else if (nResult == "3")
+                else if (strResult == "3")
                 {
                     // Codes 3 to 5 set only ResponseCode and add no message, so the caller must
                     // turn them into text.
                     gr.ResponseStatus = false;
                     gr.ResponseCode = 3;
                 }
-                else if (nResult == "4")
+                else if (strResult == "4")
                 {
                     gr.ResponseStatus = false;
                     gr.ResponseCode = 4;
                 }
-                else if (nResult == "5")
+                else if (strResult == "5")
                 {
                     gr.ResponseStatus = false;
                     gr.ResponseCode = 5;
