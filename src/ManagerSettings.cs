@@ -90,10 +90,6 @@ namespace LORVETRO.AdminBL
             string strRetVal = string.Empty;
             if (dbWebAdmin == null)
                 dbWebAdmin = DatabaseFactory.CreateDatabase(strWAConnString);
-            char cStatus = 'N';
-            // cStatus is computed but never passed to the procedure. The password update flag goes
-            // through PasswordChangeFlag instead.
-            if (UpdatePwd == true) cStatus = 'Y';
             // The arguments are positional and must stay in the order the procedure expects. Note
             // that GroupId and WriteQueuePath come after OrdRespQueuePath, not beside the fields
             // they relate to.
