@@ -43,10 +43,6 @@ namespace LORVETRO.AdminBL
         //compress function		
         public static string CompressDataJZLib(string strIn)
         {
-            var bytes = System.Text.Encoding.ASCII.GetBytes(strIn);
-            // strOut is computed but never returned; only strTempOne is.
-            string strOut = Convert.ToBase64String(bytes);
-
             string strTempOne = "";
             int intOne, intTwo, intThree, intFour, intFive, intSix;
 
