@@ -54,13 +54,13 @@ namespace LORVETRO.AdminBL
                 if (count + 1 < strIn.Length) intTwo = Convert.ToChar(strIn.Substring(count + 1, 1)); else intTwo = 0;
                 if (count + 2 < strIn.Length) intThree = Convert.ToChar(strIn.Substring(count + 2, 1)); else intThree = 0;
 
-                intFour = Convert.ToInt32(intOne / 4);
-                intFive = ((intOne & 3) * 16) + Convert.ToInt32(intTwo / 16);
+                intFour = intOne / 4;
+                intFive = ((intOne & 3) * 16) + intTwo / 16;
                 // This check is always true inside the loop, so padding is never left out and a
                 // short final group ends in 'A' characters.
                 if (strIn.Length >= (count + 1))
                 {
-                    intSix = ((intTwo & 15) * 4) + Convert.ToInt32(intThree / 64);
+                    intSix = ((intTwo & 15) * 4) + intThree / 64;
                 }
                 else
                 {
