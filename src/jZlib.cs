@@ -43,7 +43,7 @@ namespace LORVETRO.AdminBL
         //compress function		
         public static string CompressDataJZLib(string strIn)
         {
-            string strTempOne = "";
+            string strOut = "";
             int intOne, intTwo, intThree, intFour, intFive, intSix;
 
             // Each 3 input characters become 4 output characters. For example, "Ma" has codes 77
@@ -69,13 +69,13 @@ namespace LORVETRO.AdminBL
                 int intSeven;
                 if (strIn.Length >= (count + 2)) intSeven = (intThree & 63); else intSeven = -1;
 
-                strTempOne = strTempOne
+                strOut = strOut
                     + mimeencode(intFour)
                     + mimeencode(intFive)
                     + mimeencode(intSix)
                     + mimeencode(intSeven);
             }
-            return strTempOne;
+            return strOut;
         }
 
         //Uncompress function
