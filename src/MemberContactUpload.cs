@@ -201,7 +201,6 @@ namespace LORVETRO.AdminBL
         {
             GenericResponse objResponse = new GenericResponse();
             sbErrorReport = new StringBuilder(string.Empty);
-            Boolean bSuccess = true;
 
             // The input row must have the UserId, GroupId, RMNumber, BranchNumber, CCNumber and
             // TechSupportNo columns, or the indexer throws. A DBNull value becomes an empty string
@@ -218,7 +217,6 @@ namespace LORVETRO.AdminBL
             if (sUserId.Length == 0 && sGroupId.Length == 0)
             {
                 sbErrorReport.Append("User Id & Group Id is not provided please provide atleast Group Id | ");
-                bSuccess = false;
             }
 
             // At least one of the four numbers must be present. Empty numbers are otherwise
@@ -226,13 +224,11 @@ namespace LORVETRO.AdminBL
             if (sRMNumber.Length == 0 && sBranchNumber.Length == 0 && sCCNumber.Length == 0 && sTechSupportNumber.Length == 0)
             {
                 sbErrorReport.Append("Atleast one contact no should be provide | ");
-                bSuccess = false;
             }
 
             if (sGroupId.Length == 0)
             {
                 sbErrorReport.Append("Group id is not provided | ");
-                bSuccess = false;
             }           
             
             if (sRMNumber.Length > 0)
@@ -243,12 +239,10 @@ namespace LORVETRO.AdminBL
                     if (sRMNumber.Length > 20)
                     {
                         sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                        bSuccess = false;
                     }
                     else if (!GenericMethods.IsValidMobile(sRMNumber))
                     {
                         sbErrorReport.Append("Invalid RMNumber | ");
-                        bSuccess = false;
                     }                
             }
 
@@ -257,12 +251,10 @@ namespace LORVETRO.AdminBL
                 if (sBranchNumber.Length > 20)
                 {
                     sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                    bSuccess = false;
                 }
                 else if (!GenericMethods.IsValidMobile(sBranchNumber))
                 {
                     sbErrorReport.Append("Invalid BranchNumber | ");
-                    bSuccess = false;
                 }
             }
 
@@ -271,12 +263,10 @@ namespace LORVETRO.AdminBL
                 if (sCCNumber.Length > 20)
                 {
                     sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                    bSuccess = false;
                 }
                 else if (!GenericMethods.IsValidMobile(sCCNumber))
                 {
                     sbErrorReport.Append("Invalid CCNumber | ");
-                    bSuccess = false;
                 }
             }
 
@@ -285,12 +275,10 @@ namespace LORVETRO.AdminBL
                 if (sTechSupportNumber.Length > 20)
                 {
                     sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                    bSuccess = false;
                 }
                 else if (!GenericMethods.IsValidMobile(sTechSupportNumber))
                 {
                     sbErrorReport.Append("Invalid TechSupportNumber | ");
-                    bSuccess = false;
                 }
             }
           
