@@ -141,7 +141,6 @@ namespace LORVETRO.AdminBL
         /// </summary>
         private static DataTable ValidateDetails(AdminUser objUser, DataTable dtDetails, string strTransactionId, string strEnteredBy)
         {
-            GenericResponse objResp = new GenericResponse();
             DataTable dtValidatedData = new DataTable();
             StringBuilder sErrorReport = new StringBuilder(string.Empty);
             DataRow dataRow = null;
@@ -164,7 +163,7 @@ namespace LORVETRO.AdminBL
                 drDetails = dtDetails.Rows[i];
                 // The returned response is never filled in. Only the out error report decides the
                 // row's flag.
-                objResp = ValidateContactDetails(objUser, drDetails, out sErrorReport);
+                ValidateContactDetails(objUser, drDetails, out sErrorReport);
 
                 dataRow = dtValidatedData.NewRow();
                 dataRow[DBColTransactionId] = strTransactionId;
