@@ -17,9 +17,6 @@ namespace LORVETRO.AdminBL
    /// </summary>
    public class MemberContactUpload
     {
-        string strWAconn = GenericConfigManager.WEBADMIN_CONN_STRING;
-        private DataTable dtUploadResult; 
-
         private const string DBColTransactionId = "sTransactionId";
         private const string DBColEnteredBy = "sEnteredBy"; 
         private const string DBColUserId = "sUserId"; 
