@@ -47,7 +47,7 @@ namespace LORVETRO.AdminBL
 
             // Only identifier "27" is processed. Any other identifier leaves the result table
             // empty, so nothing is saved and the response has no dataset.
-            if (strUploadIdentifier.Equals(27.ToString()))
+            if (strUploadIdentifier.Equals("27"))
             {
                 dtUploadResult = UploadMemberContactDetail(objUser, dtDetails, strUploadIdentifier, strTransactionId, sUserId);
             }

@@ -97,7 +97,7 @@ namespace LORVETRO.AdminBL
                 sResult = (string)strDB.ExecuteScalar("stp_WAUpdateMsgMaster", strXmlData, "SV");
                 if (sResult == null)
                 {
-                    GenericResponse gRedisResponse = RedisDataUpdate.SyncColumnDetails(Convert.ToInt32("5"), true);
+                    GenericResponse gRedisResponse = RedisDataUpdate.SyncColumnDetails(5, true);
                     // A Redis failure does not undo the save. It only swaps the success message
                     // for a warning.
                     sErrorText = (gRedisResponse.ResponseStatus && gRedisResponse.FailedRecords == 0) ? ""
