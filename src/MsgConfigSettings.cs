@@ -63,7 +63,6 @@ namespace LORVETRO.AdminBL
         /// <returns>DataTable with message master details</returns>
         public DataTable GetMsgMaster(string strProduct)
         {
-            DataSet ds = new DataSet();
             GenericResponse gResponse = new GenericResponse();
             Database strDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
             gResponse.ResponseDataset = strDB.ExecuteDataSet("stp_WAGetMsgMaster", strProduct);

@@ -62,7 +62,6 @@ namespace LORVETRO.AdminBL
         /// </summary>
         public DataTable GetPledgeBrokerConfigDetail()
         {
-            var responseData = new DataSet();
             var objGenResp = new GenericResponse();
 
             var db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);

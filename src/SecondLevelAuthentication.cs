@@ -326,7 +326,6 @@ namespace LORVETRO.AdminBL
         {
             try
             {
-                GenericResponse objResponse = new GenericResponse();
                 Database oDB = DatabaseFactory.CreateDatabase(strConn, true);
                 // Returns true only when the procedure returns 1. A null result converts to 0, so
                 // it returns false.
