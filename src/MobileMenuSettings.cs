@@ -79,8 +79,8 @@ namespace LORVETRO.AdminBL
             // Fetches menus and submenus for the current ApplicationIdentifier, which must be set
             // before calling.
             GenericResponse gResponse = new GenericResponse();
-            Database strDB = DatabaseFactory.CreateDatabase(strConn, true);
-            gResponse.ResponseDataset = strDB.ExecuteDataSet("stp_GetMenusSubmenus", _ApplicationIdentifier);
+            Database db = DatabaseFactory.CreateDatabase(strConn, true);
+            gResponse.ResponseDataset = db.ExecuteDataSet("stp_GetMenusSubmenus", _ApplicationIdentifier);
             gResponse.Messages = new List<string>();
             // Only a null dataset counts as failure. An empty dataset is still reported as
             // success.
@@ -103,10 +103,10 @@ namespace LORVETRO.AdminBL
         public GenericResponse SetMenusSubmenus()
         {
             GenericResponse gResponse = new GenericResponse();
-            Database strDB = DatabaseFactory.CreateDatabase(strConn, true);
+            Database db = DatabaseFactory.CreateDatabase(strConn, true);
             // Only ResponseCode is filled. ResponseStatus and Messages are left at their defaults,
             // so callers must read the row count themselves.
-            gResponse.ResponseCode = strDB.ExecuteNonQuery("stp_SetMenusSubmenus", _nSourceMenu, _sSourceSubMenus,
+            gResponse.ResponseCode = db.ExecuteNonQuery("stp_SetMenusSubmenus", _nSourceMenu, _sSourceSubMenus,
                                                                     _nTargetMenu, _sTargetSubMenus);
             return gResponse;
         }

@@ -42,8 +42,8 @@ namespace LORVETRO.AdminBL
         public GenericResponse GetMobilePageMenuDetails()
         {
             GenericResponse gResponse = new GenericResponse();
-            Database strDB = DatabaseFactory.CreateDatabase(strConn, true);
-            gResponse.ResponseDataset = strDB.ExecuteDataSet("stp_GetMobilePageMenuDetails");
+            Database db = DatabaseFactory.CreateDatabase(strConn, true);
+            gResponse.ResponseDataset = db.ExecuteDataSet("stp_GetMobilePageMenuDetails");
             gResponse.Messages = new List<string>();
             // As elsewhere, only a null dataset is treated as an error.
             if (gResponse.ResponseDataset == null)
@@ -65,8 +65,8 @@ namespace LORVETRO.AdminBL
         public GenericResponse SetMobilePageMenuDetails()
         {
             GenericResponse gResponse = new GenericResponse();
-            Database strDB = DatabaseFactory.CreateDatabase(strConn, true);
-            gResponse.ResponseCode = strDB.ExecuteNonQuery("stp_SetMobilePageMenuDetails", _sPage,
+            Database db = DatabaseFactory.CreateDatabase(strConn, true);
+            gResponse.ResponseCode = db.ExecuteNonQuery("stp_SetMobilePageMenuDetails", _sPage,
                                                                     _sConcatMenuNames);
             return gResponse;
         }

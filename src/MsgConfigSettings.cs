@@ -40,19 +40,19 @@ namespace LORVETRO.AdminBL
         /// <returns>DataTable with product master details</returns>
         public DataTable GetProductMaster()
         {
-            Database strDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
             // Only the first table is returned. An empty result set causes an index error here,
             // not a null return.
-            DataSet gResponse = strDB.ExecuteDataSet("stp_GetProductMaster");           
+            DataSet ds = db.ExecuteDataSet("stp_GetProductMaster");           
 
-            return gResponse.Tables[0];
+            return ds.Tables[0];
         }
 
         public DataTable GetProductDetails()
         {
-            Database strDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            DataSet gResponse = strDB.ExecuteDataSet("stp_GetProductDetails");
-            return gResponse.Tables[0];
+            Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            DataSet ds = db.ExecuteDataSet("stp_GetProductDetails");
+            return ds.Tables[0];
         }
 
 
@@ -64,8 +64,8 @@ namespace LORVETRO.AdminBL
         public DataTable GetMsgMaster(string strProduct)
         {
             GenericResponse gResponse = new GenericResponse();
-            Database strDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            gResponse.ResponseDataset = strDB.ExecuteDataSet("stp_WAGetMsgMaster", strProduct);
+            Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            gResponse.ResponseDataset = db.ExecuteDataSet("stp_WAGetMsgMaster", strProduct);
             gResponse.Messages = new List<string>();
             if (gResponse.ResponseDataset == null)
             {
@@ -85,7 +85,7 @@ namespace LORVETRO.AdminBL
         public GenericResponse UpdateMsgMaster(string strProduct)
         {
             GenericResponse gResponse = new GenericResponse();
-            Database strDB = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);            
+            Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);            
             gResponse.Messages = new List<string>();
             string sResult = String.Empty;
             string sErrorText = "";
@@ -93,7 +93,7 @@ namespace LORVETRO.AdminBL
             // column details to Redis.
             if (strProduct == "19")
             {
-                sResult = (string)strDB.ExecuteScalar("stp_WAUpdateMsgMaster", strXmlData, "SV");
+                sResult = (string)db.ExecuteScalar("stp_WAUpdateMsgMaster", strXmlData, "SV");
                 if (sResult == null)
                 {
                     GenericResponse gRedisResponse = RedisDataUpdate.SyncColumnDetails(5, true);
@@ -104,7 +104,7 @@ namespace LORVETRO.AdminBL
                 }
             }
             else
-                sResult = (string)strDB.ExecuteScalar("stp_WAUpdateMsgMaster", strXmlData);
+                sResult = (string)db.ExecuteScalar("stp_WAUpdateMsgMaster", strXmlData);
 
             // The result still counts as success, so ResponseStatus stays true even when Redis
             // failed.

@@ -135,10 +135,10 @@ namespace LORVETRO.AdminBL
         public string GetDefaultPassword()
         {
             GenericResponse objGenResp = new GenericResponse();
-            Database dbTest = DatabaseFactory.CreateDatabase(this.strConnection, true);
+            Database db = DatabaseFactory.CreateDatabase(this.strConnection, true);
             objGenResp.Messages = new List<string>();
 
-            string sPassword = (string)dbTest.ExecuteScalar("stp_GetDefaultPassword");
+            string sPassword = (string)db.ExecuteScalar("stp_GetDefaultPassword");
 
             if (!string.IsNullOrEmpty(sPassword))
                 objGenResp.ResponseStatus = true;
