@@ -196,12 +196,12 @@ namespace LORVETRO.AdminBL
                 // not get details for a user the database lacks.
                 if (objResponse.ResponseCode > 0)
                 {
-                    Newtonsoft.Json.Linq.JObject obfdetails = new Newtonsoft.Json.Linq.JObject();
-                    obfdetails.Add("UserId", _sUserId);
-                    obfdetails.Add("TokenState", _nTokenState);
-                    obfdetails.Add("LoginAttempts", _nLoginAttempts);
+                    Newtonsoft.Json.Linq.JObject obj2FADetails = new Newtonsoft.Json.Linq.JObject();
+                    obj2FADetails.Add("UserId", _sUserId);
+                    obj2FADetails.Add("TokenState", _nTokenState);
+                    obj2FADetails.Add("LoginAttempts", _nLoginAttempts);
 
-                    GenericResponse redis2FAResult = CommonMethod.RedisUpdateUserData("tokenstate", obfdetails, _sUserId,
+                    GenericResponse redis2FAResult = CommonMethod.RedisUpdateUserData("tokenstate", obj2FADetails, _sUserId,
                         "updateUserSecLevAuthData", true);
 
                     if (!redis2FAResult.ResponseStatus)
