@@ -17,9 +17,6 @@ namespace LORVETRO.AdminBL
    /// </summary>
    public class MemberContactUpload
     {
-        string strWAconn = GenericConfigManager.WEBADMIN_CONN_STRING;
-        private DataTable dtUploadResult; 
-
         private const string DBColTransactionId = "sTransactionId";
         private const string DBColEnteredBy = "sEnteredBy"; 
         private const string DBColUserId = "sUserId"; 
@@ -50,7 +47,7 @@ namespace LORVETRO.AdminBL
 
             // Only identifier "27" is processed. Any other identifier leaves the result table
             // empty, so nothing is saved and the response has no dataset.
-            if (strUploadIdentifier.Equals(27.ToString()))
+            if (strUploadIdentifier.Equals("27"))
             {
                 dtUploadResult = UploadMemberContactDetail(objUser, dtDetails, strUploadIdentifier, strTransactionId, sUserId);
             }
@@ -141,7 +138,6 @@ namespace LORVETRO.AdminBL
         /// </summary>
         private static DataTable ValidateDetails(AdminUser objUser, DataTable dtDetails, string strTransactionId, string strEnteredBy)
         {
-            GenericResponse objResp = new GenericResponse();
             DataTable dtValidatedData = new DataTable();
             StringBuilder sErrorReport = new StringBuilder(string.Empty);
             DataRow dataRow = null;
@@ -164,7 +160,7 @@ namespace LORVETRO.AdminBL
                 drDetails = dtDetails.Rows[i];
                 // The returned response is never filled in. Only the out error report decides the
                 // row's flag.
-                objResp = ValidateContactDetails(objUser, drDetails, out sErrorReport);
+                ValidateContactDetails(objUser, drDetails, out sErrorReport);
 
                 dataRow = dtValidatedData.NewRow();
                 dataRow[DBColTransactionId] = strTransactionId;
@@ -201,7 +197,6 @@ namespace LORVETRO.AdminBL
         {
             GenericResponse objResponse = new GenericResponse();
             sbErrorReport = new StringBuilder(string.Empty);
-            Boolean bSuccess = true;
 
             // The input row must have the UserId, GroupId, RMNumber, BranchNumber, CCNumber and
             // TechSupportNo columns, or the indexer throws. A DBNull value becomes an empty string
@@ -218,7 +213,6 @@ namespace LORVETRO.AdminBL
             if (sUserId.Length == 0 && sGroupId.Length == 0)
             {
                 sbErrorReport.Append("User Id & Group Id is not provided please provide atleast Group Id | ");
-                bSuccess = false;
             }
 
             // At least one of the four numbers must be present. Empty numbers are otherwise
@@ -226,13 +220,11 @@ namespace LORVETRO.AdminBL
             if (sRMNumber.Length == 0 && sBranchNumber.Length == 0 && sCCNumber.Length == 0 && sTechSupportNumber.Length == 0)
             {
                 sbErrorReport.Append("Atleast one contact no should be provide | ");
-                bSuccess = false;
             }
 
             if (sGroupId.Length == 0)
             {
                 sbErrorReport.Append("Group id is not provided | ");
-                bSuccess = false;
             }           
             
             if (sRMNumber.Length > 0)
@@ -243,12 +235,10 @@ namespace LORVETRO.AdminBL
                     if (sRMNumber.Length > 20)
                     {
                         sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                        bSuccess = false;
                     }
                     else if (!GenericMethods.IsValidMobile(sRMNumber))
                     {
                         sbErrorReport.Append("Invalid RMNumber | ");
-                        bSuccess = false;
                     }                
             }
 
@@ -257,12 +247,10 @@ namespace LORVETRO.AdminBL
                 if (sBranchNumber.Length > 20)
                 {
                     sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                    bSuccess = false;
                 }
                 else if (!GenericMethods.IsValidMobile(sBranchNumber))
                 {
                     sbErrorReport.Append("Invalid BranchNumber | ");
-                    bSuccess = false;
                 }
             }
 
@@ -271,12 +259,10 @@ namespace LORVETRO.AdminBL
                 if (sCCNumber.Length > 20)
                 {
                     sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                    bSuccess = false;
                 }
                 else if (!GenericMethods.IsValidMobile(sCCNumber))
                 {
                     sbErrorReport.Append("Invalid CCNumber | ");
-                    bSuccess = false;
                 }
             }
 
@@ -285,12 +271,10 @@ namespace LORVETRO.AdminBL
                 if (sTechSupportNumber.Length > 20)
                 {
                     sbErrorReport.Append("Phone no. should not be more than " + 20 + " characters | ");
-                    bSuccess = false;
                 }
                 else if (!GenericMethods.IsValidMobile(sTechSupportNumber))
                 {
                     sbErrorReport.Append("Invalid TechSupportNumber | ");
-                    bSuccess = false;
                 }
             }
           
